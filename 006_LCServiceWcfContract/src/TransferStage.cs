@@ -1,0 +1,14 @@
+namespace LCService.Wcf.Contract
+{
+    /// <summary>
+    /// Numbered by declaration order, so new stages go at the end.
+    /// </summary>
+    public enum TransferStage
+    {
+        STAGE_WAITTING,
+        STAGE_TRANSFERRING,
+        STAGE_PAUSED,
+        STAGE_COMPLETED,
+        STAGE_ABORTED
+    }
+}
