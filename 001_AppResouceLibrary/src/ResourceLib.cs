@@ -33,7 +33,7 @@ namespace AppResouceLibrary
             if (resourceMgr == null)
             {
                 string lang = CultureInfo.CurrentUICulture.Name.ToLowerInvariant();
-                string strStringPath = Assembly.GetExecutingAssembly().GetTypes().First().Namespace;
+                string strStringPath = typeof(ResourceLib).Namespace;
 
                 string resName = string.Format("{0}.strings.Resources", strStringPath);
                 defaultResMgr = new ResourceManager(resName, Assembly.GetExecutingAssembly());
@@ -87,7 +87,7 @@ namespace AppResouceLibrary
                 return "";
             }
 
-            string strStringPath = Assembly.GetExecutingAssembly().GetTypes().First().Namespace;
+            string strStringPath = typeof(ResourceLib).Namespace;
 
             string resName = string.Format("{0}.strings.Resources", strStringPath);
             // This overwrites the shared default manager that the one-argument overload also uses.

@@ -8,6 +8,8 @@ namespace AirGetConfigure
 		CYSALIN,
 		HP,
 		OWn,
+		FJMobile,
+		eAirGet,
 	}
 
 	/// <summary>
