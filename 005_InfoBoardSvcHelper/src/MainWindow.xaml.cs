@@ -43,7 +43,7 @@ namespace InfoBoardSvcHelper
             // This list is indexed by the enum value. Entry 0 is padding because the enum starts
             // at 1.
             List<string> list = new List<string>() {"", "delayed-auto", "auto", "demand", "disabled" };
-            return string.Concat(" start=", list[(int)type]);
+            return string.Concat(" start= ", list[(int)type]);
         }
         public static void ChangeService(StartupType startupType, bool ToRun = true)
         {
