@@ -10,7 +10,6 @@ using Windows.Storage.Streams;
 using Windows.UI.Xaml;
 using Windows.UI.Xaml.Media.Imaging;
 using Windows.Media.Playback;
-using Elements;
 
 using CoreLib;
 using AppResouceLibrary;
@@ -84,7 +83,7 @@ namespace CoreLib
             // Runs at most once per item, and only for NAS sources. Every other source keeps
             // whatever SetItem or the setters gave it.
             if (bAdvancedInfoRetried == true ||
-                _SourceType != Source_Type.NAS)
+                SourceType != MediaLibraryDef.Source_Type.NAS)
                 return;
 
             // Assumes a NAS item's MediaStorageItem is a LocalStorageItem whose folder is a

@@ -3,8 +3,6 @@ using Windows.UI.Xaml.Data;
 using Windows.Storage;
 using Windows.Foundation;
 using Windows.Storage.FileProperties;
-using ManagedModel;
-using Gallaria.UPnPImplementation;
 using Windows.Storage.Streams;
 using Windows.UI.Xaml;
 using CoreLib.Common;

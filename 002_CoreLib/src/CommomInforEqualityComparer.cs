@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using AirGetBackgroundLib;
 using Windows.Storage;
 
 namespace CoreLib
@@ -29,9 +28,9 @@ namespace CoreLib
             {
                 case ComparerType.MediaCommonCompare:
                     // Two media items match only when both Path and Name are equal.
-                    if (((MediaLibrary.MediaCommonInformation)b1) == null || ((MediaLibrary.MediaCommonInformation)b2) == null)
+                    if (((MediaCommonInformation)b1) == null || ((MediaCommonInformation)b2) == null)
                         isDiff = false;
-                    else if (((MediaLibrary.MediaCommonInformation)b1).Path == ((MediaLibrary.MediaCommonInformation)b2).Path && ((MediaLibrary.MediaCommonInformation)b1).Name == ((MediaLibrary.MediaCommonInformation)b2).Name)
+                    else if (((MediaCommonInformation)b1).Path == ((MediaCommonInformation)b2).Path && ((MediaCommonInformation)b1).Name == ((MediaCommonInformation)b2).Name)
                         isDiff = true;
                     else
                         isDiff = false;
@@ -39,9 +38,9 @@ namespace CoreLib
                 case ComparerType.MediaGroupCompare:
                     // An empty or null FolderRelativeId never matches, even against another empty
                     // one.
-                    if (((MediaLibrary.AudioGroupInformation)b1) == null || ((MediaLibrary.AudioGroupInformation)b2) == null)
+                    if (((AudioGroupInformation)b1) == null || ((AudioGroupInformation)b2) == null)
                         isDiff = false;
-                    else if (!string.IsNullOrEmpty(((MediaLibrary.AudioGroupInformation)b1).FolderRelativeId) && ((MediaLibrary.AudioGroupInformation)b1).FolderRelativeId == ((MediaLibrary.AudioGroupInformation)b2).FolderRelativeId)
+                    else if (!string.IsNullOrEmpty(((AudioGroupInformation)b1).FolderRelativeId) && ((AudioGroupInformation)b1).FolderRelativeId == ((AudioGroupInformation)b2).FolderRelativeId)
                         isDiff = true;
                     else
                         isDiff = false;

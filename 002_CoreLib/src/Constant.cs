@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using Windows.UI.Xaml.Media.Imaging;
 using AirGetConfigure;
-using Windows.Devices.AllJoyn;
 using Windows.UI.Xaml.Shapes;
 using Windows.Storage;
 using Windows.UI.Core;
@@ -35,21 +34,21 @@ namespace CoreLib
         /// Maps an item type to its placeholder bitmap; any type not listed, including unknown
         /// values, falls back to the file image.
         /// </summary>
-        public static BitmapSource GetdefaultImage(MediaLibrary.MediaCommonInformation.eItemType itemType)
+        public static BitmapSource GetdefaultImage(MediaCommonInformation.eItemType itemType)
         {
             switch (itemType)
             {
-                case MediaLibrary.MediaCommonInformation.eItemType.Image_type:
+                case MediaCommonInformation.eItemType.Image_type:
                     return PhotoImg;
 
-                case MediaLibrary.MediaCommonInformation.eItemType.Music_type:
+                case MediaCommonInformation.eItemType.Music_type:
                     return MusicImg;
 
-                case MediaLibrary.MediaCommonInformation.eItemType.Video_type:
+                case MediaCommonInformation.eItemType.Video_type:
                     return VideoImg;
-                case MediaLibrary.MediaCommonInformation.eItemType.Doc_type:
+                case MediaCommonInformation.eItemType.Doc_type:
                     return FileImg;
-                case MediaLibrary.MediaCommonInformation.eItemType.Folder_type:
+                case MediaCommonInformation.eItemType.Folder_type:
                     return FolderImg;
                 default:
                     return FileImg;
@@ -61,19 +60,19 @@ namespace CoreLib
         /// Returns a relative asset path for a play queue type, or an empty string for any queue
         /// other than photo, video or music, so callers must handle empty.
         /// </summary>
-        public static string GetdefaultImagePath(MediaLibrary.MediaLibraryDef.ePlayQueueType itemType)
+        public static string GetdefaultImagePath(MediaLibraryDef.ePlayQueueType itemType)
         {
             string defaultImage = "";
-            if (itemType == MediaLibrary.MediaLibraryDef.ePlayQueueType.Phote_Queue)
+            if (itemType == MediaLibraryDef.ePlayQueueType.Image_Queue)
             {
                 defaultImage = "Images/default/photo_default.png";
             }
-            else if (itemType == MediaLibrary.MediaLibraryDef.ePlayQueueType.Video_Queue)
+            else if (itemType == MediaLibraryDef.ePlayQueueType.Video_Queue)
             {
                 defaultImage = "Images/default/video_default.png";
 
             }
-            else if (itemType == MediaLibrary.MediaLibraryDef.ePlayQueueType.Music_Queue)
+            else if (itemType == MediaLibraryDef.ePlayQueueType.Music_Queue)
             {
                 defaultImage = "Images/default/music_default.png";
 
@@ -85,30 +84,30 @@ namespace CoreLib
         /// Appends the categories to show for the current source; it never clears the list, so
         /// passing a non-empty list adds duplicates.
         /// </summary>
-        public static void LoadSupportedTaskList(List<MediaLibrary.MediaLibraryDef.eTaskType> taskTypeList, bool bIncludingAll = true)
+        public static void LoadSupportedTaskList(List<MediaLibraryDef.eTaskType> taskTypeList, bool bIncludingAll = true)
         {
             // The document category is only offered for the eHG_Media source, and it is added
             // first so it leads the list.
-            if (CoreLib.StatesMgr.TheOnly.CurSourceType == MediaLibrary.MediaLibraryDef.Source_Type.eHG_Media) taskTypeList.Add(MediaLibrary.MediaLibraryDef.eTaskType.TYPE_DOC);
-            taskTypeList.Add(MediaLibrary.MediaLibraryDef.eTaskType.TYPE_IMAGE);
+            if (CoreLib.StatesMgr.TheOnly.CurSourceType == MediaLibraryDef.Source_Type.eHG_Media) taskTypeList.Add(MediaLibraryDef.eTaskType.TYPE_DOC);
+            taskTypeList.Add(MediaLibraryDef.eTaskType.TYPE_IMAGE);
             // Passing false limits the list to images (plus documents, TV and the all entry where
             // they apply).
             if (bIncludingAll)
             {
-                taskTypeList.Add(MediaLibrary.MediaLibraryDef.eTaskType.TYPE_VIDEO);
-                taskTypeList.Add(MediaLibrary.MediaLibraryDef.eTaskType.TYPE_MUSIC);
+                taskTypeList.Add(MediaLibraryDef.eTaskType.TYPE_VIDEO);
+                taskTypeList.Add(MediaLibraryDef.eTaskType.TYPE_MUSIC);
             }
 
             // TV is shown only when the configuration allows it and the source is the network
             // server or all sources combined.
-            if (ConfigureDef.SuooprtTV && (CoreLib.StatesMgr.TheOnly.CurSourceType == MediaLibrary.MediaLibraryDef.Source_Type.Dlna_Media || CoreLib.StatesMgr.TheOnly.CurSourceType == MediaLibrary.MediaLibraryDef.Source_Type.All_Media))
+            if (ConfigureDef.SuooprtTV && (CoreLib.StatesMgr.TheOnly.CurSourceType == MediaLibraryDef.Source_Type.Dlna_Media || CoreLib.StatesMgr.TheOnly.CurSourceType == MediaLibraryDef.Source_Type.All_Media))
             {
-                taskTypeList.Add(MediaLibrary.MediaLibraryDef.eTaskType.TYPE_TV);
+                taskTypeList.Add(MediaLibraryDef.eTaskType.TYPE_TV);
             }
 
             // The all entry is skipped when the source is already All_Media, which would otherwise
             // list the same content twice.
-            if (CoreLib.StatesMgr.TheOnly.CurSourceType != MediaLibrary.MediaLibraryDef.Source_Type.All_Media) taskTypeList.Add(MediaLibrary.MediaLibraryDef.eTaskType.TYPE_ALL);
+            if (CoreLib.StatesMgr.TheOnly.CurSourceType != MediaLibraryDef.Source_Type.All_Media) taskTypeList.Add(MediaLibraryDef.eTaskType.TYPE_ALL);
 
         }
 

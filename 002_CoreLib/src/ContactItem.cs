@@ -10,7 +10,6 @@ using CoreLib.Common;
 using Windows.Storage;
 using Windows.Storage.Streams;
 using Windows.UI.Xaml;
-using DLNAEngine;
 using Gallaria.DLNAWinRT;
 
 
@@ -157,7 +156,7 @@ namespace CoreLib
                 case NotifyCollectionChangedAction.Add:
                     foreach (IMItem item in e.NewItems)
                     {
-                        if (item != null && item.ProtocolType == (int)eIMProtocolType.PROTOCOL_SKYPE && !SkypeItems.Contains(item))
+                        if (item != null && item.ProtocolType == (int)IMItem.PROTOCOL_TYPE.SKYPE && !SkypeItems.Contains(item))
                         {
                             SkypeItems.Add(item);
                         }
@@ -208,7 +207,7 @@ namespace CoreLib
                 case NotifyCollectionChangedAction.Reset:
                     foreach (IMItem item in IMItems.ToList())
                     {
-                        if (item != null && item.ProtocolType == (int)eIMProtocolType.PROTOCOL_SKYPE)
+                        if (item != null && item.ProtocolType == (int)IMItem.PROTOCOL_TYPE.SKYPE)
                             IMItems.Remove(item);
                     }
                     break;

@@ -1,10 +1,8 @@
 namespace CoreLib
 {
-    using AirGet.Logger;
     using AirGetConfigure;
     using AppResouceLibrary;
     using CoreLib.Common;
-    using CoreLib.Common.Exceptions;
     using Gallaria.DLNAWinRT;
     using System;
     using System.Linq;

@@ -56,7 +56,7 @@ namespace CoreLib
                 // When FirstGetAllData is false, the photos already held by DlnaPhoto are grouped
                 // without fetching them again.
                 if (FirstGetAllData)
-                    await DlnaSingleFactory.GetPhotoMediaService(MediaLibraryDef.eViewType.TYPE_MEDIAS_VIEW).GetMediaFiles();
+                    await DlnaSingleFactory.GetPhotoMediaService(MediaLibraryDef.eViewType.TYPE_MEDIAS_VIEW).GetMediaFiles((MediaItem)null, 0);
                 DataContainer tmpDataContainer = GetMediaDataContainer();
                 await GroupData.GroupsByCalendar<MediaCommonInformation, CalendarGroupInformation>(DlnaPhoto.TheOnly.MediaDataContainer, tmpDataContainer, false);
             }
@@ -94,8 +94,8 @@ namespace CoreLib
                 mediaDataContainer.Clear();
                 IMediaDataMgr parentMediaManager = GetParentMediaDataMgr();
                 parentMediaManager.Refresh(false);
-                await parentMediaManager.GetMediaFiles();
-                var item = parentMediaManager.MediaDataContainer.dataList.SelectMany((group) => ((CoreLib.Common.IMediaGroupInfo)group).SubDataContainer.dataList)
+                await parentMediaManager.GetMediaFiles((MediaItem)null, 0);
+                var item = parentMediaManager.MediaDataContainer.dataList.SelectMany((group) => ((CoreLib.IMediaGroupInfo)group).SubDataContainer.dataList)
                                                                          .Where(child => !(child as DayInformation).IsOtherMonth && (child as MediaCommonInformation).DateYYMMDD == mediaItemInfo.DateYYMMDD);
                 if (item.Count() > 0)
                 {

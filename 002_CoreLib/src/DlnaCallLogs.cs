@@ -146,13 +146,13 @@ namespace CoreLib
                 CallLogItem calllogItem = e.OldItems[0] as CallLogItem;
                 switch (calllogItem.Type)
                 {
-                    case CALL_TYPE.TYPE_IN:
+                    case CALL_TYPE.CALL_TYPE_INCOMING:
                         this.Groups[1].Remove(calllogItem);
                         break;
-                    case CALL_TYPE.TYPE_OUT:
+                    case CALL_TYPE.CALL_TYPE_OUTGOING:
                         this.Groups[2].Remove(calllogItem);
                         break;
-                    case CALL_TYPE.TYPE_MISSED:
+                    case CALL_TYPE.CALL_TYPE_MISSED:
                         this.Groups[3].Remove(calllogItem);
                         break;
                 }
@@ -162,13 +162,13 @@ namespace CoreLib
                 CallLogItem calllogItem = e.NewItems[0] as CallLogItem;
                 switch (calllogItem.Type)
                 {
-                    case CALL_TYPE.TYPE_IN:
+                    case CALL_TYPE.CALL_TYPE_INCOMING:
                         this.Groups[1].Add(calllogItem);
                         break;
-                    case CALL_TYPE.TYPE_OUT:
+                    case CALL_TYPE.CALL_TYPE_OUTGOING:
                         this.Groups[2].Add(calllogItem);
                         break;
-                    case CALL_TYPE.TYPE_MISSED:
+                    case CALL_TYPE.CALL_TYPE_MISSED:
                         this.Groups[3].Add(calllogItem);
                         break;
                 }

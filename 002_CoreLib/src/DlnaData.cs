@@ -7,7 +7,6 @@ using System.Threading.Tasks;
 using Windows.Foundation;
 using Windows.Storage;
 using static CoreLib.DlnaData;
-using static CoreLib.SubCacheData;
 
 namespace CoreLib
 {
@@ -114,7 +113,7 @@ namespace CoreLib
 			}
 			finally
 			{
-				SetDataLoaded();
+				SetDataLoaded(true);
 			}
 
 			return true;
@@ -649,7 +648,7 @@ namespace CoreLib
 			}
 			finally
 			{
-				SetDataLoaded(getEnterID: getEnterID);
+				SetDataLoaded(true, true, getEnterID);
 				curDMS.IsLoadingData = false;
 			}
 
@@ -736,7 +735,7 @@ namespace CoreLib
 			}
 			finally
 			{
-				SetDataLoaded();
+				SetDataLoaded(true);
 			}
 
 			MediaDataContainer.IsLoad = true;

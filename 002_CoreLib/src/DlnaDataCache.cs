@@ -1,4 +1,3 @@
-using UPnP;
 
 namespace CoreLib
 {

@@ -10,7 +10,6 @@ using Windows.Storage;
 using Windows.ApplicationModel.Core;
 
 using CoreLib.Common;
-using CoreLib.Process;
 using System.Net.Http;
 using System.Runtime.InteropServices.WindowsRuntime;
 
@@ -328,7 +327,7 @@ namespace CoreLib
             try
             {
                 Gallaria.DLNAWinRT.EnDeviceTypeRT devType = curDev.GetDeviceType();
-                if (devType == Gallaria.DLNAWinRT.EnDeviceTypeRT.DMS)
+                if (devType == Gallaria.DLNAWinRT.EnDeviceTypeRT.DHSERVER)
                 {
                     if (curDev.GetDeviceAttributes().LocationURL != null && curDev.GetDeviceAttributes().LocationURL.Contains("http://127.0.0.1"))
                     {
@@ -336,7 +335,7 @@ namespace CoreLib
                     }
                     DMSMgr.TheOnly.AddorDeleteDMSDevice(curDev, join);
                 }
-                else if (devType == Gallaria.DLNAWinRT.EnDeviceTypeRT.DMR)
+                else if (devType == Gallaria.DLNAWinRT.EnDeviceTypeRT.DHRENDERER)
                 {
                     // A missing or malformed location URL makes the Uri constructor throw; that is
                     // caught here and the renderer is still registered.

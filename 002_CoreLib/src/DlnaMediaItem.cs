@@ -1,5 +1,4 @@
 using AppResouceLibrary;
-using LibConfigure;
 using Gallaria.DLNAWinRT;
 using Windows.Storage;
 using Windows.Storage.FileProperties;

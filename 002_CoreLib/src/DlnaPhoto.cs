@@ -1,8 +1,6 @@
 using Gallaria.DLNAWinRT;
 using System;
 using System.Threading.Tasks;
-using UPnP;
-using upnpdef = OpenNetUPnP;
 using Windows.Foundation;
 using Windows.UI.Xaml;
 

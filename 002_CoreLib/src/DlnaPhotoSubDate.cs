@@ -1,6 +1,4 @@
 using Gallaria.DLNAWinRT;
-using UPnP;
-using upnpdef = OpenNetUPnP;
 using Windows.Foundation;
 using Windows.UI.Xaml;
 

@@ -1,9 +1,6 @@
 using System;
 using System.Threading.Tasks;
-using UPnP;
 using Gallaria.DLNAWinRT;
-using upnpdef = OpenNetUPnP;
-using s = Gallaria.DLNAWinRT.upnp;
 using Windows.Foundation;
 
 namespace CoreLib

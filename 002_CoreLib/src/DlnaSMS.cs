@@ -1,7 +1,5 @@
 using AppResouceLibrary;
 using CoreLib.Common;
-using CoreLib.tool;
-using NSocialNetworkMng;
 using Gallaria.DLNAWinRT;
 using System;
 using System.Collections.Generic;

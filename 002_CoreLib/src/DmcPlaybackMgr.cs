@@ -8,8 +8,7 @@ using System.Runtime.InteropServices.WindowsRuntime;
 
 namespace CoreLib
 {
-    using CoreData;
-    using MediaLibraryDef;
+    using static MediaLibraryDef;
     using Gallaria.DLNAWinRT;
 
     /// <summary>
@@ -364,7 +363,7 @@ namespace CoreLib
 
                 // When the target is the local player, the repeat and random modes are copied over
                 // so that playback behaves the same after the switch.
-                if (newDev.SourceDevice_Type == DeviceInformation.eSourceDevicetype.DMP)
+                if (newDev.SourceDevice_Type == MediaLibraryDef.Source_Type.Local_Media)
                 {
                     p.PlayType = ePlayType.DMP_Play;
 

@@ -437,7 +437,7 @@ namespace CoreLib
                 }
             }
 
-            if ((int)PlayqueueMgr.NowPlayQueue.CurPlayQueueType != (int)MediaLibraryDef.ePlayQueueType.Picture_and_not_support)
+            if ((int)PlayqueueMgr.NowPlayQueue.CurPlayQueueType != (int)MediaLibraryDef.ePlayQueueType.Image_Queue)
             {
                 PlayqueueMgr.NowPlayQueue.CurPlaybackStatus = PlaybackStatus.PLAYING;
             }
@@ -466,7 +466,7 @@ namespace CoreLib
                 }
             }
 
-            if ((int)PlayqueueMgr.NowPlayQueue.CurPlayQueueType != (int)MediaLibraryDef.ePlayQueueType.Picture_and_not_support)
+            if ((int)PlayqueueMgr.NowPlayQueue.CurPlayQueueType != (int)MediaLibraryDef.ePlayQueueType.Image_Queue)
             {
                 PlayqueueMgr.NowPlayQueue.CurPlaybackStatus = PlaybackStatus.PAUSE;
             }
@@ -494,7 +494,7 @@ namespace CoreLib
                 }
             }
 
-            if ((int)PlayqueueMgr.NowPlayQueue.CurPlayQueueType != (int)MediaLibraryDef.ePlayQueueType.Picture_and_not_support)
+            if ((int)PlayqueueMgr.NowPlayQueue.CurPlayQueueType != (int)MediaLibraryDef.ePlayQueueType.Image_Queue)
             {
                 PlayqueueMgr.NowPlayQueue.CurPlaybackStatus = PlaybackStatus.STOPPED;
             }
@@ -518,7 +518,7 @@ namespace CoreLib
                     EventLogger.Log(ex, "dmcSetAVTransportURI()" + ex.Message);
                 }
             }
-            if ((int)PlayqueueMgr.NowPlayQueue.CurPlayQueueType != (int)MediaLibraryDef.ePlayQueueType.Picture_and_not_support)
+            if ((int)PlayqueueMgr.NowPlayQueue.CurPlayQueueType != (int)MediaLibraryDef.ePlayQueueType.Image_Queue)
             {
                 PlayqueueMgr.NowPlayQueue.CurPlaybackStatus = PlaybackStatus.TRASPORTING;
             }
@@ -540,7 +540,7 @@ namespace CoreLib
                     EventLogger.Log(ex, "dmcSetAVTransportURIByFileName()" + ex.Message);
                 }
             }
-            if ((int)PlayqueueMgr.NowPlayQueue.CurPlayQueueType != (int)MediaLibraryDef.ePlayQueueType.Picture_and_not_support)
+            if ((int)PlayqueueMgr.NowPlayQueue.CurPlayQueueType != (int)MediaLibraryDef.ePlayQueueType.Image_Queue)
             {
                 PlayqueueMgr.NowPlayQueue.CurPlaybackStatus = PlaybackStatus.TRASPORTING;
             }
@@ -563,7 +563,7 @@ namespace CoreLib
                     EventLogger.Log(ex, "dmcSetAVTransportURIByURI()" + ex.Message);
                 }
             }
-            if ((int)PlayqueueMgr.NowPlayQueue.CurPlayQueueType != (int)MediaLibraryDef.ePlayQueueType.Picture_and_not_support)
+            if ((int)PlayqueueMgr.NowPlayQueue.CurPlayQueueType != (int)MediaLibraryDef.ePlayQueueType.Image_Queue)
             {
                 PlayqueueMgr.NowPlayQueue.CurPlaybackStatus = PlaybackStatus.TRASPORTING;
             }
@@ -1465,7 +1465,7 @@ namespace CoreLib
             }));
         }
 
-        private void mediaReceiver_PlaybackRateChangeRequested(PlayToReceiver sender, PlaybackRateChangeRequestedEventArgs args)
+        private void mediaReceiver_PlaybackRateChangeRequested(PlayToReceiver sender, Windows.Media.PlayTo.PlaybackRateChangeRequestedEventArgs args)
         {
             UIWraper.Dispatcher.RunAsync(CoreDispatcherPriority.Normal, new DispatchedHandler(() =>
             {
@@ -1987,7 +1987,7 @@ namespace CoreLib
         {
             if (PlayqueueMgr.NowPlayQueue.IsDmrPlayType)
             {
-                if ((int)PlayqueueMgr.NowPlayQueue.CurPlayQueueType == (int)MediaLibraryDef.ePlayQueueType.Picture_and_not_support)
+                if ((int)PlayqueueMgr.NowPlayQueue.CurPlayQueueType == (int)MediaLibraryDef.ePlayQueueType.Image_Queue)
                 {
                     return true;
                 }

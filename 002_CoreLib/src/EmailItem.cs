@@ -10,6 +10,19 @@ namespace CoreLib
     /// </summary>
     public sealed class EmailItem : BindableBase
     {
+        /// <summary>
+        /// The values of Type, numbered as DlnaEmailDataItemRT's TYPE_ constants.
+        /// </summary>
+        public enum TYPE_ENUM
+        {
+            CUSTOM = DlnaDataItemRT.TYPE_CUSTOM,
+            HOME = DlnaEmailDataItemRT.TYPE_HOME,
+            WORK = DlnaEmailDataItemRT.TYPE_WORK,
+            OTHER = DlnaEmailDataItemRT.TYPE_OTHER,
+            MOBILE = DlnaEmailDataItemRT.TYPE_MOBILE,
+            ICLOUD = DlnaEmailDataItemRT.TYPE_ICLOUD
+        }
+
         private string _lable;
         private string _displayName = String.Empty;
         private string _address = String.Empty;

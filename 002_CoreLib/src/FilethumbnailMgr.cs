@@ -4,7 +4,6 @@ using Windows.Storage;
 using Windows.Storage.Streams;
 using AirGetConfigure;
 using System.IO;
-using AirGetBackgroundLib;
 using CoreLib.Common;
 
 namespace CoreLib
@@ -88,11 +87,11 @@ namespace CoreLib
             }
         }
 
-        public async Task DownloadFileFromUri(MediaLibrary.MediaCommonInformation item, Uri uri)
+        public async Task DownloadFileFromUri(MediaCommonInformation item, Uri uri)
         {
         }
 
-        public async Task<string> GetThumbnailFilePath(MediaLibrary.MediaCommonInformation item)
+        public async Task<string> GetThumbnailFilePath(MediaCommonInformation item)
         {
 
             return "";
@@ -121,7 +120,7 @@ namespace CoreLib
         /// </summary>
         /// <param name="item"></param>
         /// <returns></returns>
-        public async Task SetThumbnail(MediaLibrary.MediaCommonInformation item)
+        public async Task SetThumbnail(MediaCommonInformation item)
         {
             try
             {

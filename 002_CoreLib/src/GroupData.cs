@@ -253,7 +253,7 @@ namespace CoreLib
                     {
                         // For local items the cover comes from FolderItem rather than Image, so
                         // Image stays null and this branch runs again for each following item.
-                        if (((MediaCommonInformation)item).SourceType == MediaType.LOCAL_SOURCE)
+                        if (((MediaCommonInformation)item).SourceType == MediaLibraryDef.Source_Type.Local_Media)
                         {
                             albumGroup.FolderItem = ((AudioInformation)item).FolderItem;
                             albumGroup.FolderItem = new FolderItem();

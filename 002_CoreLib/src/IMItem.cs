@@ -10,6 +10,34 @@ namespace CoreLib
     /// </summary>
     public sealed class IMItem : BindableBase
     {
+        /// <summary>
+        /// The values of Type, numbered as DlnaImDataItemRT's TYPE_ constants.
+        /// </summary>
+        public enum TYPE_ENUM
+        {
+            CUSTOM = DlnaDataItemRT.TYPE_CUSTOM,
+            HOME = DlnaImDataItemRT.TYPE_HOME,
+            WORK = DlnaImDataItemRT.TYPE_WORK,
+            OTHER = DlnaImDataItemRT.TYPE_OTHER
+        }
+
+        /// <summary>
+        /// The values of ProtocolType, numbered as DlnaImDataItemRT's PROTOCOL_ constants.
+        /// </summary>
+        public enum PROTOCOL_TYPE
+        {
+            CUSTOM = DlnaImDataItemRT.PROTOCOL_CUSTOM,
+            AIM = DlnaImDataItemRT.PROTOCOL_AIM,
+            MSN = DlnaImDataItemRT.PROTOCOL_MSN,
+            YAHOO = DlnaImDataItemRT.PROTOCOL_YAHOO,
+            SKYPE = DlnaImDataItemRT.PROTOCOL_SKYPE,
+            QQ = DlnaImDataItemRT.PROTOCOL_QQ,
+            GOOGLE = DlnaImDataItemRT.PROTOCOL_GOOGLE_TALK,
+            ICQ = DlnaImDataItemRT.PROTOCOL_ICQ,
+            JABBER = DlnaImDataItemRT.PROTOCOL_JABBER,
+            NETMEETING = DlnaImDataItemRT.PROTOCOL_NETMEETING
+        }
+
         private string _lable;
         private string _customprotocolInfo;
         private string _address = String.Empty;

@@ -1,6 +1,5 @@
 using System;
 using CoreLib.Common;
-using CoreLib.File_analysis;
 using Gallaria.DLNAWinRT;
 using Windows.Storage;
 using Windows.Storage.FileProperties;
@@ -139,7 +138,7 @@ namespace CoreLib
         {
             // The flag is set only after a successful read or a missing file; an exception returns
             // before it is set, so the next Width or Height read tries again.
-            if (bAdvancedInfoRetried || SourceType != MediaSourceType.LocalStorageFile)
+            if (bAdvancedInfoRetried || SourceType != MediaLibraryDef.Source_Type.Local_Media)
                 return;
 
             StorageFile pf_file;

@@ -375,11 +375,11 @@ namespace CoreLib
                     if (fileItem.IsOfType(StorageItemTypes.File))
                     {
                         MediaCommonInformation item = null;
-                        MediaCommonInformation.eItemType itemType = MediaCommonInformation.eItemType.TYPE_IMAGE;
+                        MediaCommonInformation.eItemType itemType = MediaCommonInformation.eItemType.Image_type;
                         itemType = MediaUtils.GetmediaFileType(fileItem as StorageFile);
                         // Images go through the photo builder so the camera-roll flag applies;
                         // other types use the generic creator.
-                        if ( itemType  == MediaCommonInformation.eItemType.TYPE_IMAGE)
+                        if ( itemType  == MediaCommonInformation.eItemType.Image_type)
                         {
                             item = await Photo2UI.SetPhotoItem(fileItem, true, bCameraRollData);
                         }

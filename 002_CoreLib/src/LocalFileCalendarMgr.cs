@@ -16,7 +16,6 @@ using Windows.System;
 using CoreLib.Common;
 using Windows.Storage.BulkAccess;
 using Windows.UI.Xaml;
-using LibConfigure;
 using AppResouceLibrary;
 using Windows.Foundation;
 
@@ -44,7 +43,7 @@ namespace CoreLib
             // data is regrouped without being fetched again.
             MediaDataContainer.Clear();
             if (FirstGetAllData)
-                await LocalMediaService.GetPhotoMediaService(MediaLibraryDef.Source_Type.Local_Media).GetMediaFiles();
+                await LocalMediaService.GetPhotoMediaService(MediaLibraryDef.Source_Type.Local_Media).GetMediaFiles((MediaItem)null, 0);
             DataContainer dataContainer = GetMediaDataContainer();
             await GroupData.GroupsByCalendar<MediaCommonInformation, CalendarGroupInformation>(LocalMediaService.GetPhotoMediaService(MediaLibraryDef.Source_Type.Local_Media).MediaDataContainer, dataContainer,false);
             return true;
@@ -63,14 +62,14 @@ namespace CoreLib
             {
                 QueryOptions options = LocalFileCalendarDayMgr.LocalPhotoCalendar.CreateQueryOptions();
                 AddMediaViewWatcher(storageFolder, options);
-                LocalMediaService.GetMediaService(MediaLibraryDef.Source_Type.Local_Media,TaskType, MediaLibraryDef.eViewType.TYPE_MEDIAS_VIEW,CalendarMedia:true).MediaDataContainer.TopCount = 0;
+                LocalMediaService.GetMediaService(MediaLibraryDef.Source_Type.Local_Media,TaskType, MediaLibraryDef.eViewType.TYPE_MEDIAS_VIEW,byGroup: false).MediaDataContainer.TopCount = 0;
                 //if user didn't scroll the calendar view, only the photo calendar data is ready, then use its data source directly instead of query again
-                if (!bRefresh && LocalMediaService.GetMediaService(MediaLibraryDef.Source_Type.Local_Media, TaskType, MediaLibraryDef.eViewType.TYPE_MEDIAS_VIEW, CalendarMedia: true).MediaDataContainer.DatahasLoaded())
+                if (!bRefresh && LocalMediaService.GetMediaService(MediaLibraryDef.Source_Type.Local_Media, TaskType, MediaLibraryDef.eViewType.TYPE_MEDIAS_VIEW, byGroup: false).MediaDataContainer.DatahasLoaded())
                 {
                     // Regroups the calendar-media data that is already loaded instead of querying
                     // the folder again.
                     GroupMediaFiles(false);
-                    SetDataLoaded(windowsDataloaded: true,triggerLoadOver: true);
+                    SetDataLoaded(true, true);
                     return true;
                 }
 
@@ -120,7 +119,7 @@ namespace CoreLib
                             EventLogger.Log("LocalPhotoTagDate class EnumMediaFiles function got an exception = " + x.Message);
                         }
                     }                        
-                    SetDataLoaded(windowsDataloaded: true,triggerLoadOver: true); //set that all data has been ready
+                    SetDataLoaded(true, true); //set that all data has been ready
                 }
                 catch (Exception x)
                 {
@@ -130,7 +129,7 @@ namespace CoreLib
                 {
                     // Runs even after an exception or a cancelled task, so anything waiting for
                     // the load is always released.
-                    SetDataLoaded(windowsDataloaded: true,triggerLoadOver: true);
+                    SetDataLoaded(true, true);
                 }
             }
 

@@ -127,7 +127,7 @@ namespace CoreLib
             {
                 // Runs on every exit, including the early return, so the container never stays in
                 // the loading state.
-                SetDataLoaded();
+                SetDataLoaded(true);
 
                 TimeSpan t1 = DateTime.Now - DtStart;
                 String path = string.Empty;

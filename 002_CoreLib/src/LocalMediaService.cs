@@ -1,7 +1,5 @@
-using CoreLib.Component;
-using LibConfigure.Models;
 using System.Runtime.InteropServices.WindowsRuntime;
-using MediaLibraryDef;
+using static CoreLib.MediaLibraryDef;
 using CoreLib.Common;
 
 namespace CoreLib
@@ -51,7 +49,7 @@ namespace CoreLib
             , bool byGroup = false)
         {
             IMediaDataMgr photoManager = null;
-            if (sourceType == Source_Type.Local_Stroage)
+            if (sourceType == Source_Type.Local_Media)
             {
                 // Falls back to the plain local manager when the view type matches none of the
                 // branches below.

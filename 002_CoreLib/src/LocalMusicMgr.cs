@@ -1,8 +1,7 @@
 using System.Threading.Tasks;
 using Windows.Storage;
 using Windows.Storage.Search;
-using MediaLibraryDef;
-using AirSlideResouceLibrary;
+using static CoreLib.MediaLibraryDef;
 
 namespace CoreLib
 {
@@ -42,7 +41,7 @@ namespace CoreLib
             // The root may differ from the music library when a media item names its own folder.
             LocalStorageItem ldf = await GetRootFolder(rootMediaItem, eTaskType.TYPE_MUSIC);
             // How much detail is read comes from the LoadAllInfo setting, not from the caller.
-            if (!await EnumMediaFiles(ldf.LocalStorageFolder as StorageFolder, MediaLibraryDef.SettingConfigure.SettingConf.LoadAllInfo))
+            if (!await EnumMediaFiles(ldf.LocalStorageFolder as StorageFolder, SettingConfigure.SettingConf.LoadAllInfo))
             {
                 return false;
             }

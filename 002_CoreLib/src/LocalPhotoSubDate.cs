@@ -76,7 +76,7 @@ namespace CoreLib
                 // Inserted at index 0 so that item date is the primary sort key ahead of any
                 // existing entries.
                 queryOptions.SortOrder.Insert(0, new SortEntry { PropertyName = "System.ItemDate", AscendingOrder = true });
-                MediaLibraryDef.MediaFileFilter.FilterPhoto(ref queryOptions);
+                MediaFileFilter.FilterPhoto(ref queryOptions);
 
                 var storageLocalItem = DateStorageFolder.MediaStorageItem as LocalStorageItem;
                 StorageFolder childs = storageLocalItem.LocalStorageFolder as StorageFolder;

@@ -69,7 +69,7 @@ namespace CoreLib
             try
             {
                 var queryOptions = new QueryOptions(Windows.Storage.Search.CommonFolderQuery.GroupByMonth);
-                MediaLibraryDef.MediaFileFilter.FilterPhoto(ref queryOptions);
+                MediaFileFilter.FilterPhoto(ref queryOptions);
                 // Registered before the read, because the month folders are taken from the
                 // watcher's query result.
                 AddMediaViewWatcher(storageFolder, queryOptions, null);

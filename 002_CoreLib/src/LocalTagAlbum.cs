@@ -4,7 +4,6 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Threading.Tasks;
-using  CoreLib.BGL.Base;
 using CoreLib.Common;
 using Windows.Storage;
 using Windows.Storage.Search;
@@ -77,7 +76,7 @@ namespace CoreLib
                 {
                     foreach (AudioGroupInformation item in curGroupedDateCollection)
                     {
-                        var curFiles = await (item.MediaStorageItem as LocalStorageItem).LocalStorageFolder.GetFilesAsync();
+                        var curFiles = await ((item.MediaStorageItem as LocalStorageItem).LocalStorageFolder as StorageFolder).GetFilesAsync();
                         item.Count = curFiles.Count;
                         item.CountString = curFiles.Count.ToString();
                     }
@@ -150,7 +149,7 @@ namespace CoreLib
             mediaDataContainer.Clear();
             if (FirstGetAllData)
             {
-                await LocalMediaService.GetMusicMediaService(MediaLibraryDef.eViewType.TYPE_MEDIAS_VIEW).GetMediaFiles(null);
+                await LocalMediaService.GetMusicMediaService(MediaLibraryDef.eViewType.TYPE_MEDIAS_VIEW).GetMediaFiles((MediaItem)null, 0);
             }
 
             DataContainer datacontainer = GetMediaDataContainer();

@@ -1,5 +1,4 @@
 using CoreLib.Common;
-using AirSlideResouceLibrary;
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -164,7 +163,7 @@ namespace CoreLib
             {
                 MediaDataMgr songMgr = LocalMusicMgr.AlbumSongs;
                 songMgr.Refresh(false);
-                (item as AudioGroupInformation).SubDataContainer.dataList.curDefaultSortType = MediaLibraryDef.eSortType.SORT_TRACKNUMBER;
+                (item as AudioGroupInformation).SubDataContainer.dataList.curDefaultSortType = eSortType.SORT_TRACKNUMBER;
                 songMgr.MediaDataContainer.dataList = (item as AudioGroupInformation).SubDataContainer.dataList;
                 return await songMgr.EnumMediaFiles(item?.MediaStorageItem);
             }

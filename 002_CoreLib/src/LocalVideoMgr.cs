@@ -1,4 +1,3 @@
-using CoreLib.Foundation;
 
 namespace CoreLib
 {
@@ -48,7 +47,7 @@ namespace CoreLib
             // Sort options come first, and the video file filter is then applied to the same
             // options.
             var queryOptions = ApplySort();
-            MediaLibraryDef.MediaFileFilter.FilterVideo(ref queryOptions);
+            MediaFileFilter.FilterVideo(ref queryOptions);
             return queryOptions;
         }
 

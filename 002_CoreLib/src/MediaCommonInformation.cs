@@ -129,7 +129,7 @@ namespace CoreLib
 
         protected void GetBasicInfo()
         {
-            if (SourceType == MediaLibraryDef.Source_Type.LocalFolder && !bBasicInfoRetrieved)
+            if (SourceType == MediaLibraryDef.Source_Type.Local_Media && !bBasicInfoRetrieved)
             {
                 // Only a local item whose basic info is still pending reads file properties. It
                 // assumes MediaStorageItem is a LocalStorageItem whose LocalStorageFolder is a
@@ -1056,7 +1056,7 @@ namespace CoreLib
             bool bIsLocalSource = false;
             if (this.MediaStorageItem != null)
             {
-                if (this.MediaStorageItem.SourceType == MediaLibraryDef.Source_Type.LocalFolder
+                if (this.MediaStorageItem.SourceType == MediaLibraryDef.Source_Type.Local_Media
                 || this.MediaStorageItem.SourceType == MediaLibraryDef.Source_Type.Camera)
                 {
                     bIsLocalSource = true;

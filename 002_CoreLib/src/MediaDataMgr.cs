@@ -101,7 +101,7 @@ namespace CoreLib
             GC.Collect();
         }
 
-        protected SortInfo curSortInfo = new SortInfo();
+        protected SortInformation curSortInfo = new SortInformation(eSortType.NO_SORT, string.Empty);
         
 
         /// <summary>

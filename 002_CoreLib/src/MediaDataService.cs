@@ -29,7 +29,7 @@ namespace CoreLib
                 {
                     // Photo albums sort by name descending. Other image views sort newest first by
                     // modify time.
-                    iMediaManager.GetDataVector().curDefaultSortType = curViewType == MediaLibraryDef.eViewType.TYPE_PHOTO_ALBUM_VIEW ? eSortType.SORT_NAME_DESC : eSortType.SORT_MODIFYTIME_DESC;
+                    iMediaManager.GetDataVector().curDefaultSortType = curViewType == MediaLibraryDef.eViewType.TYPE_PHOTO_ALBUM_VIEW ? eSortType.SORT_NAME_DESC : eSortType.SORT_DATE_DESC;
                 }
                 else if (taskType == MediaLibraryDef.eTaskType.TYPE_VIDEO || taskType == MediaLibraryDef.eTaskType.TYPE_MUSIC || taskType == MediaLibraryDef.eTaskType.TYPE_ALL)
                 {

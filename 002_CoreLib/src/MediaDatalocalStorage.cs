@@ -80,7 +80,7 @@ namespace CoreLib
                     // The bean is reused between saves; clearing it keeps entries from earlier
                     // saves from being written twice.
                     upLoadBean.UpDownloadList.Clear();
-                    foreach (var updownInfo in TransferMgr.TheOnly.TransferDoneQueue)
+                    foreach (UpDownloadProgressInformation updownInfo in TransferMgr.TheOnly.TransferDoneQueue)
                     {
                         MediaInformation mediaInfo = new MediaInformation();
                         mediaInfo.CopyFrom(updownInfo);

@@ -126,6 +126,7 @@ namespace CoreLib
             All_Media,
             Removable_media,
             Camera,
+            NAS,
 
             NoType = 100
         };
@@ -232,6 +233,10 @@ namespace CoreLib
         }
 
         public const string Prop_MainView = "MainView";
+        /// <summary>
+        /// Ticks in one millisecond.
+        /// </summary>
+        public const long Ticks_1_MillionSeconds = TimeSpan.TicksPerMillisecond;
         /// <summary>
         /// Returns true only for eHG, DLNA and SkyDrive sources; Removable_media and Camera count
         /// as local.

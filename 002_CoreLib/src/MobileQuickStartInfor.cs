@@ -268,7 +268,10 @@ namespace CoreLib
             Type_Files,
             Type_Video,
             Type_Music,
-            Type_Miracast
+            Type_Miracast,
+            // The names the WPF program gives the same values.
+            Contact = Type_Contacts,
+            QuickStartCallLog = Type_CallLogs
         }
     }
 }

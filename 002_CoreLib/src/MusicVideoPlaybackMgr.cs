@@ -7,8 +7,7 @@ using Windows.UI.Xaml;
 using Windows.Media;
 using Windows.Storage.Streams;
 
-using MediaLibraryDef;
-using CoreLib.RenderControlModel;
+using static CoreLib.MediaLibraryDef;
 using AirGetConfigure;
 using Windows.UI.Xaml.Media;
 
@@ -132,7 +131,7 @@ namespace CoreLib
 
             // Anything not read from a local file needs the network. Without it the play button is
             // reset and a message shown, and status and timer are left as they were.
-            if (PlayqueueMgr.NowPlayQueue.CurPlayingItem.SourceType != eMediaSourceType.MediaSource_File)
+            if (PlayqueueMgr.NowPlayQueue.CurPlayingItem.SourceType != MediaLibraryDef.Source_Type.Local_Media)
             {
                 if (!System.Net.NetworkInformation.NetworkInterface.GetIsNetworkAvailable())
                 {
@@ -226,6 +225,26 @@ namespace CoreLib
             if (AirGetConfigure.ConfigureDef.SupportResolutionPlus && (mediaPlayer != null))
             {
                 await ResolutionPlus.ApplyVideoEffectToMediaElement(mediaPlayer);
+            }
+        }
+
+        /// <summary>
+        /// Stops and drops the media element, unhooking its events, so that the next
+        /// InitPlaybackEngine builds a new one.
+        /// </summary>
+        public void ResetPlaybackEngine()
+        {
+            if (mediaPlayer != null)
+            {
+                mediaPlayer.Stop();
+                mediaPlayer.MediaEnded -= mediaPlayer_MediaEnded;
+                mediaPlayer.CurrentStateChanged -= mediaPlayer_CurrentStateChanged;
+                mediaPlayer.BufferingProgressChanged -= mediaPlayer_BufferingProgressChanged;
+                mediaPlayer.MediaOpened -= mediaPlayer_MediaOpened;
+                mediaPlayer.MediaFailed -= mediaPlayer_MediaFailed;
+                mediaPlayer.SeekCompleted -= mediaPlayer_SeekCompleted;
+                mediaPlayer.DownloadProgressChanged -= mediaPlayer_DownloadProgressChanged;
+                mediaPlayer = null;
             }
         }
 

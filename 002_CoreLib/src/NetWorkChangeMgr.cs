@@ -123,7 +123,7 @@ namespace CoreLib
                     {
                         if (PlayqueueMgr.NowPlayQueue.CurPlayQueue.Count > 0)  //local playing
                         {
-                            if ((PlayqueueMgr.NowPlayQueue.CurPlayQueue[0] as MediaCommonInformation).SourceType != MediaSourceType.LOCAL &&
+                            if ((PlayqueueMgr.NowPlayQueue.CurPlayQueue[0] as MediaCommonInformation).SourceType != MediaLibraryDef.Source_Type.Local_Media &&
                                 !PlayqueueMgr.NowPlayQueue.IsDmrPlayType)
                             {
                                 if (UIWraper.Dispatcher != null)

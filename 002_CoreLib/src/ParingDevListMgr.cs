@@ -8,7 +8,6 @@ using Windows.Storage;
 using Windows.Storage.Streams;
 using AirGetConfigure;
 using CoreLib.Common;
-using DLNA;
 
 namespace CoreLib
 {

@@ -10,6 +10,35 @@ namespace CoreLib
     /// </summary>
     public sealed class PhoneItem : BindableBase
     {
+        /// <summary>
+        /// The values of Type, numbered as DlnaPhoneDataItemRT's TYPE_ constants.
+        /// </summary>
+        public enum TYPE_ENUM
+        {
+            CUSTOM = DlnaDataItemRT.TYPE_CUSTOM,
+            HOME = DlnaPhoneDataItemRT.TYPE_HOME,
+            MOBILE = DlnaPhoneDataItemRT.TYPE_MOBILE,
+            WORK = DlnaPhoneDataItemRT.TYPE_WORK,
+            WORK_FAX = DlnaPhoneDataItemRT.TYPE_FAX_WORK,
+            HOME_FAX = DlnaPhoneDataItemRT.TYPE_FAX_HOME,
+            PAGER = DlnaPhoneDataItemRT.TYPE_PAGER,
+            OTHER = DlnaPhoneDataItemRT.TYPE_OTHER,
+            CALLBACK = DlnaPhoneDataItemRT.TYPE_CALLBACK,
+            CAR = DlnaPhoneDataItemRT.TYPE_CAR,
+            COMPANY_MAIN = DlnaPhoneDataItemRT.TYPE_COMPANY_MAIN,
+            ISDN = DlnaPhoneDataItemRT.TYPE_ISDN,
+            MAIN = DlnaPhoneDataItemRT.TYPE_MAIN,
+            OTHER_FAX = DlnaPhoneDataItemRT.TYPE_OTHER_FAX,
+            RADIO = DlnaPhoneDataItemRT.TYPE_RADIO,
+            TELEX = DlnaPhoneDataItemRT.TYPE_TELEX,
+            TTYTDD = DlnaPhoneDataItemRT.TYPE_TTY_TDD,
+            WORK_MOBILE = DlnaPhoneDataItemRT.TYPE_WORK_MOBILE,
+            WORK_PAGER = DlnaPhoneDataItemRT.TYPE_WORK_PAGER,
+            ASSISTANT = DlnaPhoneDataItemRT.TYPE_ASSISTANT,
+            MMS = DlnaPhoneDataItemRT.TYPE_MMS,
+            IPHONE = DlnaPhoneDataItemRT.TYPE_IPHONE
+        }
+
         private string _lable;
         private string _number = String.Empty;
         private int _type = 2;

@@ -1,6 +1,5 @@
 using AirGetConfigure;
 using CoreLib.Common;
-using CoreLib.Models;
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -18,7 +17,7 @@ using Windows.UI.Xaml;
 using Windows.UI.Xaml.Controls;
 using Windows.UI.Xaml.Media;
 using Windows.UI.Xaml.Media.Imaging;
-using static CoreLib.Common.MediaLibraryDef;
+using static CoreLib.MediaLibraryDef;
 
 namespace CoreLib
 {

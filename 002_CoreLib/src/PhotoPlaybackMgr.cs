@@ -1,7 +1,6 @@
 using AppResouceLibrary;
 using CoreLib;
 using CoreLib.Common;
-using CoreLib.ViewModels;
 
 namespace CoreLib
 {
@@ -48,7 +47,7 @@ namespace CoreLib
 
                     // Only a Play_To queue has a live timer to reschedule; otherwise the new
                     // interval applies on the next Play.
-                    if (PlayqueueMgr.NoMusicQueue.CurPlayQueueType == CoreLib.PlayQueueType.Play_To)
+                    if (PlayqueueMgr.NoMusicQueue.CurPlayQueueType == MediaLibraryDef.ePlayQueueType.Image_Queue)
                     {
                         TimelineUpdateMgr.PhotoTimer.UpdatePeriodTimer(_slideshowTime);
                     }
@@ -91,7 +90,7 @@ namespace CoreLib
                 IPlayView.UpdateMediaStatus(PlaybackStatus.PLAYING, true);
 
                 // System media controls follow the photo state only when no music is playing.
-                if (PlayqueueMgr.NowPlayQueue.CurPlayQueueType == CoreLib.PlayQueueType.Play_To && !PlayqueueMgr.IsMusicPlaying())
+                if (PlayqueueMgr.NowPlayQueue.CurPlayQueueType == MediaLibraryDef.ePlayQueueType.Image_Queue && !PlayqueueMgr.IsMusicPlaying())
                 {
                     PlayqueueMgr.NowPlayQueue.UpdateMediaControl();
                 }
@@ -136,7 +135,7 @@ namespace CoreLib
 
                 IPlayView.UpdateMediaStatus(PlaybackStatus.PAUSE, true);
 
-                if (PlayqueueMgr.NowPlayQueue.CurPlayQueueType == CoreLib.PlayQueueType.Play_To && !PlayqueueMgr.IsMusicPlaying())
+                if (PlayqueueMgr.NowPlayQueue.CurPlayQueueType == MediaLibraryDef.ePlayQueueType.Image_Queue && !PlayqueueMgr.IsMusicPlaying())
                 {
                     PlayqueueMgr.NowPlayQueue.UpdateMediaControl();
                 }

@@ -1,4 +1,3 @@
-using Gallaria.UPnPImplementation;
 
 namespace CoreLib
 {

@@ -232,7 +232,7 @@ namespace CoreLib
             {
                 mgr = DmcPlaybackMgr.TheOnly;
             }
-            else if (PlayqueueMgr.NoMusicQueue.CurPlayQueueType == MediaLibraryDef.ePlayQueueType.Photo_Queue)
+            else if (PlayqueueMgr.NoMusicQueue.CurPlayQueueType == MediaLibraryDef.ePlayQueueType.Image_Queue)
             {
                 mgr = PhotoPlaybackMgr.TheOnly;
             }
@@ -314,10 +314,10 @@ namespace CoreLib
             if (newDev != null)
             {
                 PlayqueueMgr currentPlaylist = PlayqueueMgr.NowPlayQueue;
-                MediaLibraryDef.DLNADeviceType nType = newDev.SourceDevice_Type;
-                // Any renderer that is not a media server switches the queue to DMC playback,
+                MediaLibraryDef.Source_Type nType = newDev.SourceDevice_Type;
+                // Any renderer other than the local player switches the queue to DMC playback,
                 // which GetPlaybackMgr uses to route to DmcPlaybackMgr.
-                if (nType != MediaLibraryDef.DLNADeviceType.kServer)
+                if (nType != MediaLibraryDef.Source_Type.Local_Media)
                 {
                     currentPlaylist.PlayType = MediaLibraryDef.ePlayType.DMC_Play;
                 }
@@ -472,7 +472,7 @@ namespace CoreLib
 
                         // A remote photo slideshow is put into PAUSE before stepping, so the key
                         // moves one photo instead of resuming the slideshow.
-                        if (currnetMgr.IsDmcPlayType && currnetMgr.CurPlayQueueType == MediaLibraryDef.ePlayQueueType.Photo_Queue)
+                        if (currnetMgr.IsDmcPlayType && currnetMgr.CurPlayQueueType == MediaLibraryDef.ePlayQueueType.Image_Queue)
                         {
                             currnetMgr.CurPlaybackStatus = PlaybackStatus.PAUSE;
                         }
@@ -534,7 +534,7 @@ namespace CoreLib
                             mgr2.IPlayView.UpdatePlayPause();
                         }
 
-                        if (currnetMgr.IsDmcPlayType && currnetMgr.CurPlayQueueType == MediaLibraryDef.ePlayQueueType.Photo_Queue)
+                        if (currnetMgr.IsDmcPlayType && currnetMgr.CurPlayQueueType == MediaLibraryDef.ePlayQueueType.Image_Queue)
                         {
                             currnetMgr.CurPlaybackStatus = PlaybackStatus.PAUSE;
                         }
@@ -627,7 +627,7 @@ namespace CoreLib
             // A single-photo queue has nothing to toggle. On a remote renderer a paused photo is
             // left alone and a stopped one is pushed again; locally it proceeds only if background
             // music exists.
-            if ((PlayqueueMgr.NowPlayQueue.CurPlayQueueType == MediaLibraryDef.ePlayQueueType.Photo_Queue) && PlayqueueMgr.NowPlayQueue.CurPlayQueue.Count == 1)
+            if ((PlayqueueMgr.NowPlayQueue.CurPlayQueueType == MediaLibraryDef.ePlayQueueType.Image_Queue) && PlayqueueMgr.NowPlayQueue.CurPlayQueue.Count == 1)
             {
                 if(PlayqueueMgr.NowPlayQueue.IsDmcPlayType)
                 {
@@ -940,7 +940,7 @@ namespace CoreLib
                     var album = UIUtils.GetNoneNullString(musicInfo.Album);
                     Uri uri_tile_music = new Uri(Constant._baseUri, "Images/default/music_default.png");
                     StorageFile thumbnailFile = null;
-                    if (PlayqueueMgr.NowPlayQueue.CurPlayQueueType == MediaLibraryDef.ePlayQueueType.Photo_Queue && PlayqueueMgr.IsMusicPlaying())
+                    if (PlayqueueMgr.NowPlayQueue.CurPlayQueueType == MediaLibraryDef.ePlayQueueType.Image_Queue && PlayqueueMgr.IsMusicPlaying())
                     {
                         // Photo queue in front with music behind: the transport controls follow
                         // the music player's real state.

@@ -1,14 +1,11 @@
 using CoreLib.Common;
 using System;
 using System.Linq;
-using AppResourceService;
 using System.Runtime.Serialization.Json;
 using Windows.Storage;
 using Windows.Storage.Streams;
 using Windows.UI.Notifications;
 using Windows.ApplicationModel.Core;
-using CoreLib.MediaLibrary.DataService;
-using CoreLib.MediaLibrary.Definition;
 using Windows.UI.Xaml;
 
 namespace CoreLib

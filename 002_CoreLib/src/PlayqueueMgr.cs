@@ -1,4 +1,3 @@
-using BusinessInfo;
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -747,7 +746,7 @@ namespace CoreLib
         {
             EventLogger.FunctionLog("PlayqueueMgr", "AddToPlayingQueue", true);
 
-            IEnumerable<MediaCommonInformation> selectedItems = mediaView.SelectedItems.AsEnumerable().OrderBy(Instance => ((MediaCommonInformation)Instance).Title).ToList();
+            IEnumerable<MediaCommonInformation> selectedItems = mediaView.SelectedItems.AsEnumerable().Cast<MediaCommonInformation>().OrderBy(Instance => Instance.Title).ToList();
 
             foreach (MediaCommonInformation item in selectedItems)
             {

@@ -1,4 +1,3 @@
-using LibConfigure;
 using System.Runtime.InteropServices.WindowsRuntime;
 using System.Threading.Tasks;
 using Windows.Graphics.Imaging;

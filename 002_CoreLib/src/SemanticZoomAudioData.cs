@@ -1,5 +1,4 @@
 using Gallaria.DLNAWinRT;
-using Gallaria.DLNAWinRT.ContentDirectory;
 using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;

@@ -84,7 +84,7 @@ namespace CoreLib
         {
             // Only camera and camera-roll items are uploaded; other source types return without
             // any status change.
-            if (MediaStorageItem.SourceType == MediaLibraryDef.Source_Type.CAMERA_ROLL ||
+            if (MediaStorageItem.SourceType == MediaLibraryDef.Source_Type.Camera ||
                 MediaStorageItem.SourceType == MediaLibraryDef.Source_Type.Camera)
             {
                 LocalStorageItem loc = MediaStorageItem as LocalStorageItem;

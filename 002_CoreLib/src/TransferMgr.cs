@@ -1,5 +1,4 @@
 using AppResouceLibrary;
-using LibConfigure;
 using Gallaria.DLNAWinRT;
 using System;
 using System.Collections.Generic;

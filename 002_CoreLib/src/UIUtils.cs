@@ -9,7 +9,6 @@ using Windows.ApplicationModel.Resources;
 using Windows.UI.Popups;
 using Windows.UI.ViewManagement;
 using AppResouceLibrary;
-using SettingConfigure;
 
 namespace CoreLib
 {

@@ -6,7 +6,6 @@ using System.IO;
 using System.Linq;
 using System.Text;
 using System.Text.RegularExpressions;
-using MediaLibraryDef;
 using Windows.ApplicationModel.Store;
 using Windows.Foundation;
 using Windows.Foundation.Collections;
@@ -600,7 +599,7 @@ namespace CoreLib
         }
         public void UpdateDownloadStatus()
         {
-            if (this.Transferstate == TransferState.Complete)
+            if (this.Transferstate == TransferState.Done)
             {
                 this.opacity = 1.0;
                 this.transferWarningIconVisibility = Visibility.Collapsed;

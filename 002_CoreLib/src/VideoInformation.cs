@@ -66,7 +66,7 @@ namespace CoreLib
             }
             else
             {
-                SetImage(Constant._baseUri, albumArtURL, UriKind.Absolute);
+                SetImage(new Uri(albumArtURL, UriKind.Absolute));
             }
 
             UIColumnSpan = 2;

@@ -1,4 +1,3 @@
-using CoreLib.Model;
 using Windows.ApplicationModel.Resources;
 using Windows.UI.Popups;
 using Windows.UI.ViewManagement;

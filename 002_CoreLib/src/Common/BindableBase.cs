@@ -3,7 +3,6 @@ using System.ComponentModel;
 using System.Runtime.CompilerServices;
 using Windows.UI.Xaml;
 using Windows.Foundation.Metadata;
-using CoreLib.Model;
 
 
 namespace CoreLib.Common
@@ -31,7 +30,12 @@ namespace CoreLib.Common
             Doc_type,
             TV_type,
             NoItemWarning_type,
-            Unknown_type
+            Unknown_type,
+            Normal_type,
+            // The names the WPF program gives the same values: its contact list, call-log list and message groups.
+            DisplayListUI = Contacts_type,
+            COMMONUI_TYPE_LIST = QuickStart_type,
+            Contact = Messages_type
         }
         /// <summary>
         /// Both spans default to one cell. Their setters notify even when the value is unchanged.

@@ -1,4 +1,3 @@
-using CoreLib.Model;
 using Windows.Foundation;
 using Windows.UI.Core;
 using Windows.UI.Input;

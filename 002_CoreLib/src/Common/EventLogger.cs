@@ -157,7 +157,7 @@ namespace CoreLib.Common
             LogInternal(EventLogEntryType.Information, p);
         }
 
-        public static void FunctionLog(string classname, string functionname, bool bbegin)
+        public static void FunctionLog(string classname, string functionname, bool bbegin = true)
         {
             Log((object)(classname + " class " + functionname + " function" + (bbegin ? " begin" : " end")));
         }

@@ -82,7 +82,7 @@ namespace CoreLib.Common
                         }
 
                     case InfoType.Type_Size_Visibility:
-                        if (mediaInfor.ItemType == MediaCommonInformation.eItemType.Photo_type ||
+                        if (mediaInfor.ItemType == MediaCommonInformation.eItemType.Image_type ||
                             mediaInfor.ItemType == MediaCommonInformation.eItemType.Video_type ||
                             mediaInfor.ItemType == MediaCommonInformation.eItemType.Doc_type )
                         {
@@ -94,7 +94,7 @@ namespace CoreLib.Common
                         }
 
                     case InfoType.Type_CreateDate_Visibility:
-                        if (mediaInfor.ItemType == MediaCommonInformation.eItemType.Photo_type ||
+                        if (mediaInfor.ItemType == MediaCommonInformation.eItemType.Image_type ||
                             mediaInfor.ItemType == MediaCommonInformation.eItemType.Doc_type)
                         {
                             return Visibility.Visible;
@@ -105,7 +105,7 @@ namespace CoreLib.Common
                         }
 
                     case InfoType.Type_Resolution_Visibility:
-                        if (mediaInfor.ItemType == MediaCommonInformation.eItemType.Photo_type ||
+                        if (mediaInfor.ItemType == MediaCommonInformation.eItemType.Image_type ||
                             mediaInfor.ItemType == MediaCommonInformation.eItemType.Video_type)
                         {
                             return Visibility.Visible;
@@ -147,7 +147,7 @@ namespace CoreLib.Common
                          // rather than a string.
                          if(mediaInfor.IsFile)
                          {
-                            if(mediaInfor.ItemType == MediaCommonInformation.eItemType.Photo_type)
+                            if(mediaInfor.ItemType == MediaCommonInformation.eItemType.Image_type)
                             {
                                 // The cast relies on every Photo_type file being an
                                 // ImageInformation. Any other class with that item type throws
@@ -258,7 +258,7 @@ namespace CoreLib.Common
                         
 
                     case InfoType.Type_Search_DateModified_Visibility:
-                        if (mediaInfor.ItemType == MediaCommonInformation.eItemType.Photo_type)
+                        if (mediaInfor.ItemType == MediaCommonInformation.eItemType.Image_type)
                         {
                             return Visibility.Visible;
                         }
