@@ -116,7 +116,7 @@ namespace NamedPipNative
                     byte[] buffer2 = new byte[BUFFER_SIZE];
                     int bufferLength2 = buffer2.Length;
                     pipeClient.Read(buffer2, 0, bufferLength2);
-                    rtnMsg = Encoding.Unicode.GetString(buffer2).TrimEnd('\0');
+                    rtnMsg += Encoding.Unicode.GetString(buffer2).TrimEnd('\0');
                 } while (!pipeClient.IsMessageComplete);
             }
             catch (Exception)

@@ -143,7 +143,7 @@ namespace Notification
                         {
                             // Each popup type keeps at most one window: the previous one is closed
                             // before a new one is shown.
-                            case CallbackMessageType.ReceivedURL: //received url
+                            case CallbackMessageType.MagicTextReceived: //received url
                                 {
                                     if (receivedURlNoti != null)
                                     {
@@ -153,7 +153,7 @@ namespace Notification
                                     notification = receivedURlNoti = new ReceivedURLNotification();
                                     break;
                                 }
-                            case CallbackMessageType.ReceivedMedia: //received media
+                            case CallbackMessageType.TransferStatusChanged: //received media
                                 {
                                     if (receivedMediaNoti != null)
                                     {
@@ -163,7 +163,7 @@ namespace Notification
                                     notification = receivedMediaNoti = new ReceivedMediaNotification();
                                     break;
                                 }
-                            case CallbackMessageType.SendURL: //sent url
+                            case CallbackMessageType.ClipboardStringAdded: //sent url
                                 {
                                     if (sendURLNoti != null)
                                     {
@@ -173,10 +173,10 @@ namespace Notification
                                     notification = sendURLNoti = new SendURLDialog();
                                     break;
                                 }
-                            case CallbackMessageType.BackgroundConnectionLose:
+                            case CallbackMessageType.MobileGoBackground:
                                 {
-                                    string msgTitle = args.MobileBackground == MobileBackgroundType.Web ? GetResourceString("iPhoneSvcDisconnecting") : GetResourceString("iPhoneSvcDisconnected");
-                                    string subMsgTitle = args.MobileBackground == MobileBackgroundType.Web ? GetResourceString("iPhoneSvcDisconnectingTip") : GetResourceString("iPhoneSvcDisconnectedTip");
+                                    string msgTitle = args.MobileBackground == MobileBackgroundType.GoBackground ? GetResourceString("iPhoneSvcDisconnecting") : GetResourceString("iPhoneSvcDisconnected");
+                                    string subMsgTitle = args.MobileBackground == MobileBackgroundType.GoBackground ? GetResourceString("iPhoneSvcDisconnectingTip") : GetResourceString("iPhoneSvcDisconnectedTip");
                                     NotificationMessage.ShowDialogEx(msgTitle, subMsgTitle);
                                     break;
                                 }

@@ -37,9 +37,9 @@ namespace Notification
             {
                 return;
             }
-            wcf.SetSettingValue(LCService.Wcf.Contract.SettingType.ENABLE_CLIPBOARD_FUNCTION, sender == BtnUse);
+            wcf.SetSettingValue(LCService.Wcf.Contract.SettingType.ClipboardTransferNotificationEnabled, sender == BtnUse);
             // Turns off this notification so the question is not asked again.
-            wcf.SetSettingValue(LCService.Wcf.Contract.SettingType.SHOW_CLIPBOARD_FUNCTION_NOTIFICATION, false);
+            wcf.SetSettingValue(LCService.Wcf.Contract.SettingType.ShowClipBoardOptionNotification, false);
         }
 
         /// <summary>

@@ -65,6 +65,9 @@ namespace Notification
                 }
                 Content.Loaded += PopBase_Loaded;
                 Content.Unloaded += PopBase_Unloaded;
+                // The child button shows the notice's content, so a click anywhere on it reaches
+                // Content_Click.
+                (Child as Button).Content = Content;
             }
             else if (e.Property == IsMouseOverProperty)
             {
@@ -408,7 +411,8 @@ namespace Notification
                 AllPopups = new List<CustomPopBase>();
             }
 
-            foreach (CustomPopBase ctrl in AllPopups)
+            // A copy is walked, because closing a notice removes it from AllPopups in OnClosed.
+            foreach (CustomPopBase ctrl in new List<CustomPopBase>(AllPopups))
             {
                 ctrl.IsOpen = false;
             }

@@ -34,7 +34,7 @@ namespace Notification
 
             if (MsgArgs != null
                 && MsgArgs.ClipboardString != null
-                && MsgArgs.ClipboardString.Type == ClipboardItemType.Url)
+                && MsgArgs.ClipboardString.Type == ClipboardItemType.InternetURL)
             {
                 try
                 {

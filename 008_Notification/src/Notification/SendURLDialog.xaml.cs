@@ -35,7 +35,7 @@ namespace Notification
             // The clipboard dialog is skipped only when the ResidentNotify setting reads false; a
             // null proxy still shows it.
             if (proxy != null
-                && !(bool)proxy.GetSettingValue(SettingType.ResidentNotify))
+                && !(bool)proxy.GetSettingValue(SettingType.ShowClipBoardOptionNotification))
             {
                 return;
             }

@@ -42,8 +42,8 @@ namespace Notification
             {
                 switch (msg.MessageType)
                 {
-                    case CallbackMessageType.SendURL:
-                    case CallbackMessageType.ReceivedURL:
+                    case CallbackMessageType.ClipboardStringAdded:
+                    case CallbackMessageType.MagicTextReceived:
                         break;
                     case CallbackMessageType.DlnaMessage:
                         HandleDlnaMessage(msg);

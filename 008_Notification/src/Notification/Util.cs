@@ -231,19 +231,19 @@ namespace Notification
         /// </summary>
         public static ImageSource GetDefaultThumbnail(LCService.Wcf.Contract.TransferItemContentType type)
         {
-            if (type == LCService.Wcf.Contract.TransferItemContentType.VIDEO)
+            if (type == LCService.Wcf.Contract.TransferItemContentType.Type_Video)
             {
                 return new System.Windows.Media.Imaging.BitmapImage(new Uri(string.Format("pack://application:,,,/{0};component/Resource/Image/default__video_thumb.png", System.Reflection.Assembly.GetExecutingAssembly().GetName().Name)));
             }
-            else if (type == LCService.Wcf.Contract.TransferItemContentType.PHOTO)
+            else if (type == LCService.Wcf.Contract.TransferItemContentType.Type_Photo)
             {
                 return new System.Windows.Media.Imaging.BitmapImage(new Uri(string.Format("pack://application:,,,/{0};component/Resource/Image/default_photo_thumb.png", System.Reflection.Assembly.GetExecutingAssembly().GetName().Name)));
             }
-            else if (type == LCService.Wcf.Contract.TransferItemContentType.AUDIO)
+            else if (type == LCService.Wcf.Contract.TransferItemContentType.Type_Music)
             {
                 return new System.Windows.Media.Imaging.BitmapImage(new Uri(string.Format("pack://application:,,,/{0};component/Resource/Image/default_music_thumb.png", System.Reflection.Assembly.GetExecutingAssembly().GetName().Name)));
             }
-            else if (type == LCService.Wcf.Contract.TransferItemContentType.DOC)
+            else if (type == LCService.Wcf.Contract.TransferItemContentType.Type_Doc)
             {
                 return new System.Windows.Media.Imaging.BitmapImage(new Uri(string.Format("pack://application:,,,/{0};component/Resource/Image/default_doc_thumb.png", System.Reflection.Assembly.GetExecutingAssembly().GetName().Name)));
             }

@@ -54,11 +54,11 @@ namespace Notification
                 var batchInfo = this.MsgArgs.GroupTransferStatus;
                 var count = 0;
                 var first = string.Empty;
-                // Only Success files count, and the first of them supplies the thumbnail; five
+                // Only completed files count, and the first of them supplies the thumbnail; five
                 // files with three succeeded give a count of 3.
                 foreach(var item in batchInfo.Files)
                 {
-                    if(item.Stage == TransferStage.Success)
+                    if(item.Stage == TransferStage.STAGE_COMPLETED)
                     {
                         count++;
                         if (string.IsNullOrEmpty(first))
@@ -67,28 +67,28 @@ namespace Notification
                 }
                 if (count <= 0)
                     return false;
-                playIcon.Visibility = batchInfo.ContentType == TransferItemContentType.Video ? Visibility.Visible : Visibility.Collapsed;
+                playIcon.Visibility = batchInfo.ContentType == TransferItemContentType.Type_Video ? Visibility.Visible : Visibility.Collapsed;
                 // Other content types leave tbCaption unchanged.
-                if (batchInfo.ContentType == TransferItemContentType.Video)
+                if (batchInfo.ContentType == TransferItemContentType.Type_Video)
                 {
                     tbCaption.Text = String.Format(App.GetResourceString("ReceivedNVideo"), count);
                 }
-                else if(batchInfo.ContentType == TransferItemContentType.Picture)
+                else if(batchInfo.ContentType == TransferItemContentType.Type_Photo)
                 {
                     tbCaption.Text = String.Format(App.GetResourceString("ReceivedNPic"), count);
                 }
-                else if( batchInfo.ContentType == TransferItemContentType.Music)
+                else if( batchInfo.ContentType == TransferItemContentType.Type_Music)
                 {
                     tbCaption.Text = String.Format(App.GetResourceString("ReceivedNMusic"), count);
                 }
-                else if( batchInfo.ContentType == TransferItemContentType.Document)
+                else if( batchInfo.ContentType == TransferItemContentType.Type_Doc)
                 {
                     tbCaption.Text = String.Format(App.GetResourceString("ReceivedNDocument"), count);
                 }
                
-                if(batchInfo.BatchType == TransferType.Push)
+                if(batchInfo.BatchType == TransferType.Download)
                 {
-                    // For pushed batches the name is joined with SavePath; other batch types use
+                    // For download batches the name is joined with SavePath; other batch types use
                     // it as is.
                     first = Path.Combine(batchInfo.SavePath, first);
                 }
