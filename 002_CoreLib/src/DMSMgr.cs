@@ -47,7 +47,15 @@ namespace CoreLib
         }
         protected DMSMgr()
         {
-
+            // Closing the app's window releases the DLNA components. Without a window on this
+            // thread (the service) the lookup fails and nothing is hooked, as in UIWraper.
+            try
+            {
+                Windows.UI.Xaml.Window.Current.Closed += Current_Closed;
+            }
+            catch
+            {
+            }
         }
 
         /// <summary>

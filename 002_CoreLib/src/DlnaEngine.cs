@@ -275,6 +275,9 @@ namespace CoreLib
                 {
                     InitDlnaCompleted.Invoke(null, null);
                 }
+                // The cache of files fetched from media servers, which photo playback and the
+                // thumbnails of server items read through CacheFileMgr.Theonly.
+                var cacheReady = CacheFileMgr.CreateInstance();
             }
             catch (Exception ex)
             {

@@ -28,6 +28,9 @@ namespace CoreLib
         }
         private NetWorkChangeMgr()
         {
+            // Each change of the network status refreshes the address list that ReCheckNetwork
+            // first filled.
+            NetworkInformation.NetworkStatusChanged += sender => NetworkInformation_NetworkStatusChanged();
         }
 
         /// <summary>

@@ -71,10 +71,9 @@ namespace CoreLib
         {
             private get
             {
-                // The default is a KeyValuePair, not a string, so on first access the stored value
-                // is a pair and this string cast fails; GetPathValue is the read path that handles
-                // the JSON form.
-                return (string)GetLoacalSettingsValues("PhotoDownloadPath", DefaultSettingConfigure.defaultSettingcs.PhotoDownloadPath);
+                // The stored value is the JSON form that the setter writes; GetPathValue reads the
+                // current user's entry from it, filling in the default pair when it is missing.
+                return GetPathValue("PhotoDownloadPath");
             }
             set
             {
@@ -88,7 +87,7 @@ namespace CoreLib
         {
             private get
             {
-                return (string)GetLoacalSettingsValues("VideoDownloadPath", DefaultSettingConfigure.defaultSettingcs.VideoDownloadPath);
+                return GetPathValue("VideoDownloadPath");
             }
             set
             {
@@ -100,7 +99,7 @@ namespace CoreLib
         {
             private get
             {
-                return (string)GetLoacalSettingsValues("DocDownloadPath", DefaultSettingConfigure.defaultSettingcs.DocDownloadPath);
+                return GetPathValue("DocDownloadPath");
             }
             set
             {
@@ -113,7 +112,7 @@ namespace CoreLib
         {
             private get
             {
-                return (string)GetLoacalSettingsValues("MusicDownloadPath", DefaultSettingConfigure.defaultSettingcs.MusicDownloadPath);
+                return GetPathValue("MusicDownloadPath");
             }
             set
             {

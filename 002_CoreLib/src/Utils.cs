@@ -1197,7 +1197,7 @@ namespace CoreLib
             ThumbNailPathMAP.Add("xls", "Images/default/documents_150thumbnail_exl_default.png");
             ThumbNailPathMAP.Add("xlsx", "Images/default/documents_150thumbnail_exl_default.png");
 
-            ThumbNailPathMAP.Add("ppt", "Images/default/documents_150thumbnail_ppt_default.png.");
+            ThumbNailPathMAP.Add("ppt", "Images/default/documents_150thumbnail_ppt_default.png");
             ThumbNailPathMAP.Add("pptx", "Images/default/documents_150thumbnail_ppt_default.png");
             ThumbNailPathMAP.Add("pdf", "Images/default/documents_150thumbnail_pdf_default.png");
             ThumbNailPathMAP.Add("txt", "Images/default/documents_150thumbnail_txt_default.png");
@@ -1448,7 +1448,7 @@ namespace CoreLib
 
             TVThumbPathMAP.Add("バラエティ", "Images/default/documents_150thumbnail_exl_default.png");
             TVThumbPathMAP.Add("アニメ／特撮", "Images/default/documents_150thumbnail_exl_default.png");
-            TVThumbPathMAP.Add("趣味／教育", "Images/default/documents_150thumbnail_ppt_default.png.");
+            TVThumbPathMAP.Add("趣味／教育", "Images/default/documents_150thumbnail_ppt_default.png");
             TVThumbPathMAP.Add("ニュース／報道", "Images/default/documents_150thumbnail_ppt_default.png");
 
             TVThumbPathMAP.Add("情報／ワイドショー", "Images/default/documents_150thumbnail_pdf_default.png");

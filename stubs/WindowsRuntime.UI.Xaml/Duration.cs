@@ -15,6 +15,15 @@ namespace Windows.UI.Xaml
             _durationType = DurationType.TimeSpan;
         }
 
+        public TimeSpan TimeSpan
+        {
+            get
+            {
+                if (_durationType != DurationType.TimeSpan) throw new InvalidOperationException("The duration has no time span.");
+                return _timeSpan;
+            }
+        }
+
         public static bool operator ==(Duration t1, Duration t2)
         {
             return t1._durationType == t2._durationType && (t1._durationType != DurationType.TimeSpan || t1._timeSpan == t2._timeSpan);

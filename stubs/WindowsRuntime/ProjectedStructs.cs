@@ -1,5 +1,5 @@
 // Replacement of part of System.Runtime.WindowsRuntime (no registry serves it): the structs onto which the compiler
-// projects Windows.Foundation.Point and Size. Their fields keep the Windows Runtime layout (two floats).
+// projects Windows.Foundation.Point, Size and Rect. Their fields keep the Windows Runtime layout (floats).
 namespace Windows.Foundation
 {
     public struct Point
@@ -31,5 +31,18 @@ namespace Windows.Foundation
 
         public double Width { get { return _width; } set { _width = (float)value; } }
         public double Height { get { return _height; } set { _height = (float)value; } }
+    }
+
+    public struct Rect
+    {
+        private float _x;
+        private float _y;
+        private float _width;
+        private float _height;
+
+        public double X { get { return _x; } }
+        public double Y { get { return _y; } }
+        public double Width { get { return _width; } }
+        public double Height { get { return _height; } }
     }
 }
