@@ -19,7 +19,10 @@ namespace LCService.Wcf.Contract
         NetworkChanged,
         ActiveUserChanged,
         MobileGoBackground,
-        DlnaMessage
+        DlnaMessage,
+        DlnaSetupFatalError,
+        InfoMessage,
+        OpenFileArrived
     }
 
     #endregion Callback

@@ -9,6 +9,10 @@ namespace LCService.Wcf.Contract
         STAGE_TRANSFERRING,
         STAGE_PAUSED,
         STAGE_COMPLETED,
-        STAGE_ABORTED
+        STAGE_ABORTED,
+        /// <summary>
+        /// After STAGE_COMPLETED, so it counts as a final stage.
+        /// </summary>
+        STAGE_FAILED
     }
 }

@@ -6,6 +6,7 @@ namespace LCService.Wcf.Contract
     public enum TransferType
     {
         Download,
-        Upload
+        Upload,
+        TransferBackup
     }
 }

@@ -219,11 +219,12 @@ namespace LCService.Wcf.Contract.WcfConfig
         }
 
         /// <summary>
-        /// Same as the overload above, without the single-endpoint check.
+        /// Same as the overload above, without the single-endpoint check; CustomChannelFactory
+        /// builds its binding with it from a client endpoint.
         /// </summary>
-        private System.ServiceModel.Channels.Binding CreateBinding(ChannelEndpointElement endpointElement)
+        internal static System.ServiceModel.Channels.Binding CreateBinding(ChannelEndpointElement endpointElement)
         {
-            System.ServiceModel.Configuration.BindingCollectionElement bindingElementCollection = _serviceConfig.Bindings[endpointElement.Binding];
+            System.ServiceModel.Configuration.BindingCollectionElement bindingElementCollection = Constants.GetServiceConfig().Bindings[endpointElement.Binding];
             System.ServiceModel.Channels.Binding resultBinding = null;
             //通过类型加载具体绑定
             resultBinding = GetBinding(endpointElement.Binding);
@@ -244,7 +245,7 @@ namespace LCService.Wcf.Contract.WcfConfig
         /// <summary>
         /// Only "webHttpBinding" is recognised; any other section name gives null.
         /// </summary>
-        private System.ServiceModel.Channels.Binding GetBinding(String bindingType)
+        private static System.ServiceModel.Channels.Binding GetBinding(String bindingType)
         {
             if (bindingType == "webHttpBinding")
             {
@@ -281,9 +282,9 @@ namespace LCService.Wcf.Contract.WcfConfig
 
         /// <summary>
         /// Variant that reads endpoint behaviors from a caller-supplied section group instead of
-        /// _serviceConfig.
+        /// _serviceConfig; CustomChannelFactory adds its endpoint behaviors with it.
         /// </summary>
-        private void AddBehaviors(String behaviorConfiguration,
+        internal static void AddBehaviors(String behaviorConfiguration,
                                         ServiceEndpoint serviceEndpoint,
                                         ServiceModelSectionGroup group)
         {
@@ -361,8 +362,8 @@ namespace LCService.Wcf.Contract.WcfConfig
 
         /// <summary>
         /// A service type carrying [ServiceContract] is its own contract. Otherwise it must
-        /// implement exactly one contract interface. With _enableGroup, the first of several is
-        /// used, and GetInterfaces returns no guaranteed order.
+        /// implement exactly one contract interface. With _enableGroup, of several the one that
+        /// derives from all the others is used (ILCWcf for LCWcf), else the first.
         /// </summary>
         Type GetContractType(Type serviceType)
         {
@@ -383,7 +384,7 @@ namespace LCService.Wcf.Contract.WcfConfig
                 default:
                     if (Constants._enableGroup)
                     {
-                        return interfaces[0];
+                        return interfaces.FirstOrDefault(i => interfaces.All(o => o.IsAssignableFrom(i))) ?? interfaces[0];
                     }
                     else
                     {
