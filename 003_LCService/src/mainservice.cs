@@ -82,7 +82,7 @@ namespace LCService
                         // A console with real input stops on a key press; without input
                         // (redirected or detached) the process blocks forever on an event that is
                         // never signalled.
-                        if (Console.In != System.IO.StreamReader.Null)
+                        if (!Console.IsInputRedirected)
                         {
                             // running as console app
                             ms.OnStart(args);

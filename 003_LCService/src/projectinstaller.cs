@@ -92,7 +92,7 @@ namespace LCService
                 string myPath = new FileInfo(Assembly.GetExecutingAssembly().Location).DirectoryName;
                 // The config file name comes from the second entry of the WCF config path table,
                 // resolved next to this executable.
-                string configFile = Path.Combine(myPath, WcfConfig.Constants._configPath[1]);
+                string configFile = Path.Combine(myPath, Wcf.Contract.WcfConfig.Constants._configPath[1]);
                 if (File.Exists(configFile))
                 {
                     try

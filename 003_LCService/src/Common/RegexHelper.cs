@@ -1294,8 +1294,8 @@ namespace LCService.Common
 
         public static int ContainsPhoneNo(this string content)
         {
-            // GetRegex has no case for PhoneNumber and throws ArgumentOutOfRangeException here.
-            var regex = RegexHelper.GetRegex(ClipboardItemType.PhoneNumber);
+            // GetRegex has no case for Phone and throws ArgumentOutOfRangeException here.
+            var regex = RegexHelper.GetRegex(ClipboardItemType.Phone);
             var match = regex.Match(content);
             return String.IsNullOrWhiteSpace(content) ? Int32.MaxValue : (match.Success ? match.Index : Int32.MaxValue);
         }
@@ -1403,10 +1403,8 @@ namespace LCService.Common
             {
                 _addressMap = new SortedDictionary<int, List<string>>();
 
-                // Splitting on Environment.NewLine assumes the literal's line breaks match the
-                // running platform's; if they differ, the whole list becomes one entry and no
-                // prefix matches.
-                var head = _address.Split(new string[] { Environment.NewLine }, StringSplitOptions.RemoveEmptyEntries);
+                // The literal's line breaks are those of this source file, whatever the platform.
+                var head = _address.Split(new string[] { "\r\n", "\n" }, StringSplitOptions.RemoveEmptyEntries);
                 foreach (var item in head)
                 {
                     // Whitespace inside a listed name is removed so that an entry written with a
@@ -1458,7 +1456,7 @@ namespace LCService.Common
                     return ConditionalRun(() => FilterEmail(content));
                 case ClipboardItemType.InternetURL:
                     return ConditionalRun(() => FilterInternetURL(content));
-                case ClipboardItemType.PhoneNumber:
+                case ClipboardItemType.Phone:
                     return ConditionalRun(() => FilterPhoneNumber(content));
                 case ClipboardItemType.Address:
                     return ConditionalRun(() => FilterAddress(content));

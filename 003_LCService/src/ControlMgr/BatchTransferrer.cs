@@ -6,14 +6,12 @@ using System.IO;
 using System.Text;
 using System.Net;
 using System.Threading;
-using Gallaria.DLNAWinRT.ContentDirectory;
 using Windows.Storage;
 using System.ServiceModel;
 using System.ServiceModel.Web;
 using CoreLib.Common;
 using CoreLib;
-using CoreLib.SettingConfigure;
-using LCService.WcfConfig;
+using static CoreLib.SettingConfigure;
 using LCService.WcfService;
 using LCService.Wcf.Contract;
 using LCService.Wcf.Contract.WcfConfig;
@@ -130,7 +128,7 @@ namespace LCService.ControlMgr
 
             foreach (var bi in batches)
             {
-                if (bi.BatchType == TransferType.TYPE_DOWNLOAD)
+                if (bi.BatchType == TransferType.Download)
                 {
                     if (bi.Stage != TransferStage.STAGE_COMPLETED)
                     {
@@ -141,12 +139,12 @@ namespace LCService.ControlMgr
                         BatchDownload_TimeOut(bi);
                     }
                 }
-                else if (bi.BatchType == TransferType.TYPE_UPLOAD)
+                else if (bi.BatchType == TransferType.Upload)
                 {
                     if (bi.Stage < TransferStage.STAGE_COMPLETED)
                     {
                         SimpleLogger.LogInfo("Fail upload batch since mobile server unavailable.");
-                        FailBatchTransfer(bi, UploadErrorCode.UEC_UPLOADER_NOT_READY);
+                        FailBatchTransfer(bi, UploadErrorCode.Disconnected);
                     }
                 }
             }
@@ -164,7 +162,7 @@ namespace LCService.ControlMgr
 
             StringBuilder msg = new StringBuilder().AppendFormat("Cannot find this batch token: {0}", token);
             SimpleLogger.LogInfo(msg);
-            SetErrorResponse(msg, DownloadErrorCode.DEC_BATCH_TOKEN_NOT_FOUND);
+            SetErrorResponse(msg, DownloadErrorCode.TokenNotMatched);
 
             return null;
         }
@@ -226,7 +224,7 @@ namespace LCService.ControlMgr
             {
                 BatchInfo bInfo = _batchDic[batchToken];
 
-                if (bInfo is BatchInfo && bInfo.BatchType == TransferType.TYPE_UPLOAD && bInfo.Stage < TransferStage.STAGE_COMPLETED)
+                if (bInfo is BatchInfo && bInfo.BatchType == TransferType.Upload && bInfo.Stage < TransferStage.STAGE_COMPLETED)
                 {
                     // Only the batch being sent needs a cancel request to the server; queued
                     // batches are just marked failed and skipped when dequeued.
@@ -236,14 +234,14 @@ namespace LCService.ControlMgr
                     }
 
                     SimpleLogger.LogInfo("Fail upload batch: " + batchToken);
-                    FailBatchTransfer(bInfo, UploadErrorCode.UEC_TRANSFER_CANCELED);
+                    FailBatchTransfer(bInfo, UploadErrorCode.CancelledFromPC);
                 }
             }
             else
             {
                 SetErrorResponse( 
                     new StringBuilder().AppendFormat("Cannot cancel such a upload batch: {0}.", batchToken),
-                    DownloadErrorCode.DEC_INVALID_BATCH_TOKEN);
+                    DownloadErrorCode.CancelFailed);
             }
         }
 
@@ -272,7 +270,7 @@ namespace LCService.ControlMgr
                         continue;
                     }
 
-                    _currentUploadBatch.Stage = TransferStage.STAGE_INPROGRESS;
+                    _currentUploadBatch.Stage = TransferStage.STAGE_TRANSFERRING;
                     SendTransferMsg(_currentUploadBatch);
 
                     // init batch
@@ -330,7 +328,7 @@ namespace LCService.ControlMgr
             {
                 if (file.Stage < TransferStage.STAGE_COMPLETED)
                 {
-                    if (bInfo.BatchType == TransferType.TYPE_UPLOAD)
+                    if (bInfo.BatchType == TransferType.Upload)
                     {
                         UpdateUploadBatchItemInfo(file,
                                                   TransferStage.STAGE_FAILED,
@@ -364,7 +362,7 @@ namespace LCService.ControlMgr
                 UpdateUploadBatchItemInfo(file,
                                           TransferStage.STAGE_FAILED,
                                           0, 0,
-                                          UploadErrorCode.UEC_UPLOADER_NOT_READY);
+                                          UploadErrorCode.Disconnected);
 
                 return;
             }
@@ -419,7 +417,7 @@ namespace LCService.ControlMgr
                 {
                     // A cancel from another thread shows up as an aborted item stage, checked once
                     // per 1 MB chunk.
-                    if (file.Stage == TransferStage.STAGE_ABORT)
+                    if (file.Stage == TransferStage.STAGE_ABORTED)
                     {
                         request.Abort();
                         throw new OperationCanceledException();
@@ -433,7 +431,7 @@ namespace LCService.ControlMgr
                     // an empty file reports -1.
                     progress = fi.Length == 0 ? -1.0 : ((double)total) / fi.Length;
 
-                    UpdateUploadBatchItemInfo(file,TransferStage.STAGE_INPROGRESS,progress,total);
+                    UpdateUploadBatchItemInfo(file,TransferStage.STAGE_TRANSFERRING,progress,total);
                 }
 
                 ar = request.BeginGetResponse(null, null);
@@ -452,9 +450,9 @@ namespace LCService.ControlMgr
                 // An IOException on a file that still exists is put down to the receiving side; if
                 // the file is gone, it is reported as missing.
                 if (file != null && !String.IsNullOrEmpty(file.FileName) && File.Exists(file.FileName))
-                    uec = UploadErrorCode.UEC_UPLOADER_NOT_READY;
+                    uec = UploadErrorCode.Disconnected;
                 else
-                    uec = UploadErrorCode.UEC_FILE_NOT_EXIST;
+                    uec = UploadErrorCode.SourceNotAvailable;
 
                 retval = false;
             }
@@ -489,7 +487,7 @@ namespace LCService.ControlMgr
             {
                 SimpleLogger.LogInfo("Upload batch item success? " + retval);
                 // Any failure with no specific code is reported as phone-not-present.
-                uec = retval ? uec : (uec ?? UploadErrorCode.UEC_PHONE_NO_EXIST);
+                uec = retval ? uec : (uec ?? UploadErrorCode.Disconnected);
 
                 UpdateUploadBatchItemInfo(file,
                     retval ? TransferStage.STAGE_COMPLETED : TransferStage.STAGE_FAILED,
@@ -524,13 +522,13 @@ namespace LCService.ControlMgr
 
             if (String.IsNullOrEmpty(_serverIP))
             {
-                uec = UploadErrorCode.UEC_UPLOADER_NOT_READY;
+                uec = UploadErrorCode.Disconnected;
                 SimpleLogger.LogInfo("Cannot start upload: Upload client not ready.");
                 return string.Empty;
             }
             else if(!CheckUploadBatch(batchInfo))
             {
-                uec = UploadErrorCode.UEC_FILE_NOT_EXIST;
+                uec = UploadErrorCode.SourceNotAvailable;
                 SimpleLogger.LogInfo("Cannot start upload: batch is invalid.");
                 return string.Empty;
             }
@@ -585,14 +583,14 @@ namespace LCService.ControlMgr
                 }
                 else
                 {
-                    uec = UploadErrorCode.UEC_PHONE_NO_EXIST;
+                    uec = UploadErrorCode.Disconnected;
                 }
 
                 return string.Empty;
             }
             catch(Exception ex)
             {
-                uec = UploadErrorCode.UEC_PHONE_NO_EXIST;
+                uec = UploadErrorCode.Disconnected;
                 SimpleLogger.LogError("Upload batch info request occur exception: " + ex);
                 return string.Empty;
             }
@@ -611,20 +609,20 @@ namespace LCService.ControlMgr
         /// </summary>
         public UploadErrorCode GetUEC(int code)
         {
-            UploadErrorCode retval = UploadErrorCode.UEC_PHONE_NO_EXIST;;
+            UploadErrorCode retval = UploadErrorCode.Disconnected;;
             switch (code)
             {
                 case 455:
-                    retval = UploadErrorCode.UEC_BATCH_ITEM_NOT_FOUND;
+                    retval = UploadErrorCode.DestinationStorageNotAvailable;
                     break;
                 case 456:
-                    retval = UploadErrorCode.UEC_INVALID_BATCH_INFO;
+                    retval = UploadErrorCode.DestinationSpaceNotEnough;
                     break;
                 case 457:
-                    retval = UploadErrorCode.UEC_UPLOAD_ITEM_FAILED;
+                    retval = UploadErrorCode.Unknown;
                     break;
                 case 460:
-                    retval = UploadErrorCode.UEC_INVALID_INPUT;
+                    retval = UploadErrorCode.Unknown;
                     break;
                 default:
                     break;
@@ -750,7 +748,7 @@ namespace LCService.ControlMgr
                 {
                     if (iInfo.Stage < TransferStage.STAGE_COMPLETED)
                     {
-                        UpdateDownloadBatchItemInfo(iInfo, TransferStage.STAGE_ABORT, 0, 0);
+                        UpdateDownloadBatchItemInfo(iInfo, TransferStage.STAGE_ABORTED, 0, 0);
                         SimpleLogger.LogInfo("cancel download item: " + iInfo.FileName);
                     }
                 }
@@ -762,7 +760,7 @@ namespace LCService.ControlMgr
                     : new StringBuilder().AppendFormat("Cancel failed since batch token {0} is not same with current processing batch: {1}.",
                                                     batchToken, _currentDownloadBatch.BatchToken);
                 SimpleLogger.LogInfo(msg);
-                SetErrorResponse(msg, DownloadErrorCode.DEC_INVALID_BATCH_TOKEN);
+                SetErrorResponse(msg, DownloadErrorCode.CancelFailed);
             }
         }
 
@@ -773,11 +771,11 @@ namespace LCService.ControlMgr
         /// </summary>
         private void UpdateBatchInfo(BatchInfo bInfo, string batchToken, bool isUpload = false)
         {
-            bInfo.BatchType = isUpload ? TransferType.TYPE_UPLOAD : TransferType.TYPE_DOWNLOAD;
+            bInfo.BatchType = isUpload ? TransferType.Upload : TransferType.Download;
             bInfo.BatchToken = batchToken;
             // Uploads wait in the queue as idle; downloads start as in-progress, because the
             // mobile side pushes their items directly.
-            bInfo.Stage = isUpload ? TransferStage.STAGE_IDLE : TransferStage.STAGE_INPROGRESS;
+            bInfo.Stage = isUpload ? TransferStage.STAGE_WAITTING : TransferStage.STAGE_TRANSFERRING;
             bInfo.AddTime = DateTime.Now.ToLocalTime().ToString("yyyyMMdd_HHmmss");
 
             for (int i = 0; i < bInfo.FileCount; i++)
@@ -785,7 +783,7 @@ namespace LCService.ControlMgr
                 BatchItemInfo bItem = bInfo.Files[i];
 
                 bItem.BatchToken = batchToken;
-                bItem.Stage = TransferStage.STAGE_IDLE;
+                bItem.Stage = TransferStage.STAGE_WAITTING;
                 bItem.ProgressValue = 0;
                 bItem.FinishedSize = 0;
 
@@ -812,7 +810,7 @@ namespace LCService.ControlMgr
                     {
                         if (ii.Stage < TransferStage.STAGE_COMPLETED)
                         {
-                            UpdateDownloadBatchItemInfo(ii, TransferStage.STAGE_ABORT, 0, 0);
+                            UpdateDownloadBatchItemInfo(ii, TransferStage.STAGE_ABORTED, 0, 0);
                         }
                     }
                 }
@@ -845,7 +843,7 @@ namespace LCService.ControlMgr
 
             // The token must be in _batchDic, otherwise the indexer throws; removing history while
             // a transfer runs makes this throw.
-            if (_batchDic[bii.BatchToken].BatchType == TransferType.TYPE_DOWNLOAD)
+            if (_batchDic[bii.BatchToken].BatchType == TransferType.Download)
             {
                 if (_batchDic[bii.BatchToken].Stage < TransferStage.STAGE_COMPLETED)
                 {
@@ -885,7 +883,7 @@ namespace LCService.ControlMgr
             bii.ProgressValue = progress;
             bii.FinishedSize = finished;
 
-            if (_batchDic[bii.BatchToken].BatchType == TransferType.TYPE_UPLOAD)
+            if (_batchDic[bii.BatchToken].BatchType == TransferType.Upload)
             {
                 // Only the first error recorded for an item is kept; later codes never overwrite
                 // it.
@@ -902,7 +900,7 @@ namespace LCService.ControlMgr
         {
             SimpleLogger.LogInfo("Send transfer changed event: " + JSON.stringify(bInfo, false));
             NotificationChannel.SharedInstance.PushMessage(
-                new CallbackMessage(CallbackMessageType.MT_TRANSFER_STATUS, bInfo));
+                new CallbackMessage(CallbackMessageType.TransferStatusChanged, bInfo));
         }
 
         /// <summary>
@@ -993,9 +991,9 @@ namespace LCService.ControlMgr
             if (!ExamineBatchItemRequest(BatchToken, FileType, FileName, FileSize, dataStream, out bii)) return;
 
             //set transferring status
-            if (bii is BatchItemInfo && bii.Stage != TransferStage.STAGE_ABORT)
+            if (bii is BatchItemInfo && bii.Stage != TransferStage.STAGE_ABORTED)
             {
-                UpdateDownloadBatchItemInfo(bii, TransferStage.STAGE_INPROGRESS, 0, 0);
+                UpdateDownloadBatchItemInfo(bii, TransferStage.STAGE_TRANSFERRING, 0, 0);
             }
 
             //buffer, read and write counter, progress
@@ -1050,9 +1048,9 @@ namespace LCService.ControlMgr
                 //file transfer _AND_ savefile
                 while ((read = dataStream.Read(buffer, 0, DOWNLOAD_BUFFER_LEN)) > 0)
                 {
-                    if (bii.Stage == TransferStage.STAGE_ABORT)
+                    if (bii.Stage == TransferStage.STAGE_ABORTED)
                     {
-                        throw new FaultException<int>((int)DownloadErrorCode.DEC_BATCH_ITEM_ABORT);
+                        throw new FaultException<int>((int)DownloadErrorCode.Abort);
                     }
 
                     fStream.Write(buffer, 0, read);
@@ -1060,13 +1058,13 @@ namespace LCService.ControlMgr
                     // Progress is total over declared size, for example 300 MB of 600 MB gives
                     // 0.5; a declared size of zero reports -1 as unknown.
                     progress = FileSize == 0 ? -1 : (1.0 * total) / FileSize;
-                    UpdateDownloadBatchItemInfo(bii, TransferStage.STAGE_INPROGRESS, progress, total);
+                    UpdateDownloadBatchItemInfo(bii, TransferStage.STAGE_TRANSFERRING, progress, total);
                 }
 
                 // A stream that ends early, or one longer than the declared size, is treated as
                 // aborted, so the partial file is deleted.
                 if (retval && total != FileSize)
-                    throw new FaultException<int>((int)DownloadErrorCode.DEC_BATCH_ITEM_ABORT);
+                    throw new FaultException<int>((int)DownloadErrorCode.Abort);
             }
             catch (Exception exector)
             {
@@ -1075,7 +1073,7 @@ namespace LCService.ControlMgr
                 rsExcpetion = exector;
                 // Marks the item as aborted, which can complete the batch and push a status
                 // message before the error response is set.
-                UpdateDownloadBatchItemInfo(bii, TransferStage.STAGE_ABORT, 0, 0);
+                UpdateDownloadBatchItemInfo(bii, TransferStage.STAGE_ABORTED, 0, 0);
 
             }
             finally
@@ -1156,17 +1154,17 @@ namespace LCService.ControlMgr
             if (exception is DirectoryNotFoundException)
             {
                 msg = new StringBuilder().AppendFormat("Cannot write file to specified folder: {0}.", filePath);
-                chsc = DownloadErrorCode.DEC_INVALID_SAVE_FOLDER;
+                chsc = DownloadErrorCode.DestinationStorageNotAvailable;
             }
             else if (exception is FaultException<int> && ((FaultException<int>)exception).Detail == 456)
             {
                 msg = new StringBuilder().AppendFormat("Cannot write file to specified folder: {0}.", filePath);
-                chsc = DownloadErrorCode.DEC_NO_FREE_SPACE;
+                chsc = DownloadErrorCode.DestinationSpaceNotEnough;
             }
             else
             {
                 msg = new StringBuilder().AppendFormat("Batch item transfer was aborted, file was deleted: {0}", fileName);
-                chsc = DownloadErrorCode.DEC_BATCH_ITEM_ABORT;
+                chsc = DownloadErrorCode.Abort;
             }
 
             _lastError = new ErrorDetail()
@@ -1186,7 +1184,7 @@ namespace LCService.ControlMgr
 
             StringBuilder msg = null;
             
-            DownloadErrorCode chsc = DownloadErrorCode.DEC_BATCH_TOKEN_NOT_FOUND;
+            DownloadErrorCode chsc = DownloadErrorCode.TokenNotMatched;
             IEnumerable<BatchItemInfo> result = null;
 
             if (_currentDownloadBatch == null || _currentDownloadBatch.BatchToken != BatchToken)
@@ -1196,7 +1194,7 @@ namespace LCService.ControlMgr
                 msg.AppendFormat("Cannot start a file transfer using this batch token: {0}. Server side token: {1}.",
                           BatchToken, _currentDownloadBatch == null ? string.Empty : _currentDownloadBatch.BatchToken);
 
-                chsc = DownloadErrorCode.DEC_BATCH_TOKEN_NOT_FOUND;
+                chsc = DownloadErrorCode.TokenNotMatched;
             }
             else if (_currentDownloadBatch.ContentType != (TransferItemContentType)FileType)
             {
@@ -1205,7 +1203,7 @@ namespace LCService.ControlMgr
                 msg.AppendFormat("Cannot start a file transfer using this file type: {0}. Server side file type: {1}.",
                           (TransferItemContentType)FileType, _currentDownloadBatch.ContentType);
 
-                chsc = DownloadErrorCode.DEC_FILE_TYPE_MISMATCH;
+                chsc = DownloadErrorCode.FileTypeNotMatched;
             }
             else
             {
@@ -1220,7 +1218,7 @@ namespace LCService.ControlMgr
                     msg = new StringBuilder();
 
                     msg.AppendFormat("Cannot start a file transfer using this file name since file name match failed: {0}.", FileName);
-                    chsc = DownloadErrorCode.DEC_FILE_NAME_MISS_MATCH;
+                    chsc = DownloadErrorCode.FileNameNotMatched;
                 }
             }
 
@@ -1245,7 +1243,7 @@ namespace LCService.ControlMgr
             // A name can repeat within a batch; when the first match is no longer idle, the second
             // match is used instead. A third or later duplicate is never chosen, and if there is
             // no second match the request is refused.
-            if (file.Stage != TransferStage.STAGE_IDLE)
+            if (file.Stage != TransferStage.STAGE_WAITTING)
             {
                 if (result.Count() > 1)
                     file = result.ElementAt(1);

@@ -87,14 +87,14 @@ namespace LCService.ControlMgr
 
         private async void NetworkInformation_NetworkStatusChanged(object sender)
         {
-            WcfService.NotificationChannel.SharedInstance.PushMessage(new LCService.Wcf.Contract.CallbackMessage(LCService.Wcf.Contract.CallbackMessageType.NetworkStatus, new LCService.Wcf.Contract.NetworkConnectionStatus(System.Net.NetworkInformation.NetworkInterface.GetIsNetworkAvailable())));
+            WcfService.NotificationChannel.SharedInstance.PushMessage(new LCService.Wcf.Contract.CallbackMessage(LCService.Wcf.Contract.CallbackMessageType.NetworkChanged, new LCService.Wcf.Contract.NetworkConnectionStatus(System.Net.NetworkInformation.NetworkInterface.GetIsNetworkAvailable())));
 
             if ((this as ServiceEngine).GetConnectionStatus().Connected)
             {
                 if (!IsSameNetwork(new Uri(CoreLib.SettingConfigure.SettingConf.LastPairedDevice).Host))
                 {
                     LCService.Wcf.Contract.SimpleLogger.LogInfo("Close connection since network we are using disconnected..");
-                    WcfService.NotificationChannel.SharedInstance.PushMessage(new LCService.Wcf.Contract.CallbackMessage(LCService.Wcf.Contract.CallbackMessageType.ConnectionStatus, new LCService.Wcf.Contract.ConnectionStatus(false)));
+                    WcfService.NotificationChannel.SharedInstance.PushMessage(new LCService.Wcf.Contract.CallbackMessage(LCService.Wcf.Contract.CallbackMessageType.ConnectionStatusChanged, new LCService.Wcf.Contract.ConnectionStatus(false)));
                     DlnaEngine.SelectedDevice.Disconnect();
                 }
             }
@@ -144,7 +144,7 @@ namespace LCService.ControlMgr
                             
                             SettingConfigure.SettingConf.LastPairedUser = CoreLib.SettingConfigure._currentUserName;
 
-                            LCService.WcfService.NotificationChannel.SharedInstance.IbNotifyer = IbNotifyService.GetService(_currentUserAppData + System.IO.Path.DirectorySeparatorChar + @"Northwind\InfoBoard\IBIF\CNCT_NOTIFY.bin");
+                            LCService.WcfService.NotificationChannel.SharedInstance.IbNotifyer = IbNotifyService.GetService(new StringBuilder().AppendFormat(@"C:\Users\{0}\AppData\Local\Contoso\InfoBoard\IBIF\CNCT_NOTIFY.bin", SettingConfigure.SettingConf.LastPairedUser).ToString());
                             SettingConfigure.SettingConf.bQRCodePairing = true;
 
                             if (!string.IsNullOrWhiteSpace(_previousPairedUser) && !_previousPairedUser.Equals(CoreLib.SettingConfigure._currentUserName))
@@ -153,7 +153,7 @@ namespace LCService.ControlMgr
                             }
                             _previousPairedUser = CoreLib.SettingConfigure._currentUserName;
 
-                            WcfService.NotificationChannel.SharedInstance.PushMessage(new LCService.Wcf.Contract.CallbackMessage(LCService.Wcf.Contract.CallbackMessageType.PairStatus, new LCService.Wcf.Contract.PairStatus(true)));
+                            WcfService.NotificationChannel.SharedInstance.PushMessage(new LCService.Wcf.Contract.CallbackMessage(LCService.Wcf.Contract.CallbackMessageType.PairStatusChanged, new LCService.Wcf.Contract.PairStatus(true)));
 
                             LCService.Wcf.Contract.SimpleLogger.LogInfo(new StringBuilder().AppendFormat("Pair ok with device: {0}.", strUri));
                         }
@@ -293,7 +293,7 @@ namespace LCService.ControlMgr
 
                         BatchTransferrer.SharedInstance.InitClient(new Uri(strUri).Port, new Uri(strUri).Host);
                         // Tell the client we are connected.
-                        WcfService.NotificationChannel.SharedInstance.PushMessage(new LCService.Wcf.Contract.CallbackMessage(LCService.Wcf.Contract.CallbackMessageType.ConnectionStatus, new LCService.Wcf.Contract.ConnectionStatus(true)));
+                        WcfService.NotificationChannel.SharedInstance.PushMessage(new LCService.Wcf.Contract.CallbackMessage(LCService.Wcf.Contract.CallbackMessageType.ConnectionStatusChanged, new LCService.Wcf.Contract.ConnectionStatus(true)));
                         LCService.Wcf.Contract.SimpleLogger.LogInfo(new StringBuilder().AppendFormat("Connceted with device: {0}.", SettingConfigure.SettingConf.LastPairedDevModleName));
                     }
                     return true;

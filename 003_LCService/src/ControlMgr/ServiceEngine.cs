@@ -159,7 +159,7 @@ namespace LCService.ControlMgr
                     if (first.Value != int.MaxValue)
                     {
                         SimpleLogger.LogInfo("Send clipboard event to client: " + info.ClipboardString);
-                        NotificationChannel.SharedInstance.PushMessage(new CallbackMessage(CallbackMessageType.ClipboardState,
+                        NotificationChannel.SharedInstance.PushMessage(new CallbackMessage(CallbackMessageType.ClipboardStringAdded,
                                 new ClipboardItem(first.Key, info.ClipboardString)));
                     }
                     else
@@ -176,7 +176,7 @@ namespace LCService.ControlMgr
             if (!String.IsNullOrWhiteSpace(info.UserName))
             {
                 SettingConfigure._currentUserName = info.UserName;
-                NotificationChannel.SharedInstance.PushMessage(new CallbackMessage(CallbackMessageType.UserNameChanged));
+                NotificationChannel.SharedInstance.PushMessage(new CallbackMessage(CallbackMessageType.ActiveUserChanged));
             }
 
             if (!String.IsNullOrWhiteSpace(info.MyPictures))
@@ -426,8 +426,8 @@ namespace LCService.ControlMgr
 
         private void HandleMobileBackground(SessionEventArgs args)
         {
-            MobileBackgroundType type = args.EventType == TransferPhotoVideoResult.MobileBackgroundOpen ? MobileBackgroundType.Video : MobileBackgroundType.Image;
-            CallbackMessage message = new CallbackMessage(CallbackMessageType.MobileBackgroundChanged, type);
+            MobileBackgroundType type = args.EventType == TransferPhotoVideoResult.MobileBackgroundOpen ? MobileBackgroundType.GoBackground : MobileBackgroundType.BackgroundDisconnected;
+            CallbackMessage message = new CallbackMessage(CallbackMessageType.MobileGoBackground, type);
             NotificationChannel.SharedInstance.PushMessage(message);
         }
 
@@ -440,7 +440,7 @@ namespace LCService.ControlMgr
         {
             ClipboardItemType type = (ClipboardItemType)(mtItem.Transfertype - TransferPhotoVideoResult.SendMagicString_Result - 1);
             ClipboardItem item = new ClipboardItem(type, mtItem.Content);
-            CallbackMessage message = new CallbackMessage(CallbackMessageType.ReceiveClipboardString, item);
+            CallbackMessage message = new CallbackMessage(CallbackMessageType.MagicTextReceived, item);
             NotificationChannel.SharedInstance.PushMessage(message);
         }
     }

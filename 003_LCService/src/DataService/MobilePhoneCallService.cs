@@ -1,5 +1,4 @@
 using CoreLib;
-using CoreLib.DlnaControl;
 using LCService.WcfService;
 using Gallaria.DLNAWinRT;
 using System;

@@ -25,6 +25,7 @@ namespace LCService.DataService
         {
             if (!_initlized)
                 DlnaEngine.SelectedDevice.OnSessionEvent += Engine_OnSessionEvent;
+            _initlized = true;
         }
 
         protected static async Task<TResult> ConditionalRun<TResult>(Func<Windows.Foundation.IAsyncOperation<TResult>> f)

@@ -118,13 +118,13 @@ namespace LCService.WcfService
             }
             BatchInfo bInfo = new BatchInfo
             {
-                BatchType = TransferType.ToGo,
+                BatchType = TransferType.Upload,
                 OpendFiles = files,
-                Stage = TransferStage.Request,
+                Stage = TransferStage.STAGE_WAITTING,
             };
 
             NotificationChannel.SharedInstance.PushMessage(
-                    new CallbackMessage(CallbackMessageType.OpenFileArrived, bInfo));
+                    new CallbackMessage(CallbackMessageType.TransferStatusChanged, bInfo));
         }
 
         public MobileInfo GetLastPairedDeviceInfo()
@@ -389,7 +389,7 @@ namespace LCService.WcfService
 
             if (!ev.WaitOne(NotificationChannel.timeout) && callbackMsg == null)
             {//timeout happens.
-                callbackMsg = new CallbackMessage(CallbackMessageType.NoMessageTimeOut);
+                callbackMsg = new CallbackMessage(CallbackMessageType.HeartBeat);
                 callbackMsg.MsgCount = NotificationChannel.SharedInstance.MsgCount;
             }
             NotificationChannel.SharedInstance.UnregisterJsClient(msgid);

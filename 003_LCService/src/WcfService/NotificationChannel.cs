@@ -110,22 +110,22 @@ namespace LCService.WcfService
         }
 
         /// <summary>
-        /// Only fatal setup errors, info messages, completed download batches (when enabled),
+        /// Only the phone's background notices, completed download batches (when enabled),
         /// clipboard messages (when enabled) and call events 200/300 reach the popup and the
         /// notification file.
         /// </summary>
         private void ApplyExMsg(CallbackMessage msg)
         {
             // 启动通知窗口
-            if (msg.MessageType == CallbackMessageType.DlnaSetupFatalError
-                || msg.MessageType == CallbackMessageType.InfoMessage
+            if (msg.MessageType == CallbackMessageType.MobileGoBackground
                 || (SettingConfigure.SettingConf.FileTransferNotificationEnabled
-                    && msg.MessageType == CallbackMessageType.FileTransferStatusChanged
+                    && msg.MessageType == CallbackMessageType.TransferStatusChanged
                     && msg.MessageArgs.GroupTransferStatus.BatchType == TransferType.Download
-                    && msg.MessageArgs.GroupTransferStatus.Stage == TransferStage.Completed)
+                    && msg.MessageArgs.GroupTransferStatus.Stage == TransferStage.STAGE_COMPLETED)
                 || (SettingConfigure.SettingConf.ClipboardTransferNotificationEnabled
-                    && msg.MessageType == CallbackMessageType.ClipboardMessage)
-                || (msg.MessageType == CallbackMessageType.CallEventMessage
+                    && (msg.MessageType == CallbackMessageType.ClipboardStringAdded
+                    || msg.MessageType == CallbackMessageType.MagicTextReceived))
+                || (msg.MessageType == CallbackMessageType.DlnaMessage
                     && (msg.DlnaMessage.EventType == 200
                     || msg.DlnaMessage.EventType == 300))
                 )
@@ -168,11 +168,11 @@ namespace LCService.WcfService
                             SettingConfigure.SettingConf.LastPairedUser).ToString()
                             );
                     }
-                    if (msg.MessageType == CallbackMessageType.FileTransferStatusChanged)
+                    if (msg.MessageType == CallbackMessageType.TransferStatusChanged)
                     {
                         // A completed batch in which no file completed is left out of the
                         // notification file.
-                        if (msg.MessageArgs.GroupTransferStatus.Files.Where(f => f.Stage == TransferStage.Completed).Count() > 0)
+                        if (msg.MessageArgs.GroupTransferStatus.Files.Where(f => f.Stage == TransferStage.STAGE_COMPLETED).Count() > 0)
                         {
                             IbNotifyer.AddNotify(msg);
                         }
@@ -181,9 +181,10 @@ namespace LCService.WcfService
                             SimpleLogger.LogInfo("Download batch completely failed, ignore while write ib notification.");
                         }
                     }
-                    else if (msg.MessageType == CallbackMessageType.ClipboardMessage || 
-                        msg.MessageType == CallbackMessageType.InfoMessage ||
-                        msg.MessageType == CallbackMessageType.CallEventMessage)
+                    else if (msg.MessageType == CallbackMessageType.ClipboardStringAdded ||
+                        msg.MessageType == CallbackMessageType.MagicTextReceived ||
+                        msg.MessageType == CallbackMessageType.MobileGoBackground ||
+                        msg.MessageType == CallbackMessageType.DlnaMessage)
                     {
                         // NOTHING
                         // note: 片段内容的通知不能加入消息中心
@@ -278,7 +279,7 @@ namespace LCService.WcfService
                 // the lock.
                 var Keys = this.dctJsClient.Keys.ToArray();
                 SimpleLogger.LogInfo("callback client count: " + Keys.Count() + ", msg type: " + msg.MessageType);
-                if (msg.MessageType == CallbackMessageType.CallEventMessage)
+                if (msg.MessageType == CallbackMessageType.DlnaMessage)
                 {
                     SimpleLogger.LogInfo("dlna msg type: " + msg.DlnaMessage.EventType);
                 }
