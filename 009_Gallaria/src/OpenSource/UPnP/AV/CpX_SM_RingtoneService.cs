@@ -141,7 +141,7 @@ namespace OpenSource.UPnP.AV
 	/// </summary>
 	public void SetUnspecifiedValue(string EnumType, string val)
 	{
-		string key = OpenSource.Utilities.Utils.GetCurrentThreadId().ToString() + ":" + EnumType;
+		string key = Utils.GetCurrentThreadId().ToString() + ":" + EnumType;
 		UnspecifiedTable[key] = val;
 	}
 
@@ -150,7 +150,7 @@ namespace OpenSource.UPnP.AV
 	/// </summary>
 	public string GetUnspecifiedValue(string EnumType)
 	{
-		string key = OpenSource.Utilities.Utils.GetCurrentThreadId().ToString() + ":" + EnumType;
+		string key = Utils.GetCurrentThreadId().ToString() + ":" + EnumType;
 		if (UnspecifiedTable.ContainsKey(key) == false)
 		{
 			return "";

@@ -255,7 +255,7 @@ namespace OpenSource.UPnP.AV
 		/// </summary>
 		public void SetUnspecifiedValue(string EnumType, string val)
 		{
-			string ThreadId = OpenSource.Utilities.Utils.GetCurrentThreadId().ToString();
+			string ThreadId = Utils.GetCurrentThreadId().ToString();
 			string key = ThreadId + ":" + EnumType;
 			UnspecifiedTable[key] = val;
 		}
@@ -265,7 +265,7 @@ namespace OpenSource.UPnP.AV
 		/// </summary>
 		public string GetUnspecifiedValue(string EnumType)
 		{
-			string ThreadId = OpenSource.Utilities.Utils.GetCurrentThreadId().ToString();
+			string ThreadId = Utils.GetCurrentThreadId().ToString();
 			string key = ThreadId + ":" + EnumType;
 			if (!UnspecifiedTable.ContainsKey(key)) return "";
 			return UnspecifiedTable[key];
