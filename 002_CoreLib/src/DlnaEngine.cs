@@ -258,6 +258,9 @@ namespace CoreLib
             init = true;
             try
             {
+                // Reads log-setting.xml, as the DLNA library starts its own logger; without the
+                // file logging stays off.
+                EventLogger.Init();
                 try
                 {
                     dlnaContainerIDConstants.InitConstants();
