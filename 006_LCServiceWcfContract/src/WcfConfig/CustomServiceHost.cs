@@ -105,9 +105,8 @@ namespace LCService.Wcf.Contract.WcfConfig
         /// </summary>
         protected void CreateDescription()
         {
-            // Looks up the config entry by service type name first, then by matching the first
-            // endpoint's contract. That fallback reads the first endpoint of both the config entry
-            // and Description, so each needs at least one.
+            // Looks up the config entry by service type name first, then by matching its first
+            // endpoint's contract with the contract type, so each config entry needs an endpoint.
             ServiceElement selectedService = null;
             //通过配置文件中的服务名进行查找，如果没找到服务则通过Endpoint中的contact名称进行查找
             foreach (ServiceElement se in _serviceConfig.Services.Services)
@@ -122,7 +121,7 @@ namespace LCService.Wcf.Contract.WcfConfig
             {
                 foreach (ServiceElement se in _serviceConfig.Services.Services)
                 {
-                    if (se.Endpoints[0].Contract == Description.Endpoints[0].Contract.ConfigurationName)
+                    if (se.Endpoints[0].Contract == contractType.FullName)
                     {
                         selectedService = se;
                         break;
