@@ -44,6 +44,24 @@ namespace MelraNix
     /// <summary>
     /// Returns Task&lt;object&gt; so the caller can await whatever result the UI produces.
     /// </summary>
+    public enum ContactDetailSearchErr
+    {
+        NO_ERR = 0
+    }
+
+    public enum dlna_error_codes_t
+    {
+        SUCCESS = 0
+    }
+
+    /// <summary>
+    /// UPnP error codes the phone returns in UpnpError.ErrorCode (the busy value is assumed).
+    /// </summary>
+    public enum UpnpErrorCode
+    {
+        ERROR2_DeviceIsBusy = 702
+    }
+
     public delegate Task<object> UICallBack(object sender);
 
     public delegate void SvcInterfaceError(Exception ex);

@@ -119,7 +119,7 @@ namespace MelraNix
             UpdateBatchState(DependItem);
             InitItemsEvent();
             string Filename = base.Files[0].FileName;
-            if( this.BatchType == TransferType.Down)
+            if( this.BatchType == TransferType.Download)
             {
                 Filename = System.IO.Path.Combine(this.SavePath, base.Files[0].FileName);
             }
@@ -137,19 +137,19 @@ namespace MelraNix
                 Utils.CloneSameNamedProperty(this.DependItem, this);
 
                 var loc = "";
-                if (this.ContentType == TransferItemContentType.Video)
+                if (this.ContentType == TransferItemContentType.Type_Video)
                 {
                     loc = MainWindow.GetResourceString("NVideo");
                 }
-                else if (this.ContentType == TransferItemContentType.Picture)
+                else if (this.ContentType == TransferItemContentType.Type_Photo)
                 {
                     loc = MainWindow.GetResourceString("NPic");
                 }
-                else if (this.ContentType == TransferItemContentType.Audio)
+                else if (this.ContentType == TransferItemContentType.Type_Music)
                 {
                     loc = MainWindow.GetResourceString("NMusic");
                 }
-                else if (this.ContentType == TransferItemContentType.Document)
+                else if (this.ContentType == TransferItemContentType.Type_Doc)
                 {
                     loc = MainWindow.GetResourceString("NDocument");
                 }
@@ -159,24 +159,24 @@ namespace MelraNix
 
                 // Timeout at batch level still lists per-file timeouts; with none, the batch
                 // counts as Success.
-                if (this.Stage == TransferStage.Complete || this.Stage == TransferStage.Timeout)
+                if (this.Stage == TransferStage.STAGE_COMPLETED || this.Stage == TransferStage.STAGE_FAILED)
                 {
-                    FailedFiles = DependItem.Files.ToList().Where(fi => fi.Stage == TransferStage.Timeout).ToList();
+                    FailedFiles = DependItem.Files.ToList().Where(fi => fi.Stage == TransferStage.STAGE_FAILED).ToList();
                     CurBatchState = FailedFiles.Count > 0 ? BatchState.Fail : BatchState.Success;
                     loc = "";
-                    if (this.ContentType == TransferItemContentType.Video)
+                    if (this.ContentType == TransferItemContentType.Type_Video)
                     {
                         loc = MainWindow.GetResourceString("NVideoFailed");
                     }
-                    else if (this.ContentType == TransferItemContentType.Picture)
+                    else if (this.ContentType == TransferItemContentType.Type_Photo)
                     {
                         loc = MainWindow.GetResourceString("NPicFailed");
                     }
-                    else if (this.ContentType == TransferItemContentType.Audio)
+                    else if (this.ContentType == TransferItemContentType.Type_Music)
                     {
                         loc = MainWindow.GetResourceString("NMusicFailed");
                     }
-                    else if (this.ContentType == TransferItemContentType.Document)
+                    else if (this.ContentType == TransferItemContentType.Type_Doc)
                     {
                         loc = MainWindow.GetResourceString("NDocumentFailed");
                     }

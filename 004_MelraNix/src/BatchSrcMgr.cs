@@ -87,12 +87,12 @@ namespace MelraNix
         {
             List<BatchItemInfo> items = batch.Files
                                             .ToList()
-                                            .Where(fi => fi.Stage == TransferStage.StageSuccess)
+                                            .Where(fi => fi.Stage == TransferStage.STAGE_COMPLETED)
                                             .ToList();
 
             if (TransferType.TransferBackup == batch.BatchType)
             {
-                if (   TransferStage.StageInProgress != batch.Stage
+                if (   TransferStage.STAGE_TRANSFERRING != batch.Stage
                    || 0 < items.Count)
                 {
                     return false;

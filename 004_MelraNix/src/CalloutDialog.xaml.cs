@@ -1,5 +1,4 @@
 using CoreLib;
-using MelraNix.SessionMsg;
 using LCService.Wcf.Contract;
 using Gallaria.DLNAWinRT;
 using System;
@@ -216,9 +215,9 @@ namespace MelraNix
                     var status = (DataServiceError)resp.StatusCode;
                     switch (status)
                     {
-                        case DataServiceError.DataServiceErrorIMCallTemporarilyUnavailable:
+                        case DataServiceError.ConnectionRequired:
                             break;
-                        case DataServiceError.DataServiceErrorMobileDeviceBusy:
+                        case DataServiceError.UpnpError:
                             // A busy-device UPnP error closes silently; any other error under this
                             // status is reported as the SIM card being unavailable.
                             if (Utils.ParserErrorResponse<UpnpError>(resp).ErrorCode == (int)UpnpErrorCode.ERROR2_DeviceIsBusy)
@@ -230,7 +229,7 @@ namespace MelraNix
                                 MessageDilaog.ShowDialogEx(this, "", MainWindow.GetResourceString("SIMCardNotAvailable"), "SIMCardNotAvailable", 150);
                                 break;
                             }
-                        case DataServiceError.DataServiceErrorThirdPartyOnline:
+                        case DataServiceError.Unknown:
                             Utils.ParserErrorResponse<string>(resp);
                             break;
                     }
@@ -419,7 +418,7 @@ namespace MelraNix
                 // is raised and the dialog closes at once.
                 if (DlnaPhoneState.PhoneState == 9)
                 {
-                    SMSMgr.TheOnly.SendTypedSessionEvent((int)SessionEventCode.EntityCloseMainWindowCustomized);
+                    SMSMgr.TheOnly.SendTypedSessionEvent(SessionEventArgs.EVENT_TYPE_CANCEL_PHONE_CALL);
                     btn.IsEnabled = true;
                     this.Close();
                     return;
@@ -499,7 +498,7 @@ namespace MelraNix
             if (DlnaPhoneState == null)
             {
                 // Only used when no state was ever polled; the result is stored, not shown.
-                var state = await CoreLib.DlnaEngine.SelectedDevice.PhoneCallService.GetPhoneState();
+                var state = await this.proxy.GetPhoneState();
                 this.DlnaPhoneState = state;
             }
            

@@ -18,6 +18,11 @@ namespace MelraNix
         // 当每次获取数据比较多，需要分批获取时，每批获取的数量
         public static int DataSeperateGettingPerAmount = 100;
 
+        // changeFlag of UpdateLocalCallLogDataAfterContactChange / UpdateLocalSMSDataAfterContactChange
+        public const int CONTACT_UPDATE_FLAG_ADD = 1;
+        public const int CONTACT_UPDATE_FLAG_DELETE = 2;
+        public const int CONTACT_UPDATE_FLAG_EDIT = 3;
+
         public Constant() { }
     }
 }

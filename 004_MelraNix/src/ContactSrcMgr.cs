@@ -1,7 +1,6 @@
 using AppResouceLibrary;
 using CoreLib;
 using CoreLib.Common;
-using CoreLib.logic;
 using LCService.Wcf.Contract;
 using Gallaria.DLNAWinRT;
 using System;

@@ -169,7 +169,7 @@ namespace MelraNix
                         {
                             return ret;
                         }
-                        if (log.Type == Gallaria.DLNAWinRT.CALL_TYPE.MISSED_TYPE)
+                        if (log.Type == Gallaria.DLNAWinRT.CALL_TYPE.CALL_TYPE_MISSED)
                         {
                             ret = MainWindow.GetResourceString("Missed");
                         }
@@ -213,7 +213,7 @@ namespace MelraNix
                 {
                     if (value is Gallaria.DLNAWinRT.CALL_TYPE)
                     {
-                        return (Gallaria.DLNAWinRT.CALL_TYPE)value == Gallaria.DLNAWinRT.CALL_TYPE.OUTGOING_TYPE ? System.Windows.Visibility.Visible : System.Windows.Visibility.Collapsed;
+                        return (Gallaria.DLNAWinRT.CALL_TYPE)value == Gallaria.DLNAWinRT.CALL_TYPE.CALL_TYPE_OUTGOING ? System.Windows.Visibility.Visible : System.Windows.Visibility.Collapsed;
                     }
                     else
                     {
@@ -224,7 +224,7 @@ namespace MelraNix
                 {
                     if (value is Gallaria.DLNAWinRT.CALL_TYPE)
                     {
-                        return (Gallaria.DLNAWinRT.CALL_TYPE)value == Gallaria.DLNAWinRT.CALL_TYPE.MISSED_TYPE ? System.Windows.Visibility.Visible : System.Windows.Visibility.Collapsed;
+                        return (Gallaria.DLNAWinRT.CALL_TYPE)value == Gallaria.DLNAWinRT.CALL_TYPE.CALL_TYPE_MISSED ? System.Windows.Visibility.Visible : System.Windows.Visibility.Collapsed;
                     }
                     else
                     {

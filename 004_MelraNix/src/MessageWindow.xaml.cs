@@ -172,7 +172,7 @@ namespace MelraNix
                         }
                     }
                     MessageWnd.tbName.Text = info.Name;
-                    page = new MsgConversationPage(SMSMgr.TheOnly.NewMessageGroup(info));
+                    page = new MsgConversationPage(SMSMgr.TheOnly.NewMessageGroup(info), info);
                 }
                 else
                 {

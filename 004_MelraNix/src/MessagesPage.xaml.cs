@@ -1,7 +1,4 @@
 using CoreLib;
-using LCService.Connect.Contract.Data.Enums;
-using LCService.Connect.Contract.Event;
-using LCService.Connect.Contract.Shared;
 using System;
 using System.Linq;
 using System.ServiceModel;

@@ -78,14 +78,14 @@ namespace MelraNix
                     {
                         // Only WebUp counts as upload; any other transfer type collapses the
                         // upload marker.
-                        return (LCService.Wcf.Contract.TransferType)value == LCService.Wcf.Contract.TransferType.WebUp ? System.Windows.Visibility.Visible : System.Windows.Visibility.Collapsed;
+                        return (LCService.Wcf.Contract.TransferType)value == LCService.Wcf.Contract.TransferType.Upload ? System.Windows.Visibility.Visible : System.Windows.Visibility.Collapsed;
                     }
                 }
                 else if (para == "DownloadVisible")
                 {
                     if (value is LCService.Wcf.Contract.TransferType)
                     {
-                        return (LCService.Wcf.Contract.TransferType)value == LCService.Wcf.Contract.TransferType.Down ? System.Windows.Visibility.Visible : System.Windows.Visibility.Collapsed;
+                        return (LCService.Wcf.Contract.TransferType)value == LCService.Wcf.Contract.TransferType.Download ? System.Windows.Visibility.Visible : System.Windows.Visibility.Collapsed;
                     }
                 }
             }

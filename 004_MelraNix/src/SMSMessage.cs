@@ -20,8 +20,8 @@ namespace MelraNix
             _timeStamp = smsMessageRT.Date.ToLocalTime();
             _content = smsMessageRT.Body;
             // Inbound only for INBOX_TYPE; every other type, failed included, counts as outgoing.
-            _isInMessage = smsMessageRT.Type == MESSAGE_TYPE.INBOX_TYPE;
-            _isFailedMessage = smsMessageRT.Type == MESSAGE_TYPE.FAILED_TYPE;
+            _isInMessage = smsMessageRT.Type == MESSAGE_TYPE.INBOX;
+            _isFailedMessage = smsMessageRT.Type == MESSAGE_TYPE.FAILED;
             _address = smsMessageRT.Address;
         }
         /// <summary>

@@ -78,7 +78,7 @@ namespace MelraNix
                 {
                     switch (msg.MessageType)
                     {
-                        case CallbackMessageType.PairStatus:
+                        case CallbackMessageType.PairStatusChanged:
                             if (!msg.MessageArgs.PairStatus.Paired)
                             {
                                 MainWnd.OnPairConnectStatueChanged(false, false);
@@ -89,28 +89,28 @@ namespace MelraNix
                                 BatchSrcMgr.SharedInstance.ReLoadBatchViewSrc();
                             }
                             break;
-                        case CallbackMessageType.DeviceDisconnected:
-                            MainWnd.OnPairConnectStatueChanged(false, false);
+                        case CallbackMessageType.ConnectionStatusChanged:
+                            MainWnd.OnPairConnectStatueChanged(true, msg.MessageArgs.ConnectionStatus.Connected);
                             break;
-                        case CallbackMessageType.BatchStatus:
+                        case CallbackMessageType.TransferStatusChanged:
                             BatchSrcMgr.SharedInstance.UpdateBatchView(msg);
                             break;
-                        case CallbackMessageType.DevieInfoUpdated:
+                        case CallbackMessageType.ActiveUserChanged:
                             MainWnd.CheckCurrentUser();
                             break;
                         /***************************************/
                         /** DLNA message handle                */
-                        case CallbackMessageType.DLNA:
+                        case CallbackMessageType.DlnaMessage:
                             if (null == msg.DlnaMessage) { break; }
 
                             switch (msg.DlnaMessage.EventType)
                             {
-                                case DlnaEventType.IncomingMessage:
+                                case SessionEventArgs.PC_EVENT_TYPE_APP_NOTIFICATION:
                                     break;
-                                case DlnaEventType.ContactChanged:
+                                case SessionEventArgs.EVENT_TYPE_CONTACT_CHANGED:
                                     ContactSrcMgr.TheOnly.SetContactDataDirtyFlags();
                                     break;
-                                case DlnaEventType.SmsIncomingNotify:
+                                case SessionEventArgs.EVENT_TYPE_SMS_RECEIVED:
                                     // Text message events are ignored while paired with iOS;
                                     // IsPairedWithIOS must have a value here or Value throws.
                                     if (MainWindow.IsPairedWithIOS.Value)
@@ -126,12 +126,12 @@ namespace MelraNix
                                     }
                                         SMSMgr.TheOnly.SMSIncomingMessage(smsMessage, MsgConversationPage.CurDisPlayGrpUniqueId);
                                     break;
-                                case DlnaEventType.SmsSendResultNotify:
+                                case SessionEventArgs.EVENT_TYPE_SMS_SENT:
                                     if (MainWindow.IsPairedWithIOS.Value)
                                         break;
                                     SMSMgr.TheOnly.GroupMessagesUpdateAfterSentAsync(msg.DlnaMessage.EventArgs);
                                     break;
-                                case DlnaEventType.ConversationChanged:
+                                case SessionEventArgs.EVENT_TYPE_CONVERSATION_CHANGED:
                                     // The dirty flag is set before the iOS check, so data is
                                     // marked stale on both platforms and only the view refresh is
                                     // skipped.
@@ -140,7 +140,7 @@ namespace MelraNix
                                         break;
                                     MessageWindow.UpdateCurConversation();
                                     break;
-                                case DlnaEventType.MessageChangedNotify:
+                                case SessionEventArgs.EVENT_TYPE_SMS_CHANGED:
                                     foreach (var item in SMSMgr.TheOnly.MessageGroups)
                                     {
                                         // Every group is marked stale so messages are reloaded on
@@ -151,7 +151,7 @@ namespace MelraNix
                                         break;
                                     MessageWindow.UpdateCurConversation();
                                     break;
-                                case DlnaEventType.PhoneCallChangedNotify:
+                                case SessionEventArgs.EVENT_TYPE_CALL_LOG_CHANGED:
                                     // Call log is marked stale on both platforms; only the UI
                                     // update is limited to non-iOS.
                                     CallLogsSrcMgr.TheOnly.IsDataDirty = true;
@@ -159,7 +159,7 @@ namespace MelraNix
                                         break;
                                     MainWnd.UpdateRelatedInfoAfterPhoneCall(true);
                                     break;
-                                case DlnaEventType.PhoneStatusChanged:
+                                case SessionEventArgs.EVENT_TYPE_PHONE_STATE:
                                     if (MainWindow.IsPairedWithIOS.Value)
                                         break;
                                     if (msg.DlnaMessage.EventArgs is DlnaPhoneStateRT)

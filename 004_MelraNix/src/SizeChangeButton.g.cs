@@ -20,7 +20,7 @@ namespace MelraNix {
     /// <summary>
     /// SizeChangeButton
     /// </summary>
-    public partial class SizeChangeButton : System.Windows.Controls.Button, System.Windows.Markup.IComponentConnector {
+    public partial class SizeChangeButton : System.Windows.Controls.Button {
         
         public static readonly System.Windows.DependencyProperty DataProperty =
             System.Windows.DependencyProperty.RegisterAttached("Data", typeof(System.Windows.Media.Geometry), typeof(SizeChangeButton), new System.Windows.PropertyMetadata(null));
@@ -46,8 +46,6 @@ namespace MelraNix {
         public double InitHeight;
         
         public System.Windows.Thickness InitMargin;
-        
-        private bool _contentLoaded;
         
         public System.Windows.Media.Geometry Data {
             get { return (System.Windows.Media.Geometry)GetValue(DataProperty); }
@@ -126,28 +124,6 @@ namespace MelraNix {
                 this.FontSize = InitFontSize;
             }
             base.OnMouseUp(e);
-        }
-        
-        /// <summary>
-        /// InitializeComponent
-        /// </summary>
-        [System.Diagnostics.DebuggerNonUserCodeAttribute()]
-        [System.CodeDom.Compiler.GeneratedCodeAttribute("PresentationBuildTasks", "4.0.0.0")]
-        public void InitializeComponent() {
-            if (_contentLoaded) {
-                return;
-            }
-            _contentLoaded = true;
-            System.Uri resourceLocater = new System.Uri("/InfoBoardCONNECT;component/control/sizechangebutton.xaml", System.UriKind.Relative);
-            
-            System.Windows.Application.LoadComponent(this, resourceLocater);
-        }
-        
-        [System.Diagnostics.DebuggerNonUserCodeAttribute()]
-        [System.CodeDom.Compiler.GeneratedCodeAttribute("PresentationBuildTasks", "4.0.0.0")]
-        [System.ComponentModel.EditorBrowsableAttribute(System.ComponentModel.EditorBrowsableState.Never)]
-        void System.Windows.Markup.IComponentConnector.Connect(int connectionId, object target) {
-            this._contentLoaded = true;
         }
     }
 }

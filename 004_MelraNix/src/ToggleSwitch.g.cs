@@ -22,7 +22,7 @@ namespace MelraNix {
     /// </summary>
     [System.Windows.TemplatePart(Name = "prg", Type = typeof(System.Windows.Controls.ProgressBar))]
     [System.Windows.TemplatePart(Name = "thumb", Type = typeof(System.Windows.Controls.Primitives.Thumb))]
-    public partial class ToggleSwitch : System.Windows.Controls.Button, System.Windows.Markup.IComponentConnector {
+    public partial class ToggleSwitch : System.Windows.Controls.Button {
         
         public static readonly System.Windows.DependencyProperty OnContentProperty =
             System.Windows.DependencyProperty.RegisterAttached("OnContent", typeof(string), typeof(ToggleSwitch), new System.Windows.PropertyMetadata("On"));
@@ -45,8 +45,6 @@ namespace MelraNix {
         private bool bDragging;
         
         private bool IsUILoaded;
-        
-        private bool _contentLoaded;
         
         public event RoutedEventHandler Toggled;
         
@@ -146,28 +144,6 @@ namespace MelraNix {
                 }
             }
             base.OnPropertyChanged(e);
-        }
-        
-        /// <summary>
-        /// InitializeComponent
-        /// </summary>
-        [System.Diagnostics.DebuggerNonUserCodeAttribute()]
-        [System.CodeDom.Compiler.GeneratedCodeAttribute("PresentationBuildTasks", "4.0.0.0")]
-        public void InitializeComponent() {
-            if (_contentLoaded) {
-                return;
-            }
-            _contentLoaded = true;
-            System.Uri resourceLocater = new System.Uri("/InfoBoardCONNECT;component/control/toggleswitch.xaml", System.UriKind.Relative);
-            
-            System.Windows.Application.LoadComponent(this, resourceLocater);
-        }
-        
-        [System.Diagnostics.DebuggerNonUserCodeAttribute()]
-        [System.CodeDom.Compiler.GeneratedCodeAttribute("PresentationBuildTasks", "4.0.0.0")]
-        [System.ComponentModel.EditorBrowsableAttribute(System.ComponentModel.EditorBrowsableState.Never)]
-        void System.Windows.Markup.IComponentConnector.Connect(int connectionId, object target) {
-            this._contentLoaded = true;
         }
     }
 }

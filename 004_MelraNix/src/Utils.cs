@@ -21,7 +21,6 @@ using System.Windows.Media.Imaging;
 using Windows.Storage;
 using Windows.Storage.FileProperties;
 using Windows.Storage.Streams;
-using WUI;
 
 namespace MelraNix
 {
@@ -363,22 +362,22 @@ namespace MelraNix
         /// </summary>
         public static ImageSource GetDefaultThumbnail(TransferItemContentType type)
         {
-            if (type == TransferItemContentType.Movie)
+            if (type == TransferItemContentType.Type_Video)
             {
                 return new BitmapImage(new Uri(String.Format("pack://application:,,,/{0};component/Resource/Image/Default/default__video_thumb.png",
                     Assembly.GetExecutingAssembly().GetName().Name)));
             }
-            else if (type == TransferItemContentType.Photo)
+            else if (type == TransferItemContentType.Type_Photo)
             {
                 return new BitmapImage(new Uri(String.Format("pack://application:,,,/{0};component/Resource/Image/Default/default_photo_thumb.png",
                     Assembly.GetExecutingAssembly().GetName().Name)));
             }
-            else if (type == TransferItemContentType.Music)
+            else if (type == TransferItemContentType.Type_Music)
             {
                 return new BitmapImage(new Uri(String.Format("pack://application:,,,/{0};component/Resource/Image/Default/default_music_thumb.png",
                     Assembly.GetExecutingAssembly().GetName().Name)));
             }
-            else if (type == TransferItemContentType.Document)
+            else if (type == TransferItemContentType.Type_Doc)
             {
                 return new BitmapImage(new Uri(String.Format("pack://application:,,,/{0};component/Resource/Image/Default/default_doc_thumb.png",
                     Assembly.GetExecutingAssembly().GetName().Name)));
@@ -528,12 +527,12 @@ namespace MelraNix
             {
                 switch ((DataServiceError)((ex.InnerException as System.Net.WebException).Response as HttpWebResponse).StatusCode)
                 {
-                    case DataServiceError.BadRequest:
+                    case DataServiceError.ConnectionRequired:
                         break;
-                    case DataServiceError.UPnPError:
+                    case DataServiceError.UpnpError:
                         ret = (ulong)ParserErrorResponse<UpnpError>((ex.InnerException as System.Net.WebException).Response as HttpWebResponse).ErrorCode;
                         break;
-                    case DataServiceError.BadResponse:
+                    case DataServiceError.Unknown:
                         var v = ParserErrorResponse<string>((ex.InnerException as System.Net.WebException).Response as HttpWebResponse);
                         break;
                     default:

@@ -86,7 +86,7 @@ namespace MelraNix
                 {
                     // Received entries open their save folder. Other entries ask to cancel, resend
                     // or remove, depending on their state.
-                    if (bi.BatchType == TransferType.Receive)
+                    if (bi.BatchType == TransferType.Download)
                     {
                         if (string.IsNullOrEmpty(bi.SavePath))
                         {
@@ -130,7 +130,7 @@ namespace MelraNix
                         string title = "";
                         string msg = "";
                         bool isSrcContent = true;
-                        if (bi.CurBatchState == BatchState.Transferring)
+                        if (bi.CurBatchState == BatchState.UnderDo)
                         {
                             title = MainWindow.GetResourceString("CancelTransfer");
                             msg = MainWindow.GetResourceString("DoWantCancelTransfer");
@@ -149,25 +149,25 @@ namespace MelraNix
                             {
                                 errorCode = bii.UploadError;
                             }
-                            if (errorCode == UploadErrorCode.FileNeedAuth || errorCode == UploadErrorCode.OperationCanceled)
+                            if (errorCode == UploadErrorCode.CancelledFromMobile || errorCode == UploadErrorCode.CancelledFromPC)
                             {
                                 reason = MainWindow.GetResourceString("Cancellation");
                             }
-                            else if (errorCode == UploadErrorCode.InsufficientSpace || errorCode == UploadErrorCode.ExceedMaxFileCount)
+                            else if (errorCode == UploadErrorCode.DestinationSpaceNotEnough || errorCode == UploadErrorCode.DestinationStorageNotAvailable)
                             {
                                 reason = MainWindow.GetResourceString("DesStorageFull");
                             }
-                            else if (errorCode == UploadErrorCode.FileNotFound)
+                            else if (errorCode == UploadErrorCode.SourceNotAvailable)
                             {
                                 // FileNotFound is the only case that passes false to OptionDialog.
                                 isSrcContent = false;
                                 reason = MainWindow.GetResourceString("SrcContentMissing");
                             }
-                            else if (errorCode == UploadErrorCode.ReceiveDenied)
+                            else if (errorCode == UploadErrorCode.NoPermission)
                             {
                                 reason = MainWindow.GetResourceString("NoPermission");
                             }
-                            else if (errorCode == UploadErrorCode.OperationError)
+                            else if (errorCode == UploadErrorCode.Disconnected)
                             {
                                 reason = MainWindow.GetResourceString("NetworkError");
                             }
@@ -196,7 +196,7 @@ namespace MelraNix
                             {
                                 return;
                             }
-                            if (bi.CurBatchState == BatchState.Transferring)
+                            if (bi.CurBatchState == BatchState.UnderDo)
                             {
                                 // The cancel call runs on the thread pool so the WCF call does not
                                 // hold the UI thread.
@@ -211,7 +211,7 @@ namespace MelraNix
                                 {
                                     // Only files whose Stage is Fail are sent again, as new
                                     // batches. The failed entry itself stays in the list.
-                                    List<BatchInfo> tempBis = UploadDataMgr.PasteUploadBatchInfo(bi.Files.Where(fi => fi.Stage == TransferStage.Fail)
+                                    List<BatchInfo> tempBis = UploadDataMgr.PasteUploadBatchInfo(bi.Files.Where(fi => fi.Stage == TransferStage.STAGE_FAILED)
                                         .Select(bai => bai.FileName).ToList().ToList());
                                     // If none of the failed files can be packed into a batch any
                                     // more, the user is told, and nothing is sent.

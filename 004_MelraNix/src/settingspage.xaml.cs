@@ -108,12 +108,12 @@ namespace MelraNix
         {
             // The new state is sent to the service at once. If no service interface is available,
             // the change is not stored.
-            SaveSetting(SettingType.ClipboardTransfer, tglClipboardTransfer.IsChecked);
+            SaveSetting(SettingType.ClipboardTransferNotificationEnabled, tglClipboardTransfer.IsChecked);
         }
 
         private void TglDataTransfer_Toggled(object sender, RoutedEventArgs e)
         {
-            SaveSetting(SettingType.DataTransfer, tglDataTransfer.IsChecked);
+            SaveSetting(SettingType.FileTransferNotificationEnabled, tglDataTransfer.IsChecked);
         }
 
         private void BtnEditPhotoDLPath_Click(object sender, RoutedEventArgs e)
@@ -136,7 +136,7 @@ namespace MelraNix
                 if (CheckFolder(tmp))
                 {
                     tbPhotoDLPath.Text = PhotoDLPathDlg.SelectedPath;
-                    SaveSetting(SettingType.PhotoPath, tbPhotoDLPath.Text);
+                    SaveSetting(SettingType.PhotoDownloadPath, tbPhotoDLPath.Text);
                 }
                 else
                 {
@@ -161,7 +161,7 @@ namespace MelraNix
                 if (CheckFolder(tmp))
                 {
                     tbVideoDLPath.Text = tmp;
-                    SaveSetting(SettingType.VideoPath, tbVideoDLPath.Text);
+                    SaveSetting(SettingType.VideoDownloadPath, tbVideoDLPath.Text);
                 }
                 else
                 {
@@ -186,7 +186,7 @@ namespace MelraNix
                 if (CheckFolder(tmp))
                 {
                     tbMusicDLPath.Text = tmp;
-                    SaveSetting(SettingType.MusicPath, tbMusicDLPath.Text);
+                    SaveSetting(SettingType.MusicDownloadPath, tbMusicDLPath.Text);
                 }
                 else
                 {
@@ -211,7 +211,7 @@ namespace MelraNix
                 if (CheckFolder(tmp))
                 {
                     tbDocDLPath.Text = tmp;
-                    SaveSetting(SettingType.DocumentPath, tbDocDLPath.Text);
+                    SaveSetting(SettingType.DocDownloadPath, tbDocDLPath.Text);
                 }
                 else
                 {
@@ -287,9 +287,9 @@ namespace MelraNix
                 }
                 // The cast throws if the stored value is null or not a bool. The catch then skips
                 // all four path reads.
-                this.tglClipboardTransfer.IsChecked = (bool)svc.GetSettingValue(SettingType.ClipboardTransfer);
-                this.tglDataTransfer.IsChecked = (bool)svc.GetSettingValue(SettingType.DataTransfer);
-                string tmp = svc.GetSettingValue(SettingType.PhotoPath) as string;
+                this.tglClipboardTransfer.IsChecked = (bool)svc.GetSettingValue(SettingType.ClipboardTransferNotificationEnabled);
+                this.tglDataTransfer.IsChecked = (bool)svc.GetSettingValue(SettingType.FileTransferNotificationEnabled);
+                string tmp = svc.GetSettingValue(SettingType.PhotoDownloadPath) as string;
                 // A missing or empty path is shown as a subfolder of the matching user folder.
                 // This default is only displayed and is not saved until the user edits it.
                 if (string.IsNullOrEmpty(tmp))
@@ -297,19 +297,19 @@ namespace MelraNix
                     tmp = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.MyPictures), "InfoBoardCONNECT");
                 }
                 tbPhotoDLPath.Text = tmp;
-                tmp = svc.GetSettingValue(SettingType.VideoPath) as string;
+                tmp = svc.GetSettingValue(SettingType.VideoDownloadPath) as string;
                 if (string.IsNullOrEmpty(tmp))
                 {
                     tmp = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.MyVideos), "InfoBoardCONNECT");
                 }
                 tbVideoDLPath.Text = tmp;
-                tmp = svc.GetSettingValue(SettingType.MusicPath) as string;
+                tmp = svc.GetSettingValue(SettingType.MusicDownloadPath) as string;
                 if (string.IsNullOrEmpty(tmp))
                 {
                     tmp = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.MyMusic), "InfoBoardCONNECT");
                 }
                 tbMusicDLPath.Text = tmp;
-                tmp = svc.GetSettingValue(SettingType.DocumentPath) as string;
+                tmp = svc.GetSettingValue(SettingType.DocDownloadPath) as string;
                 if (string.IsNullOrEmpty(tmp))
                 {
                     tmp = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.Personal), "InfoBoardCONNECT");
