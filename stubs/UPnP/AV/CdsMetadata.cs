@@ -339,7 +339,7 @@ namespace OpenSource.UPnP.AV.CdsMetadata
             w.WriteElementString("upnp", "class", Tags.UPNP, Class.FullClassName);
             foreach (string key in _Properties.PropertyNames)
             {
-                if (key.StartsWith("@")) continue;
+                if (key.StartsWith("@") || key == "dc:creator") continue;
                 int colon = key.IndexOf(':');
                 string prefix = colon < 0 ? null : key.Substring(0, colon);
                 string ns;
