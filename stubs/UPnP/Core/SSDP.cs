@@ -119,9 +119,10 @@ namespace OpenSource.UPnP
             Start();
         }
 
-        public UPnPDevice[] Devices
+        /// <summary>A snapshot of the devices known now (UPnPDevice objects).</summary>
+        public ReadOnlyObjectCollection Devices
         {
-            get { lock (DeviceTable) return new List<UPnPDevice>(DeviceTable.Values).ToArray(); }
+            get { lock (DeviceTable) return new ReadOnlyObjectCollection(new List<object>(DeviceTable.Values)); }
         }
 
         private void Start()

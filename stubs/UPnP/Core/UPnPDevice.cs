@@ -19,11 +19,8 @@ namespace OpenSource.UPnP
         {
             /// <summary>The icon's absolute URL.</summary>
             public string URL;
-            public string MimeType;
         }
 
-        /// <summary>The device type, e.g. "urn:schemas-upnp-org:device:MediaServer:1".</summary>
-        public string DeviceURN = "";
         public string FriendlyName = "";
         /// <summary>The UDN without its "uuid:" prefix.</summary>
         public string UniqueDeviceName = "";
@@ -180,7 +177,6 @@ namespace OpenSource.UPnP
                 }
                 switch (c.LocalName)
                 {
-                    case "deviceType": d.DeviceURN = text; break;
                     case "friendlyName": d.FriendlyName = text; break;
                     case "manufacturer": d.Manufacturer = text; break;
                     case "manufacturerURL": d.ManufacturerURL = text; break;
@@ -193,7 +189,7 @@ namespace OpenSource.UPnP
                     case "UDN": d.UniqueDeviceName = text.StartsWith("uuid:", StringComparison.OrdinalIgnoreCase) ? text.Substring(5) : text; break;
                     case "iconList":
                         foreach (XmlElement icon in c.GetElementsByTagName("icon", DeviceNamespace))
-                            d.Icons.Add(new UPnPIcon { URL = new Uri(baseUrl, UPnPService.Child(icon, "url")).ToString(), MimeType = UPnPService.Child(icon, "mimetype") });
+                            d.Icons.Add(new UPnPIcon { URL = new Uri(baseUrl, UPnPService.Child(icon, "url")).ToString() });
                         break;
                     case "serviceList":
                         foreach (XmlNode sn in c.ChildNodes)
@@ -203,7 +199,6 @@ namespace OpenSource.UPnP
                             d.Services.Add(new UPnPService
                             {
                                 ServiceURN = UPnPService.Child(s, "serviceType") ?? "",
-                                ServiceID = UPnPService.Child(s, "serviceId") ?? "",
                                 SCPDURL = new Uri(baseUrl, UPnPService.Child(s, "SCPDURL") ?? ""),
                                 ControlURL = new Uri(baseUrl, UPnPService.Child(s, "controlURL") ?? ""),
                                 EventURL = new Uri(baseUrl, UPnPService.Child(s, "eventSubURL") ?? ""),

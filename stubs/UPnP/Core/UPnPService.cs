@@ -36,7 +36,6 @@ namespace OpenSource.UPnP
     public partial class UPnPAction
     {
         public string Name;
-        public UPnPService ParentService;
         public readonly List<UPnPArgument> ArgumentList = new List<UPnPArgument>();
 
         public UPnPArgument GetArg(string name)
@@ -122,7 +121,6 @@ namespace OpenSource.UPnP
 
         /// <summary>The service type, e.g. "urn:schemas-upnp-org:service:ContentDirectory:1".</summary>
         public string ServiceURN = "";
-        public string ServiceID = "";
         public Uri SCPDURL;
         public Uri ControlURL;
         public Uri EventURL;
@@ -130,6 +128,8 @@ namespace OpenSource.UPnP
 
         private readonly List<UPnPAction> Actions = new List<UPnPAction>();
         private readonly List<UPnPStateVariable> StateVariables = new List<UPnPStateVariable>();
+        /// <summary>Guards both lists: many readers (every HasAction / state variable look-up), rare writers.</summary>
+        private readonly LockRMWO TableLock = new LockRMWO();
 
         /// <summary>The version number that ends the service type ("1" of "...:ContentDirectory:1").</summary>
         public string Version
@@ -139,42 +139,39 @@ namespace OpenSource.UPnP
 
         public void AddAction(UPnPAction action)
         {
-            action.ParentService = this;
-            lock (Actions)
+            TableLock.StartWrite();
+            try
             {
                 Actions.RemoveAll(a => a.Name == action.Name);
                 Actions.Add(action);
             }
+            finally { TableLock.EndWrite(); }
         }
 
         public void AddStateVariable(UPnPStateVariable v)
         {
-            lock (StateVariables)
+            TableLock.StartWrite();
+            try
             {
                 StateVariables.RemoveAll(s => s.Name == v.Name);
                 StateVariables.Add(v);
             }
+            finally { TableLock.EndWrite(); }
         }
 
         /// <summary>The action of that name, or null when the service has none.</summary>
         public UPnPAction GetAction(string name)
         {
-            lock (Actions) return Actions.Find(a => a.Name == name);
-        }
-
-        public UPnPAction[] GetActions()
-        {
-            lock (Actions) return Actions.ToArray();
+            TableLock.StartRead();
+            try { return Actions.Find(a => a.Name == name); }
+            finally { TableLock.EndRead(); }
         }
 
         public UPnPStateVariable GetStateVariableObject(string name)
         {
-            lock (StateVariables) return StateVariables.Find(v => v.Name == name);
-        }
-
-        public UPnPStateVariable[] GetStateVariables()
-        {
-            lock (StateVariables) return StateVariables.ToArray();
+            TableLock.StartRead();
+            try { return StateVariables.Find(v => v.Name == name); }
+            finally { TableLock.EndRead(); }
         }
 
         /// <summary>The current value of the state variable (null if it has none or doesn't exist).</summary>
@@ -509,7 +506,8 @@ namespace OpenSource.UPnP
             {
                 if (EventServer == null)
                 {
-                    EventServer = new MiniWebServer(new IPEndPoint(IPAddress.Any.ToString(), 0));
+                    try { EventServer = new MiniWebServer(new IPEndPoint(IPAddress.Any.ToString(), UPnPConstants.UPNP_CP_DEFAULT_PORT)); }
+                    catch (SocketException) { EventServer = new MiniWebServer(new IPEndPoint(IPAddress.Any.ToString(), 0)); }
                     EventServer.OnReceive += EventSink;
                 }
                 if (EventKey == null)
