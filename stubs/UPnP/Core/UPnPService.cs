@@ -296,7 +296,20 @@ namespace OpenSource.UPnP
             });
         }
 
+        /// <summary>Any failure comes out as a UPnPInvokeException (its UPNP set only for a SOAP fault).</summary>
         private object Invoke(string MethodName, UPnPArgument[] args)
+        {
+            try
+            {
+                return SendInvoke(MethodName, args);
+            }
+            catch (Exception e) when (!(e is UPnPInvokeException))
+            {
+                throw new UPnPInvokeException(MethodName, args, e.Message);
+            }
+        }
+
+        private object SendInvoke(string MethodName, UPnPArgument[] args)
         {
             UPnPAction action = GetAction(MethodName);
             StringBuilder body = new StringBuilder();
@@ -334,18 +347,10 @@ namespace OpenSource.UPnP
             }
 
             ThrowFault(MethodName, args, reply, null);
-            XmlElement result;
-            try
-            {
-                XmlDocument doc = new XmlDocument();
-                doc.LoadXml(reply);
-                result = FirstElement(doc.GetElementsByTagName("Body", "http://schemas.xmlsoap.org/soap/envelope/")[0]);
-                if (result == null) throw new XmlException("empty SOAP body");
-            }
-            catch (XmlException e)
-            {
-                throw new UPnPInvokeException(MethodName, args, "Bad SOAP response: " + e.Message);
-            }
+            XmlDocument doc = new XmlDocument();
+            doc.LoadXml(reply);
+            XmlElement result = FirstElement(doc.GetElementsByTagName("Body", "http://schemas.xmlsoap.org/soap/envelope/")[0]);
+            if (result == null) throw new XmlException("Bad SOAP response: no response element");
 
             object ret = null;
             foreach (XmlNode n in result.ChildNodes)
@@ -353,15 +358,7 @@ namespace OpenSource.UPnP
                 if (!(n is XmlElement)) continue;
                 UPnPArgument declared = action == null ? null : action.GetArg(n.LocalName);
                 UPnPStateVariable v = declared == null || declared.RelatedStateVar == null ? null : GetStateVariableObject(declared.RelatedStateVar);
-                object value;
-                try
-                {
-                    value = CreateObjectInstance(v == null ? typeof(string) : v.GetNetType(), n.InnerText);
-                }
-                catch (Exception e)
-                {
-                    throw new UPnPInvokeException(MethodName, args, "Bad value of " + n.LocalName + ": " + e.Message);
-                }
+                object value = CreateObjectInstance(v == null ? typeof(string) : v.GetNetType(), n.InnerText);
                 foreach (UPnPArgument a in args)
                     if (a.Name == n.LocalName) a.DataValue = value;
                 if (declared != null && declared.IsReturnValue) ret = value;
