@@ -178,6 +178,7 @@ namespace OpenSource.UPnP.AV.RENDERER.CP
         private List<XmlElement> Changes(object lastChange)
         {
             List<XmlElement> list = new List<XmlElement>();
+            if (string.IsNullOrEmpty(lastChange as string)) return list;
             try
             {
                 XmlDocument doc = new XmlDocument();
