@@ -59,6 +59,15 @@ namespace Gallaria.DLNAWinRT
 
 
             SSDP.OnBindSSDPPortError += SSDP_OnBindSSDPPortError;
+
+            // Discovery runs for the library's lifetime: servers and renderers found on the
+            // network are reported through OnDlnaDeviceObserverEvent.
+            MSD = new MediaServerDiscovery();
+            MSD.OnGoodServerAdded += MSD_OnServerAdded;
+            MSD.OnGoodServerRemoved += MSD_OnServerRemoved;
+            AVRD = new AVRendererDiscovery();
+            AVRD.OnRenderer += AVRD_OnRendererAdded;
+            AVRD.OnRendererRemoved += AVRD_OnRendererRemoved;
         }
 
         public static async Task<string> GetDeviceURL(string ip)

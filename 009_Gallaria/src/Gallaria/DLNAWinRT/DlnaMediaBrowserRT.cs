@@ -5,6 +5,7 @@ using System.Linq;
 using System.Threading.Tasks;
 using Windows.Foundation;
 
+using OpenSource.UPnP;
 using OpenSource.UPnP.AV;
 using OpenSource.UPnP.AV.MediaServer.CP;
 using OpenSource.UPnP.AV.CdsMetadata;

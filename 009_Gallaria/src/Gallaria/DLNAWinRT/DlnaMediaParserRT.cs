@@ -60,7 +60,7 @@ namespace Gallaria.DLNAWinRT
                     // This MIME type from the file's metadata stays in place unless a profile
                     // parser matches and overwrites it.
                     metadata.MimeType = mMediaParser.GetMetaDataMimeType();
-                    metadata.Size     = (long)mMediaParser.GetFileSize();
+                    metadata.Size     = mMediaParser.GetFileSize();
                     metadata.Title    = mMediaParser.GetMetaDataTitle();
 
                     //...Image parameters

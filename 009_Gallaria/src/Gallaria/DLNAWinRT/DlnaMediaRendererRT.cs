@@ -10,7 +10,6 @@ using OpenSource.UPnP.AV.MediaServer.CP;
 using OpenSource.UPnP.AV.CdsMetadata;
 using System.Net;
 using OpenSource.UPnP.AV;
-using OpenSource.UPnP.AV.MediaManager.Backend.Win32MediaManager;
 using System.Runtime.InteropServices.WindowsRuntime;
 using Windows.Foundation;
 using Windows.UI.Core;

@@ -89,7 +89,7 @@ namespace Gallaria.DLNAWinRT
                         {
                             // UPnP faults keep the device's own error code and description for the
                             // caller.
-                            tcs.SetException(new DlnaUPnPInvokeException((uint)e.UPNP.ErrorCode, e.UPNP.ErrorDescription));
+                            tcs.SetException(new DlnaUPnPInvokeException(e.UPNP.ErrorCode, e.UPNP.ErrorDescription));
                         }
                         else
                         {
@@ -132,7 +132,7 @@ namespace Gallaria.DLNAWinRT
                     {
                         if (e.UPNP != null)
                         {
-                            tcs.SetException(new DlnaUPnPInvokeException((uint)e.UPNP.ErrorCode, e.UPNP.ErrorDescription));
+                            tcs.SetException(new DlnaUPnPInvokeException(e.UPNP.ErrorCode, e.UPNP.ErrorDescription));
                         }
                         else
                         {
@@ -179,7 +179,7 @@ namespace Gallaria.DLNAWinRT
                     {
                         if (e.UPNP != null)
                         {
-                            tcs.SetException(new DlnaUPnPInvokeException((uint)e.UPNP.ErrorCode, e.UPNP.ErrorDescription));
+                            tcs.SetException(new DlnaUPnPInvokeException(e.UPNP.ErrorCode, e.UPNP.ErrorDescription));
                         }
                         else
                         {

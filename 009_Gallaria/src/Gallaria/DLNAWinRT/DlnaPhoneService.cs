@@ -184,7 +184,7 @@ namespace Gallaria.DLNAWinRT
                     {
                         if (e.UPNP != null)
                         {
-                            tcs.SetException(new DlnaUPnPInvokeException((uint)e.UPNP.ErrorCode, e.UPNP.ErrorDescription));
+                            tcs.SetException(new DlnaUPnPInvokeException(e.UPNP.ErrorCode, e.UPNP.ErrorDescription));
                         }
                         else
                         {
@@ -227,7 +227,7 @@ namespace Gallaria.DLNAWinRT
                         {
                             // TrySet is needed because the task is already complete; these calls
                             // have no effect.
-                            tcs.TrySetException(new DlnaUPnPInvokeException((uint)e.UPNP.ErrorCode, e.UPNP.ErrorDescription));
+                            tcs.TrySetException(new DlnaUPnPInvokeException(e.UPNP.ErrorCode, e.UPNP.ErrorDescription));
                         }
                         else
                         {
@@ -292,7 +292,7 @@ namespace Gallaria.DLNAWinRT
                     {
                         if (e.UPNP != null)
                         {
-                            tcs.TrySetException(new DlnaUPnPInvokeException((uint)e.UPNP.ErrorCode, e.UPNP.ErrorDescription));
+                            tcs.TrySetException(new DlnaUPnPInvokeException(e.UPNP.ErrorCode, e.UPNP.ErrorDescription));
                         }
                         else
                         {
@@ -325,7 +325,7 @@ namespace Gallaria.DLNAWinRT
                     {
                         if (e.UPNP != null)
                         {
-                            tcs.SetException(new DlnaUPnPInvokeException((uint)e.UPNP.ErrorCode, e.UPNP.ErrorDescription));
+                            tcs.SetException(new DlnaUPnPInvokeException(e.UPNP.ErrorCode, e.UPNP.ErrorDescription));
                         }
                         else
                         {
@@ -359,7 +359,7 @@ namespace Gallaria.DLNAWinRT
                     {
                         if (e.UPNP != null)
                         {
-                            tcs.SetException(new DlnaUPnPInvokeException((uint)e.UPNP.ErrorCode, e.UPNP.ErrorDescription));
+                            tcs.SetException(new DlnaUPnPInvokeException(e.UPNP.ErrorCode, e.UPNP.ErrorDescription));
                         }
                         else
                         {
@@ -393,7 +393,7 @@ namespace Gallaria.DLNAWinRT
                     {
                         if (e.UPNP != null)
                         {
-                            tcs.SetException(new DlnaUPnPInvokeException((uint)e.UPNP.ErrorCode, e.UPNP.ErrorDescription));
+                            tcs.SetException(new DlnaUPnPInvokeException(e.UPNP.ErrorCode, e.UPNP.ErrorDescription));
                         }
                         else
                         {
@@ -427,7 +427,7 @@ namespace Gallaria.DLNAWinRT
                     {
                         if (e.UPNP != null)
                         {
-                            tcs.SetException(new DlnaUPnPInvokeException((uint)e.UPNP.ErrorCode, e.UPNP.ErrorDescription));
+                            tcs.SetException(new DlnaUPnPInvokeException(e.UPNP.ErrorCode, e.UPNP.ErrorDescription));
                         }
                         else
                         {
@@ -472,7 +472,7 @@ namespace Gallaria.DLNAWinRT
                     {
                         if (e.UPNP != null)
                         {
-                            tcs.SetException(new DlnaUPnPInvokeException((uint)e.UPNP.ErrorCode, e.UPNP.ErrorDescription));
+                            tcs.SetException(new DlnaUPnPInvokeException(e.UPNP.ErrorCode, e.UPNP.ErrorDescription));
                         }
                         else
                         {
@@ -518,7 +518,7 @@ namespace Gallaria.DLNAWinRT
                     {
                         if (e.UPNP != null)
                         {
-                            tcs.SetException(new DlnaUPnPInvokeException((uint)e.UPNP.ErrorCode, e.UPNP.ErrorDescription));
+                            tcs.SetException(new DlnaUPnPInvokeException(e.UPNP.ErrorCode, e.UPNP.ErrorDescription));
                         }
                         else
                         {
@@ -563,7 +563,7 @@ namespace Gallaria.DLNAWinRT
                     {
                         if (e.UPNP != null)
                         {
-                            tcs.SetException(new DlnaUPnPInvokeException((uint)e.UPNP.ErrorCode, e.UPNP.ErrorDescription));
+                            tcs.SetException(new DlnaUPnPInvokeException(e.UPNP.ErrorCode, e.UPNP.ErrorDescription));
                         }
                         else
                         {
@@ -622,7 +622,7 @@ namespace Gallaria.DLNAWinRT
                     {
                         if (e.UPNP != null)
                         {
-                            tcs.SetException(new DlnaUPnPInvokeException((uint)e.UPNP.ErrorCode, e.UPNP.ErrorDescription));
+                            tcs.SetException(new DlnaUPnPInvokeException(e.UPNP.ErrorCode, e.UPNP.ErrorDescription));
                         }
                         else
                         {

@@ -1,5 +1,4 @@
 using OpenSource.UPnP;
-using OpenSource.UPnP.AV.MediaServer.DCP;
 using OpenSource.UPnP.AV.MediaServer.CP;
 using OpenSource.UPnP.AV.CdsMetadata;
 using Windows.UI.Xaml.Media.Imaging;

@@ -924,7 +924,7 @@ namespace Gallaria.DLNAWinRT
                     break;
 
                 case AVConnection.PlayState.PAUSED:
-                    status = EnRendererConnectionStatusRT.PAUSE;
+                    status = EnRendererConnectionStatusRT.PAUSED_PLAYBACK;
                     break;
 
                 case AVConnection.PlayState.TRANSITIONING:
@@ -1835,13 +1835,13 @@ namespace Gallaria.DLNAWinRT
                         switch (CurrentTransportState)
                         {
                             case CpAVTransport.Enum_TransportState.NO_MEDIA_PRESENT:
-                                result = EnRendererConnectionStatusRT.NOMEDIA;
+                                result = EnRendererConnectionStatusRT.NO_MEDIA_PRESENT;
                                 break;
                             case CpAVTransport.Enum_TransportState.PAUSED_PLAYBACK:
-                                result = EnRendererConnectionStatusRT.PAUSE;
+                                result = EnRendererConnectionStatusRT.PAUSED_PLAYBACK;
                                 break;
                             case CpAVTransport.Enum_TransportState.PAUSED_RECORDING:
-                                result = EnRendererConnectionStatusRT.PAUSE;
+                                result = EnRendererConnectionStatusRT.PAUSED_PLAYBACK;
                                 break;
                             case CpAVTransport.Enum_TransportState.PLAYING:
                                 result = EnRendererConnectionStatusRT.PLAYING;

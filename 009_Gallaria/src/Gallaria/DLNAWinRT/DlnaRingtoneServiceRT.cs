@@ -1,3 +1,4 @@
+using Gallaria.RenderControl;
 using OpenSource.UPnP;
 using OpenSource.UPnP.AV;
 using System;
@@ -47,7 +48,7 @@ namespace Gallaria.DLNAWinRT
                     {
                         if (e.UPNP != null)
                         {
-                            tcs.SetException(new DlnaUPnPInvokeException((uint)e.UPNP.ErrorCode, e.UPNP.ErrorDescription));
+                            tcs.SetException(new DlnaUPnPInvokeException(e.UPNP.ErrorCode, e.UPNP.ErrorDescription));
                         }
                         else
                         {
@@ -91,7 +92,7 @@ namespace Gallaria.DLNAWinRT
                     {
                         if (e.UPNP != null)
                         {
-                            tcs.SetException(new DlnaUPnPInvokeException((uint)e.UPNP.ErrorCode, e.UPNP.ErrorDescription));
+                            tcs.SetException(new DlnaUPnPInvokeException(e.UPNP.ErrorCode, e.UPNP.ErrorDescription));
                         }
                         else
                         {
@@ -138,7 +139,7 @@ namespace Gallaria.DLNAWinRT
                     {
                         if (e.UPNP != null)
                         {
-                            tcs.SetException(new DlnaUPnPInvokeException((uint)e.UPNP.ErrorCode, e.UPNP.ErrorDescription));
+                            tcs.SetException(new DlnaUPnPInvokeException(e.UPNP.ErrorCode, e.UPNP.ErrorDescription));
                         }
                         else
                         {
@@ -175,7 +176,7 @@ namespace Gallaria.DLNAWinRT
                     {
                         if (e.UPNP != null)
                         {
-                            tcs.SetException(new DlnaUPnPInvokeException((uint)e.UPNP.ErrorCode, e.UPNP.ErrorDescription));
+                            tcs.SetException(new DlnaUPnPInvokeException(e.UPNP.ErrorCode, e.UPNP.ErrorDescription));
                         }
                         else
                         {

@@ -7,7 +7,8 @@ namespace Gallaria.DLNAWinRT {
         UNKNOWN,
         INBOX,
         SENT,
-        DRAFT
+        DRAFT,
+        FAILED = 5
     }
 
     /// <summary>
@@ -18,6 +19,8 @@ namespace Gallaria.DLNAWinRT {
     [KnownType(typeof(AppNotificationInfoRT))]
     [KnownType(typeof(DlnaPhoneStateRT))]
     [KnownType(typeof(DlnaSMSMessageRT))]
+    [KnownType(typeof(HeartbeatEvent))]
+    [KnownType(typeof(MagicTextTransferNotificationInfoRT))]
     public sealed class SessionEventArgs
     {
         /// <summary>
