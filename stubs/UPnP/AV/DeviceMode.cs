@@ -401,7 +401,10 @@ namespace OpenSource.UPnP
         private SSDP Announcer;
         private Timer AliveTimer;
 
-        /// <summary>A root device to be served by this host (StartDevice); expiration is its SSDP max-age in seconds.</summary>
+        /// <summary>
+        /// A root device to be served by this host (StartDevice); expiration is its SSDP max-age in seconds, version the
+        /// UPnP version of its description. rootDir would be a folder of further files to serve; this device serves none.
+        /// </summary>
         public static UPnPDevice CreateRootDevice(int expiration, double version, string rootDir)
         {
             return new UPnPDevice { ExpirationTimeout = expiration, SpecVersion = version };
