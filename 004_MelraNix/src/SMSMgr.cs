@@ -343,11 +343,11 @@ namespace MelraNix
         /// </summary>
         public async Task<bool> GroupMessagesUpdateAfterSentAsync(object eventArgs)
         {
-            DlnaSMSMessageRT msg = eventArgs as DlnaSMSMessageRT;
-            if (msg == null)
+            if (!(eventArgs is DlnaSMSMessageRT))
             {
                 return false;
             }
+            DlnaSMSMessageRT msg = (DlnaSMSMessageRT)eventArgs;
             SentMsgAdded?.Invoke(msg);
             SMSMessageGroup group = MessageGroups.FirstOrDefault(item => item.UniqueId == msg.ThreadId);
             if (group == null)
