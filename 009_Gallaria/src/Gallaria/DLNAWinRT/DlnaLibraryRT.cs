@@ -62,12 +62,8 @@ namespace Gallaria.DLNAWinRT
 
             // Discovery runs for the library's lifetime: servers and renderers found on the
             // network are reported through OnDlnaDeviceObserverEvent.
-            MSD = new MediaServerDiscovery();
-            MSD.OnGoodServerAdded += MSD_OnServerAdded;
-            MSD.OnGoodServerRemoved += MSD_OnServerRemoved;
-            AVRD = new AVRendererDiscovery();
-            AVRD.OnRenderer += AVRD_OnRendererAdded;
-            AVRD.OnRendererRemoved += AVRD_OnRendererRemoved;
+            MSD = new MediaServerDiscovery(MSD_OnServerAdded, MSD_OnServerRemoved);
+            AVRD = new AVRendererDiscovery(AVRD_OnRendererAdded, AVRD_OnRendererRemoved);
         }
 
         public static async Task<string> GetDeviceURL(string ip)
