@@ -52,14 +52,11 @@ namespace Gallaria.DLNAWinRT
     }
 
     /// <summary>
-    /// One ringtone of the phone: its title, its Uri (what SetRingtone and DeleteRingtone take) and
-    /// the type it is set for.
+    /// One ringtone of the phone, as GetRingtoneList and GetRingtone hand it out; no caller reads a
+    /// member of it yet.
     /// </summary>
     public class DlnaRingtoneRT
     {
-        public string Title;
-        public Uri RingtoneUri;
-        public RINGTONE_TYPE Type;
     }
 
     /// <summary>
