@@ -55,6 +55,21 @@ namespace MelraNix
             {
                 RefreshViewData();
             }
+            ShowRequestedGroup();
+        }
+
+        /// <summary>
+        /// Opens the conversation asked for by SetRequestId once it is in the list.
+        /// </summary>
+        private void ShowRequestedGroup()
+        {
+            var group = SMSMgr.TheOnly.MessageGroups.FirstOrDefault(item => item.UniqueId == RequestId);
+            if (RequestId > 0 && group != null)
+            {
+                RequestId = 0;
+                LvMessages.SelectedItem = group;
+                MessageWindow.ShowMessageWnd(group, false);
+            }
         }
 
         private async void RefreshViewData()
@@ -113,6 +128,7 @@ namespace MelraNix
             {
                 tbNotice.Text = MainWindow.GetResourceString("NoMsgAvailable");
             }
+            ShowRequestedGroup();
         }
 
         /// <summary>

@@ -174,7 +174,7 @@ namespace MelraNix
                             string names = "";
                             foreach (BatchItemInfo fi in bi.FailedFiles)
                             {
-                                names += Path.GetFileName(fi.FileName);
+                                names += Path.GetFileName(fi.FileName) + "\r\n";
                             }
                             // The format arguments are the total file count and then the failed
                             // count, for example 5 and 2 for a batch of 5 with 2 failures.

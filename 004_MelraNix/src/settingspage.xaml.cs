@@ -135,7 +135,7 @@ namespace MelraNix
                 // path stays as it was.
                 if (CheckFolder(tmp))
                 {
-                    tbPhotoDLPath.Text = PhotoDLPathDlg.SelectedPath;
+                    tbPhotoDLPath.Text = tmp;
                     SaveSetting(SettingType.PhotoDownloadPath, tbPhotoDLPath.Text);
                 }
                 else
