@@ -94,10 +94,9 @@ namespace OpenSource.UPnP.AV.CdsMetadata
     public partial interface IMediaProperties
     {
         IList this[string key] { get; }
-        ICollection<string> PropertyNames { get; }
     }
 
-    public sealed partial class MediaProperties : IMediaProperties
+    internal sealed partial class MediaProperties : IMediaProperties
     {
         private readonly Dictionary<string, List<object>> _Table = new Dictionary<string, List<object>>();
         private readonly List<string> _Order = new List<string>();
@@ -109,7 +108,7 @@ namespace OpenSource.UPnP.AV.CdsMetadata
 
         public ICollection<string> PropertyNames { get { return _Order; } }
 
-        public void AddVal(string key, object value)
+        internal void AddVal(string key, object value)
         {
             List<object> l;
             if (!_Table.TryGetValue(key, out l))
@@ -157,7 +156,6 @@ namespace OpenSource.UPnP.AV.CdsMetadata
     {
         public MediaClass(string fullClassName) { FullClassName = fullClassName; }
         public string FullClassName { get; private set; }
-        public bool IsContainer { get { return FullClassName.StartsWith("object.container"); } }
 
         /// <summary>True when this class is c or derives from it.</summary>
         public bool IsA(MediaClass c)
@@ -170,11 +168,6 @@ namespace OpenSource.UPnP.AV.CdsMetadata
 
     public partial interface IUPnPMedia
     {
-        string ID { get; }
-        string ParentID { get; }
-        string Title { get; }
-        MediaClass Class { get; }
-        bool IsContainer { get; }
         string ToDidl();
     }
 
@@ -405,9 +398,9 @@ namespace OpenSource.UPnP.AV.CdsMetadata
     /// Builds media objects from DIDL-Lite. Each element of the document becomes a new object made by
     /// the given factories, so the control point gets its own object types.
     /// </summary>
-    public static partial class DidlParser
+    internal static partial class DidlParser
     {
-        public static List<IUPnPMedia> Parse(string didl, Func<MediaItem> newItem, Func<MediaContainer> newContainer)
+        internal static List<IUPnPMedia> Parse(string didl, Func<MediaItem> newItem, Func<MediaContainer> newContainer)
         {
             XmlDocument doc = new XmlDocument();
             doc.XmlResolver = null;
@@ -497,7 +490,6 @@ namespace OpenSource.UPnP.AV.CdsMetadata
         {
             public static readonly MediaClass Item = new MediaClass("object.item");
             public static readonly MediaClass ImageItem = new MediaClass("object.item.imageItem");
-            public static readonly MediaClass AudioItem = new MediaClass("object.item.audioItem");
             public static readonly MediaClass MusicTrack = new MediaClass("object.item.audioItem.musicTrack");
             public static readonly MediaClass VideoItem = new MediaClass("object.item.videoItem");
         }

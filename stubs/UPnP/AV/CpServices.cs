@@ -93,8 +93,6 @@ namespace OpenSource.UPnP.AV
 
         public CpContentDirectory(UPnPService s) { _S = s; }
 
-        public UPnPService GetUPnPService() { return _S; }
-
         public void GetSearchCapabilities(object _Tag, Delegate_OnResult_GetSearchCapabilities _Callback)
         {
             CpInvoke.Invoke(_S, "GetSearchCapabilities", new string[0], new object[0], new[] { "SearchCaps" },
@@ -156,8 +154,6 @@ namespace OpenSource.UPnP.AV
         internal UPnPService _S;
 
         public CpAVTransport(UPnPService s) { _S = s; }
-
-        public UPnPService GetUPnPService() { return _S; }
 
         private static readonly string[] ID = { "InstanceID" };
 
@@ -233,8 +229,6 @@ namespace OpenSource.UPnP.AV
         internal UPnPService _S;
 
         public CpRenderingControl(UPnPService s) { _S = s; }
-
-        public UPnPService GetUPnPService() { return _S; }
 
         public void SetVolume(uint InstanceID, string Channel, ushort DesiredVolume, object _Tag, Delegate_OnResult_SetVolume _Callback)
         {

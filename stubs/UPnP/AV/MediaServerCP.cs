@@ -39,8 +39,6 @@ namespace OpenSource.UPnP.AV.MediaServer.CP
 
         public string UDN { get { return device.UniqueDeviceName; } }
 
-        public CpContentDirectory ContentDirectory { get { return _CDS; } }
-
         /// <summary>Subscribes to the ContentDirectory's events.</summary>
         public void Subcribe()
         {

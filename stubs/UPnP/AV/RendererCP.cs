@@ -96,7 +96,6 @@ namespace OpenSource.UPnP.AV.RENDERER.CP
             _InstanceID = instanceID;
         }
 
-        public uint InstanceID { get { return _InstanceID; } }
         public bool SupportsPause { get { return _Renderer.AVT._S.GetAction("Pause") != null; } }
         public bool SupportsSeek { get { return _Renderer.AVT._S.GetAction("Seek") != null; } }
         /// <summary>The play mode, volume and mute that the renderer's events last reported.</summary>
