@@ -1,0 +1,20 @@
+using CoreLib;
+using Xunit;
+
+namespace InfoBoard.Tests.CoreLib
+{
+    public class SettingConfigureTests
+    {
+        [Fact]
+        public void DownloadPath_IsKeptPerUser()
+        {
+            SettingConfigure._currentUserName = "alice";
+            SettingConfigure.SettingConf.PhotoDownloadPath = @"d:\alice";
+            SettingConfigure._currentUserName = "bob";
+            SettingConfigure.SettingConf.PhotoDownloadPath = @"d:\bob";
+
+            Assert.Equal(@"d:\alice", SettingConfigure.SettingConf.GetPathValue("PhotoDownloadPath", "alice"));
+            Assert.Equal(@"d:\bob", SettingConfigure.SettingConf.GetPathValue("PhotoDownloadPath"));
+        }
+    }
+}
