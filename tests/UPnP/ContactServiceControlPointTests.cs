@@ -183,5 +183,19 @@ namespace InfoBoard.Tests.UPnP
                 Assert.Equal("No such contact", reply.Task.Result.UPNP.ErrorDescription);
             }
         }
+
+        [Fact]
+        public void DeviceThatIsGoneGivesAnExceptionWithoutUPnPError()
+        {
+            CpX_SM_ContactService contacts;
+            using (DeviceResponder responder = new DeviceResponder())
+                contacts = ControlPoint(responder);
+            TaskCompletionSource<UPnPInvokeException> reply = new TaskCompletionSource<UPnPInvokeException>();
+            contacts.DeleteContact("key-9", null, (sender, key, result, e, tag) => reply.SetResult(e));
+
+            Assert.True(reply.Task.Wait(10000), "no reply");
+            Assert.NotNull(reply.Task.Result);
+            Assert.Null(reply.Task.Result.UPNP);
+        }
     }
 }
