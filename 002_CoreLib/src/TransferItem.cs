@@ -82,10 +82,9 @@ namespace CoreLib
 
         public void StartUpload(bool bRetry = false)
         {
-            // Only camera and camera-roll items are uploaded; other source types return without
-            // any status change.
-            if (MediaStorageItem.SourceType == MediaLibraryDef.Source_Type.Camera ||
-                MediaStorageItem.SourceType == MediaLibraryDef.Source_Type.Camera)
+            // Only camera-roll items (the Camera source) are uploaded; other source types return
+            // without any status change.
+            if (MediaStorageItem.SourceType == MediaLibraryDef.Source_Type.Camera)
             {
                 LocalStorageItem loc = MediaStorageItem as LocalStorageItem;
                 _upload = CreatUploadOperation(loc.LocalStorageFolder as StorageFile);
