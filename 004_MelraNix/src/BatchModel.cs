@@ -187,6 +187,8 @@ namespace MelraNix
                     CurBatchState = BatchState.UnderDo;
                     ErrorString = "";
                 }
+                // The total first: progress divides by it.
+                UpdateTotalSize();
                 if (BatchState.UnderDo == CurBatchState)
                 {
                     UpdateBatchProgress();
@@ -195,9 +197,6 @@ namespace MelraNix
                 {
                     prgTimer.Stop();
                 }
-                // Runs after the progress update, so progress divides by the previous total; a
-                // zero total gives NaN or infinity.
-                UpdateTotalSize();
             }
         }
         private void UpdateTotalSize()
