@@ -204,7 +204,6 @@ namespace OpenSource.UPnP
         private int Closed;
 
         public IPEndPoint Remote { get; private set; }
-        public IPEndPoint Local { get; private set; }
         /// <summary>The User-Agent of the last request.</summary>
         public string RemoteUserAgent { get; private set; }
 
@@ -212,9 +211,8 @@ namespace OpenSource.UPnP
         {
             Sock = socket;
             Net = new NetworkStream(socket, true);
-            System.Net.IPEndPoint r = (System.Net.IPEndPoint)socket.RemoteEndPoint, l = (System.Net.IPEndPoint)socket.LocalEndPoint;
+            System.Net.IPEndPoint r = (System.Net.IPEndPoint)socket.RemoteEndPoint;
             Remote = new IPEndPoint(r.Address.ToString(), r.Port);
-            Local = new IPEndPoint(l.Address.ToString(), l.Port);
             RemoteUserAgent = "";
         }
 

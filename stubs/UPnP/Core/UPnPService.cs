@@ -83,16 +83,12 @@ namespace OpenSource.UPnP
     /// <summary>An invocation that failed; UPNP holds the device's fault, and is null on a transport failure.</summary>
     public partial class UPnPInvokeException : Exception
     {
-        public UPnPInvokeException(string methodName, UPnPArgument[] args, string message, UPnPCustomException upnp = null)
+        public UPnPInvokeException(string message, UPnPCustomException upnp = null)
             : base(message, upnp)
         {
-            MethodName = methodName;
-            Arguments = args;
             UPNP = upnp;
         }
 
-        public string MethodName;
-        public UPnPArgument[] Arguments;
         public UPnPCustomException UPNP;
     }
 
@@ -305,7 +301,7 @@ namespace OpenSource.UPnP
             }
             catch (Exception e) when (!(e is UPnPInvokeException))
             {
-                throw new UPnPInvokeException(MethodName, args, e.Message);
+                throw new UPnPInvokeException(e.Message);
             }
         }
 
@@ -340,13 +336,13 @@ namespace OpenSource.UPnP
             }
             catch (WebException e)
             {
-                if (e.Response == null) throw new UPnPInvokeException(MethodName, args, e.Message);
+                if (e.Response == null) throw new UPnPInvokeException(e.Message);
                 using (e.Response) reply = ReadAll(e.Response);
-                ThrowFault(MethodName, args, reply, e.Message);
-                throw new UPnPInvokeException(MethodName, args, e.Message);
+                ThrowFault(reply, e.Message);
+                throw new UPnPInvokeException(e.Message);
             }
 
-            ThrowFault(MethodName, args, reply, null);
+            ThrowFault(reply, null);
             XmlDocument doc = new XmlDocument();
             doc.LoadXml(reply);
             XmlElement result = FirstElement(doc.GetElementsByTagName("Body", "http://schemas.xmlsoap.org/soap/envelope/")[0]);
@@ -381,7 +377,7 @@ namespace OpenSource.UPnP
         }
 
         /// <summary>Throws the UPnPInvokeException of a SOAP fault (with the UPnPError's code and description) if the reply is one.</summary>
-        private static void ThrowFault(string MethodName, UPnPArgument[] args, string reply, string transportMessage)
+        private static void ThrowFault(string reply, string transportMessage)
         {
             XmlDocument doc = new XmlDocument();
             try { doc.LoadXml(reply); }
@@ -391,9 +387,9 @@ namespace OpenSource.UPnP
             XmlNodeList description = doc.GetElementsByTagName("errorDescription", "urn:schemas-upnp-org:control-1-0");
             int errorCode;
             if (code.Count == 0 || !int.TryParse(code[0].InnerText.Trim(), out errorCode))
-                throw new UPnPInvokeException(MethodName, args, transportMessage ?? "SOAP fault without UPnPError");
+                throw new UPnPInvokeException(transportMessage ?? "SOAP fault without UPnPError");
             UPnPCustomException upnp = new UPnPCustomException(errorCode, description.Count > 0 ? description[0].InnerText.Trim() : "");
-            throw new UPnPInvokeException(MethodName, args, upnp.ErrorDescription, upnp);
+            throw new UPnPInvokeException(upnp.ErrorDescription, upnp);
         }
 
         // ---- GENA eventing (control point side) ----

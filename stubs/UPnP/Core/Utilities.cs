@@ -242,7 +242,7 @@ namespace OpenSource.Utilities
             FailureAudit = 16,
         }
 
-        public static bool Enabled { get; set; }
+        private static bool Enabled;
 
         public static void Init()
         {
