@@ -334,9 +334,8 @@ namespace OpenSource.UPnP
                 using (WebResponse response = request.GetResponse())
                     reply = ReadAll(response);
             }
-            catch (WebException e)
+            catch (WebException e) when (e.Response != null)
             {
-                if (e.Response == null) throw new UPnPInvokeException(e.Message);
                 using (e.Response) reply = ReadAll(e.Response);
                 ThrowFault(reply, e.Message);
                 throw new UPnPInvokeException(e.Message);
