@@ -124,7 +124,7 @@ namespace LCService.WcfService
             };
 
             NotificationChannel.SharedInstance.PushMessage(
-                    new CallbackMessage(CallbackMessageType.TransferStatusChanged, bInfo));
+                    new CallbackMessage(CallbackMessageType.OpenFileArrived, bInfo));
         }
 
         public MobileInfo GetLastPairedDeviceInfo()

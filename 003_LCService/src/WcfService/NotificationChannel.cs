@@ -110,14 +110,16 @@ namespace LCService.WcfService
         }
 
         /// <summary>
-        /// Only the phone's background notices, completed download batches (when enabled),
-        /// clipboard messages (when enabled) and call events 200/300 reach the popup and the
-        /// notification file.
+        /// Only fatal setup errors, info messages, the phone's background notices, completed
+        /// download batches (when enabled), clipboard messages (when enabled) and call events
+        /// 200/300 reach the popup and the notification file.
         /// </summary>
         private void ApplyExMsg(CallbackMessage msg)
         {
             // 启动通知窗口
-            if (msg.MessageType == CallbackMessageType.MobileGoBackground
+            if (msg.MessageType == CallbackMessageType.DlnaSetupFatalError
+                || msg.MessageType == CallbackMessageType.InfoMessage
+                || msg.MessageType == CallbackMessageType.MobileGoBackground
                 || (SettingConfigure.SettingConf.FileTransferNotificationEnabled
                     && msg.MessageType == CallbackMessageType.TransferStatusChanged
                     && msg.MessageArgs.GroupTransferStatus.BatchType == TransferType.Download
@@ -183,6 +185,7 @@ namespace LCService.WcfService
                     }
                     else if (msg.MessageType == CallbackMessageType.ClipboardStringAdded ||
                         msg.MessageType == CallbackMessageType.MagicTextReceived ||
+                        msg.MessageType == CallbackMessageType.InfoMessage ||
                         msg.MessageType == CallbackMessageType.MobileGoBackground ||
                         msg.MessageType == CallbackMessageType.DlnaMessage)
                     {
