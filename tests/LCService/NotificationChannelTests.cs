@@ -1,6 +1,5 @@
 using System;
 using System.Threading;
-using System.Threading.Tasks;
 using LCService.Wcf.Contract;
 using LCService.WcfService;
 using Xunit;
@@ -15,10 +14,13 @@ namespace InfoBoard.Tests.LCService
             NotificationChannel.timeout = TimeSpan.FromSeconds(5);
             NotificationChannel.SharedInstance.StartMessageWorker();
 
-            var poll = Task.Run(() => new LCWcf_Callback().GetMessage("test_client"));
-            Thread.Sleep(300);
+            // A message is handed only to clients that are waiting when it goes out.
+            CallbackMessage msg = null;
+            var poll = new Thread(() => msg = new LCWcf_Callback().GetMessage("test_client"));
+            poll.Start();
+            Thread.Sleep(500);
             NotificationChannel.SharedInstance.PushMessage(new CallbackMessage(CallbackMessageType.PairStatusChanged, new PairStatus(true)));
-            var msg = poll.Result;
+            poll.Join();
             Assert.Equal(CallbackMessageType.PairStatusChanged, msg.MessageType);
             Assert.True(msg.MessageArgs.PairStatus.Paired);
 
