@@ -17,6 +17,7 @@ namespace LCService
     {
         private static readonly TimeSpan PollInterval = TimeSpan.FromSeconds(1);
 
+        private CustomChannelFactory<ILCWcf> _factory = null;
         private ILCWcf _service = null;
 
         public SessionProxy()
@@ -74,8 +75,11 @@ namespace LCService
         {
             try
             {
-                if (_service == null)
-                    _service = new CustomChannelFactory<ILCWcf>("LCWcfService", "baseAddress").CreateMainChannel();
+                if (_factory == null)
+                {
+                    _factory = new CustomChannelFactory<ILCWcf>("LCWcfService", "baseAddress");
+                    _service = _factory.CreateMainChannel();
+                }
 
                 _service.SetUserSessionInfo(info);
                 return true;
@@ -83,7 +87,10 @@ namespace LCService
             catch (Exception e)
             {
                 SimpleLogger.LogError("Send user session information failed: " + e.Message);
-                _service = null;
+                // A new channel is made on the next try, once the service is back.
+                if (_factory != null)
+                    _factory.Abort();
+                _factory = null;
                 return false;
             }
         }
