@@ -19,7 +19,7 @@ namespace InfoBoard.Tests.Gallaria
             var contact = new DlnaContactRT
             {
                 AccountName = "a@b.c", AccountType = "com.google", Id = 42, LookupKey = "0r42", DisplayName = "Ann Lee",
-                PhotoId = 7, AvatarUri = new Uri("http://10.0.0.2:4321/avatar?id=42"),
+                PhotoId = 7, AvatarUri = new Uri("http://127.0.0.1:4321/avatar?id=42"),
                 ContactGroupList = new List<DlnaContactGroupRT> { new DlnaContactGroupRT { GroupId = 3, Title = "Friends" } },
                 PhoneList = new List<DlnaPhoneDataItemRT> { new DlnaPhoneDataItemRT { Type = DlnaPhoneDataItemRT.TYPE_MOBILE, Number = "+81 90 1234" } },
                 EmailList = new List<DlnaEmailDataItemRT> { new DlnaEmailDataItemRT { Type = DlnaDataItemRT.TYPE_CUSTOM, Label = "club", Address = "ann@x.jp" } },

@@ -17,9 +17,9 @@ namespace InfoBoard.Tests.UPnPAV
             + "<item id=\"1$5\" parentID=\"1\" restricted=\"0\"><dc:title>Song &amp; Co</dc:title><dc:creator>Ann</dc:creator>"
             + "<upnp:class>object.item.audioItem.musicTrack</upnp:class><upnp:album>First</upnp:album><upnp:artist role=\"Composer\">Bach</upnp:artist>"
             + "<upnp:originalTrackNumber>x3</upnp:originalTrackNumber><dc:date>2012-05-03</dc:date>"
-            + "<res protocolInfo=\"http-get:*:image/jpeg:DLNA.ORG_PN=JPEG_TN\">http://10.0.0.2/t.jpg</res>"
+            + "<res protocolInfo=\"http-get:*:image/jpeg:DLNA.ORG_PN=JPEG_TN\">http://127.0.0.1/t.jpg</res>"
             + "<res protocolInfo=\"http-get:*:audio/mpeg:DLNA.ORG_PN=MP3;DLNA.ORG_OP=01;DLNA.ORG_FLAGS=01700000000000000000000000000000\""
-            + " size=\"12345\" duration=\"0:03:25.500\" bitrate=\"16000\">http://10.0.0.2/s.mp3</res></item></DIDL-Lite>";
+            + " size=\"12345\" duration=\"0:03:25.500\" bitrate=\"16000\">http://127.0.0.1/s.mp3</res></item></DIDL-Lite>";
 
         [Fact]
         public void BrowseResult_BecomesContainerAndItem()
@@ -42,8 +42,8 @@ namespace InfoBoard.Tests.UPnPAV
             // A malformed track number is dropped, not a reason to lose the other properties.
             Assert.Equal(-1, song.Properties.OriginalTrackNumber);
             // The thumbnail resource gives the album art; the main resource is the first other one.
-            Assert.Equal("http://10.0.0.2/t.jpg", song.Properties.AlbumArtURL);
-            Assert.Equal("http://10.0.0.2/s.mp3", song.Resource.URI);
+            Assert.Equal("http://127.0.0.1/t.jpg", song.Properties.AlbumArtURL);
+            Assert.Equal("http://127.0.0.1/s.mp3", song.Resource.URI);
             Assert.Equal(12345, song.Resource.Size);
             Assert.Equal(205500, song.Resource.Duration);
             Assert.Equal("MP3", song.ProtocolInfo.Profile);
