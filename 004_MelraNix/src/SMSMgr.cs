@@ -71,7 +71,8 @@ namespace MelraNix
             using (await WaitLock.LockAsync())
             {
                 ErrorCode = 0;
-                bool? ret = true;
+                // Null until the list is read, so the early returns leave the read state as it is.
+                bool? ret = null;
                 try
                 {
                     if (proxy == null)
