@@ -277,9 +277,6 @@ namespace OpenSource.UPnP
     {
         public UPnPSoapActionCryptography(UPnPDevice device)
         {
-            Device = device;
         }
-
-        public UPnPDevice Device { get; private set; }
     }
 }
