@@ -38,9 +38,7 @@ namespace Gallaria.DLNAWinRT.Transcoder
     /// <summary>One transcoding job; it never starts.</summary>
     internal sealed class DlnaTranscoderInterfaceRT : IDisposable
     {
-        private readonly DlnaTranscoderParamRT _Param;
-
-        public DlnaTranscoderInterfaceRT(DlnaTranscoderParamRT param) { _Param = param; }
+        public DlnaTranscoderInterfaceRT(DlnaTranscoderParamRT param) { }
 
         public bool Start() { return false; }
 
