@@ -17,7 +17,7 @@ namespace InfoBoard.Tests.UPnP
     public class ContactServiceControlPointTests
     {
         /// <summary>Serves a device description, the contact service's SCPD and its control URL, whose reply the test sets.</summary>
-        private sealed class DeviceResponder : IDisposable
+        internal sealed class DeviceResponder : IDisposable
         {
             private readonly HttpListener Listener = new HttpListener();
             public readonly Uri Description;
@@ -54,7 +54,12 @@ namespace InfoBoard.Tests.UPnP
                                 + "<UDN>uuid:1234</UDN><X_ProductCap xmlns=\"http://www.gallaria.co.jp/pConnect\">ProtocolVersion=1.0</X_ProductCap>"
                                 + "<serviceList><service><serviceType>urn:schemas-upnp-org:service:X_SM_ContactService:1</serviceType>"
                                 + "<serviceId>urn:upnp-org:serviceId:X_SM_ContactService</serviceId><SCPDURL>/contact.xml</SCPDURL>"
-                                + "<controlURL>/control</controlURL><eventSubURL>/event</eventSubURL></service></serviceList></device></root>";
+                                + "<controlURL>/control</controlURL><eventSubURL>/event</eventSubURL></service>"
+                                + "<service><serviceType>urn:schemas-upnp-org:service:ContentDirectory:1</serviceType><serviceId>urn:upnp-org:serviceId:ContentDirectory</serviceId>"
+                                + "<SCPDURL>/cds.xml</SCPDURL><controlURL>/cds</controlURL><eventSubURL>/cds-event</eventSubURL></service></serviceList></device></root>";
+                            break;
+                        case "/cds.xml":
+                            body = "<?xml version=\"1.0\"?><scpd xmlns=\"urn:schemas-upnp-org:service-1-0\"><actionList/><serviceStateTable/></scpd>";
                             break;
                         case "/contact.xml":
                             body = "<?xml version=\"1.0\"?><scpd xmlns=\"urn:schemas-upnp-org:service-1-0\"><actionList>"
