@@ -60,13 +60,10 @@ namespace Gallaria.DLNAWinRT
     }
 
     /// <summary>
-    /// The phone's ringtone kinds, sent to it as their numbers (Android's RingtoneManager types).
+    /// The phone's ringtone kinds, sent to it as their numbers; no caller names one yet.
     /// </summary>
     public enum RINGTONE_TYPE
     {
-        RINGTONE = 1,
-        NOTIFICATION = 2,
-        ALARM = 4
     }
 
     /// <summary>
