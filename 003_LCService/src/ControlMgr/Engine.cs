@@ -144,7 +144,7 @@ namespace LCService.ControlMgr
                             
                             SettingConfigure.SettingConf.LastPairedUser = CoreLib.SettingConfigure._currentUserName;
 
-                            LCService.WcfService.NotificationChannel.SharedInstance.IbNotifyer = IbNotifyService.GetService(new StringBuilder().AppendFormat(@"C:\Users\{0}\AppData\Local\Contoso\InfoBoard\IBIF\CNCT_NOTIFY.bin", SettingConfigure.SettingConf.LastPairedUser).ToString());
+                            LCService.WcfService.NotificationChannel.SharedInstance.IbNotifyer = IbNotifyService.GetService(_currentUserAppData + System.IO.Path.DirectorySeparatorChar + @"Contoso\InfoBoard\IBIF\CNCT_NOTIFY.bin");
                             SettingConfigure.SettingConf.bQRCodePairing = true;
 
                             if (!string.IsNullOrWhiteSpace(_previousPairedUser) && !_previousPairedUser.Equals(CoreLib.SettingConfigure._currentUserName))
