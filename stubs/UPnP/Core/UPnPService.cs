@@ -516,7 +516,8 @@ namespace OpenSource.UPnP
             HTTPMessage reply = new HTTPMessage();
             UPnPService s;
             lock (EventTargets) EventTargets.TryGetValue(msg.DirectiveObj.Trim('/'), out s);
-            if (msg.Directive != "NOTIFY" || s == null || s.SID == null || msg.GetTag("SID") != s.SID)
+            // The initial event may arrive before the SUBSCRIBE response has given the SID.
+            if (msg.Directive != "NOTIFY" || s == null || (s.SID != null && msg.GetTag("SID") != s.SID))
             {
                 reply.StatusCode = 412;
                 reply.StatusData = "Precondition Failed";
