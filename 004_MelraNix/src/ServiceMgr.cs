@@ -98,6 +98,13 @@ namespace MelraNix
                         case CallbackMessageType.ActiveUserChanged:
                             MainWnd.CheckCurrentUser();
                             break;
+                        case CallbackMessageType.OpenFileArrived:
+                            // The files picked in Notification.exe's file picker ("NG" when none can be
+                            // sent) go to the phone as the transfer page sends its own.
+                            DataTransferPage page = new DataTransferPage();
+                            Utils.NavigateTo(page);
+                            page.UploadFiles(msg.MessageArgs.GroupTransferStatus.OpendFiles.Split(';'));
+                            break;
                         /***************************************/
                         /** DLNA message handle                */
                         case CallbackMessageType.DlnaMessage:

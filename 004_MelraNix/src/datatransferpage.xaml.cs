@@ -85,7 +85,7 @@ namespace MelraNix
             openFileDialog = null;
         }
 
-        private void UploadFiles(string[] files)
+        internal void UploadFiles(string[] files)
         {
             try
             {
