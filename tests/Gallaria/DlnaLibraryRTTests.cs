@@ -31,6 +31,8 @@ namespace InfoBoard.Tests.Gallaria
             {
                 var joined = new TaskCompletionSource<IDlnaDeviceRT>();
                 var left = new TaskCompletionSource<IDlnaDeviceRT>();
+                // The control point's M-SEARCH goes to this machine, not to the SSDP group.
+                OpenSource.UPnP.SSDP.MulticastEndPoint = new System.Net.IPEndPoint(IPAddress.Loopback, 1900);
                 var library = new DlnaLibraryRT();
                 library.OnDlnaDeviceObserverEvent += (device, join) => (join ? joined : left).TrySetResult(device);
 

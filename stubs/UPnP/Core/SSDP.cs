@@ -22,7 +22,8 @@ namespace OpenSource.UPnP
         /// <summary>Raised for each M-SEARCH reply and each NOTIFY announcement received.</summary>
         public event PacketHandler OnPacket;
 
-        public static readonly System.Net.IPEndPoint MulticastEndPoint = new System.Net.IPEndPoint(IPAddress.Parse("239.255.255.250"), 1900);
+        /// <summary>Where M-SEARCH requests and announcements go: the SSDP group, or this machine (tests set that).</summary>
+        public static System.Net.IPEndPoint MulticastEndPoint = new System.Net.IPEndPoint(IPAddress.Parse("239.255.255.250"), 1900);
         private readonly UdpClient Search;
         private UdpClient Listen;
 
@@ -35,7 +36,7 @@ namespace OpenSource.UPnP
                 Listen = new UdpClient();
                 Listen.Client.SetSocketOption(SocketOptionLevel.Socket, SocketOptionName.ReuseAddress, true);
                 Listen.Client.Bind(new System.Net.IPEndPoint(IPAddress.Any, MulticastEndPoint.Port));
-                Listen.JoinMulticastGroup(MulticastEndPoint.Address);
+                if (!IPAddress.IsLoopback(MulticastEndPoint.Address)) Listen.JoinMulticastGroup(MulticastEndPoint.Address);
                 StartReceiving(Listen);
             }
             catch (SocketException e)
