@@ -8,6 +8,8 @@ namespace InfoBoard.Tests.CoreLib
         [Fact]
         public void DownloadPath_IsKeptPerUser()
         {
+            // No stored paths, whatever an earlier run or test saved (Mono loads a saved empty value as "", not null).
+            SettingConfigure.SettingConf["PhotoDownloadPath"] = null;
             SettingConfigure._currentUserName = "alice";
             SettingConfigure.SettingConf.PhotoDownloadPath = @"d:\alice";
             SettingConfigure._currentUserName = "bob";

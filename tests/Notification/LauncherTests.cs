@@ -1,6 +1,7 @@
 extern alias notification;
 
 using System;
+using System.Linq;
 using Xunit;
 
 namespace InfoBoard.Tests.Notification
@@ -14,11 +15,11 @@ namespace InfoBoard.Tests.Notification
         [Fact]
         public void GetCmdLine_DropsTheProgramPathAndKeepsTheArguments()
         {
-            string program = Environment.GetCommandLineArgs()[0];
-            string cmdline = notification::Notification.Launcher.GetCmdLine();
+            // The test host's arguments hold no spaces or quotes, so its command line is them joined by spaces.
+            string arguments = string.Join(" ", Environment.GetCommandLineArgs().Skip(1));
 
-            Assert.DoesNotContain(program, cmdline);
-            Assert.EndsWith(cmdline, Environment.CommandLine);
+            Assert.NotEmpty(arguments);
+            Assert.Equal(arguments, notification::Notification.Launcher.GetCmdLine());
         }
     }
 }
