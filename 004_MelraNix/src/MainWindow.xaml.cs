@@ -33,6 +33,8 @@ namespace MelraNix
 
         public bool bCurConnected;
 
+        private bool bCurPaired;
+
         private ILCWcf proxy
         {
             get { return WcfController.SharedInstance.GetServiceInterface(); }
@@ -197,6 +199,7 @@ namespace MelraNix
         /// </summary>
         public void OnPairConnectStatueChanged(bool paired, bool connected)
         {
+            bCurPaired = paired;
             bCurConnected = connected;
             IsPairedWithIOS = Utils.IsPairedWithIOS();
             UpdateDeviceInfo();
@@ -259,6 +262,11 @@ namespace MelraNix
 
         private async void BtnDevice_Click(object sender, RoutedEventArgs e)
         {
+            if (!bCurPaired)
+            {
+                NavigateTo(typeof(PairDevicePage));
+                return;
+            }
             if (!bCurConnected)
             {
                 ShowDisconnectedDlg();
@@ -297,7 +305,8 @@ namespace MelraNix
             catch (Exception)
             {
             }
-            btnDevice.Content = info == null ? GetResourceString("PairDevice")
+            // The last paired device's info stays after its pair is removed, so the pairing decides.
+            btnDevice.Content = !bCurPaired || info == null ? GetResourceString("PairDevice")
                 : string.Format(GetResourceString(bCurConnected ? "ConnectedTo" : "DisconnectedFrom"), info.ModleName);
         }
 
