@@ -100,10 +100,15 @@ namespace MelraNix
                             break;
                         case CallbackMessageType.OpenFileArrived:
                             // The files picked in Notification.exe's file picker ("NG" when none can be
-                            // sent) go to the phone as the transfer page sends its own.
+                            // sent) go to the phone as the transfer page sends its own, once that page
+                            // is shown, so that its own navigation to the history follows.
+                            string opened = msg.MessageArgs.GroupTransferStatus.OpendFiles;
+                            string[] files = opened == "NG" ? new string[0] : opened.Split(';');
                             DataTransferPage page = new DataTransferPage();
+                            RoutedEventHandler upload = null;
+                            upload = (s, e) => { page.Loaded -= upload; page.UploadFiles(files); };
+                            page.Loaded += upload;
                             Utils.NavigateTo(page);
-                            page.UploadFiles(msg.MessageArgs.GroupTransferStatus.OpendFiles.Split(';'));
                             break;
                         /***************************************/
                         /** DLNA message handle                */
