@@ -338,7 +338,8 @@ namespace MelraNix
                     }
 
                     // When CheckStateBeforeRead returns false, the newest server entry is compared
-                    // with All[0]. A match returns at once without reloading; a mismatch marks the
+                    // with All[0]. A match is a successful read of the unchanged list, returned at
+                    // once without reloading (which clears the dirty flag); a mismatch marks the
                     // data dirty and a full load follows.
                     ret = CheckStateBeforeRead(count, All.Count);
                     if (ret == false)
@@ -358,6 +359,7 @@ namespace MelraNix
                                     item.CallTime == All[0].CallTime
                                     )
                                 {
+                                    ret = true;
                                     return ret;
                                 }
                                 else
