@@ -5,7 +5,6 @@ using Xunit;
 
 namespace InfoBoard.Tests.LCService
 {
-    [Collection("WCF hosts on port 3721")]
     public class WcfControllerTests
     {
         /// <summary>

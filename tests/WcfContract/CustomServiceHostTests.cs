@@ -6,7 +6,6 @@ using Xunit;
 
 namespace InfoBoard.Tests.WcfContract
 {
-    [Collection("WCF hosts on port 3721")]
     public class CustomServiceHostTests
     {
         /// <summary>
