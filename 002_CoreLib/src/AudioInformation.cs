@@ -86,30 +86,36 @@ namespace CoreLib
                 SourceType != MediaLibraryDef.Source_Type.NAS)
                 return;
 
-            // Assumes a NAS item's MediaStorageItem is a LocalStorageItem whose folder is a
-            // StorageFile. Otherwise the cast yields null or throws.
-            StorageFile file = ((MediaStorageItem as LocalStorageItem).LocalStorageFolder as StorageFile);
-            if (file != null)
+            try
             {
-                // Blocks the calling thread until the tag read completes, and it runs from the
-                // Duration and TrackNumber getters.
-                MusicProperties nasProp = SyncUtils.RunSync<MusicProperties>(file.Properties.GetMusicPropertiesAsync());
-
-                if (nasProp != null)
+                // Assumes a NAS item's MediaStorageItem is a LocalStorageItem whose folder is a
+                // StorageFile. Otherwise the cast yields null or throws.
+                StorageFile file = ((MediaStorageItem as LocalStorageItem).LocalStorageFolder as StorageFile);
+                if (file != null)
                 {
-                    Title = Utils.GetFileNameWithoutExtension(String.IsNullOrEmpty(nasProp.Title) ? file.Name : nasProp.Title);
-                    Artist = UIUtils.GetNoneNullString(nasProp.Artist);
-                    Album = UIUtils.GetNoneNullString(nasProp.Album);
-                    // Drops milliseconds and days, so 1:02:03.750 becomes 1:02:03.
-                    Duration = new TimeSpan(nasProp.Duration.Hours, nasProp.Duration.Minutes, nasProp.Duration.Seconds);
-                    TrackNumber = (uint)MediaUtils.GetTrackNumber(nasProp);
-                    nasProp = null;
+                    // Blocks the calling thread until the tag read completes, and it runs from the
+                    // Duration and TrackNumber getters.
+                    MusicProperties nasProp = SyncUtils.RunSync<MusicProperties>(file.Properties.GetMusicPropertiesAsync());
+
+                    if (nasProp != null)
+                    {
+                        Title = Utils.GetFileNameWithoutExtension(String.IsNullOrEmpty(nasProp.Title) ? file.Name : nasProp.Title);
+                        Artist = UIUtils.GetNoneNullString(nasProp.Artist);
+                        Album = UIUtils.GetNoneNullString(nasProp.Album);
+                        // Drops milliseconds and days, so 1:02:03.750 becomes 1:02:03.
+                        Duration = new TimeSpan(nasProp.Duration.Hours, nasProp.Duration.Minutes, nasProp.Duration.Seconds);
+                        TrackNumber = (uint)MediaUtils.GetTrackNumber(nasProp);
+                        nasProp = null;
+                    }
+                    file = null;
                 }
-                file = null;
             }
-            // Set after the work is done, so the property setters called above do not trigger this
-            // read again.
-            bAdvancedInfoRetried = true;
+            finally
+            {
+                // Set in finally, so a read that failed is not tried again on every later Duration
+                // or TrackNumber read.
+                bAdvancedInfoRetried = true;
+            }
         }
         public TimeSpan Duration
         {
