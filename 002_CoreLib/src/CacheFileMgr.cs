@@ -72,17 +72,17 @@ namespace CoreLib
                 try
                 {
                     pConnectfolder = await ApplicationData.Current.LocalFolder.GetFolderAsync("pConnect");
-                    var kk = await pConnectfolder.GetBasicPropertiesAsync();
+                    var kk = await GetFolderSizeAsync(pConnectfolder);
                     // The purge runs only for an existing folder, when it exceeds CacheMaxSize
                     // (500 * 1024 * 1024 = 524,288,000 bytes) or when forced.
-                    if (kk.Size > CacheMaxSize || bForceDel)
+                    if (kk > CacheMaxSize || bForceDel)
                     {
                         var kkt = await pConnectfolder.GetFoldersAsync();
                         foreach (var item in kkt)
                         {
-                            // Not awaited, so the subfolders may still be deleting while they are
-                            // re-created or reopened below.
-                            item.DeleteAsync();
+                            // Awaited, so the subfolders are gone before they are re-created or
+                            // reopened below.
+                            await item.DeleteAsync();
                         }
                     }
                 }
@@ -250,6 +250,21 @@ namespace CoreLib
             catch
             {
             }
+        }
+
+        private static async Task<ulong> GetFolderSizeAsync(StorageFolder folder)
+        {
+            ulong size = 0;
+            foreach (var f in await folder.GetFilesAsync())
+            {
+                var p = await f.GetBasicPropertiesAsync();
+                size += p.Size;
+            }
+            foreach (var sub in await folder.GetFoldersAsync())
+            {
+                size += await GetFolderSizeAsync(sub);
+            }
+            return size;
         }
 
         private bool enter = false;
