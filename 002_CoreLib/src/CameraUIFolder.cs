@@ -42,7 +42,14 @@ namespace CoreLib
         {
             if (string.IsNullOrEmpty(CAMERAROOL_NAME))
             {
-                InitLangMap();
+                if (langMap.Count == 0)
+                {
+                    InitLangMap();
+                }
+                if (!langMap.TryGetValue(System.Globalization.CultureInfo.CurrentUICulture.Name.ToLowerInvariant(), out CAMERAROOL_NAME))
+                {
+                    CAMERAROOL_NAME = SUPPORT_CAMERANAME[0];
+                }
                 EventLogger.Log("CameraUIFolder class GetCameraroll_name function ,CAMERAROOL_NAME = " + CAMERAROOL_NAME);
             }
             return CAMERAROOL_NAME;
