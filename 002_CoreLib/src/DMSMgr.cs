@@ -244,7 +244,7 @@ namespace CoreLib
         /// </summary>
         private async void CheckCurDMSStatus(string sUdn, string devName, string hostUrl)
         {
-            if (CurrentDevice.DevUDN == sUdn)
+            if (CurrentDevice != null && CurrentDevice.DevUDN == sUdn)
             {
                 if (PlayqueueMgr.NowPlayQueue.CurPlayQueue.Count > 0)
                 {
