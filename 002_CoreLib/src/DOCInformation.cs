@@ -60,9 +60,9 @@ namespace CoreLib
         {
             this.Size = _Size;
             this.DateCreated = createDate;
-            // Year, month and day are joined with "-" and no zero padding, so month 3 gives "-3-".
-            // Sorting compares this text, so month 10 orders before month 3.
-            this.DateYYMMDD = DateCreated.Year.ToString() + "-" + DateCreated.Month.ToString() + "-" + DateCreated.Day.ToString();
+            // Year, month and day are joined with "-" and month and day are zero padded, so month 3 gives "-03-".
+            // Sorting compares this text, so the text order matches the date order.
+            this.DateYYMMDD = DateCreated.Year.ToString() + "-" + DateCreated.Month.ToString("D2") + "-" + DateCreated.Day.ToString("D2");
 
             this.IsFile = true;
 

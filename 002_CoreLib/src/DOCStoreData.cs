@@ -45,7 +45,7 @@ namespace CoreLib
         }
 
         /// <summary>
-        /// Groups by the unpadded date key in text order. Every item must be a DOCInformation, or
+        /// Groups by the zero-padded date key in text order, which is date order. Every item must be a DOCInformation, or
         /// the cast throws. The header takes the image of the first item that has one.
         /// </summary>
         internal List<GroupInfoList<MediaItemCollection>> GetGroupsByCategory()

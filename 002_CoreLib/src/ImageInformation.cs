@@ -102,8 +102,8 @@ namespace CoreLib
             Width = _Width;
             Height = _Height;
             DateCreated = createDate;
-            // Parts are not zero-padded, so 5 March 2021 becomes "2021-3-5".
-            DateYYMMDD = DateCreated.Year.ToString() + "-" + DateCreated.Month.ToString() + "-" + DateCreated.Day.ToString();
+            // Month and day are zero-padded, so 5 March 2021 becomes "2021-03-05".
+            DateYYMMDD = DateCreated.Year.ToString() + "-" + DateCreated.Month.ToString("D2") + "-" + DateCreated.Day.ToString("D2");
             if (isListVIew == false)
             {
                 // Width and Height are longs cast to double, so a zero Height gives Infinity (span
