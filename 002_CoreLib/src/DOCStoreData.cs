@@ -96,8 +96,8 @@ namespace CoreLib
             RemoveAllItems();
 
             var query = from item in Collection
-                        orderby ((ImageInformation)item).Path
-                        group item by ((ImageInformation)item).DateYYMMDD into g
+                        orderby ((DOCInformation)item).Path
+                        group item by ((DOCInformation)item).DateYYMMDD into g
                         select new { GroupName = g.Key, Items = g };
 
             foreach (var g in query)
