@@ -845,6 +845,14 @@ namespace CoreLib
             {
                 return false;
             }
+            finally
+            {
+                if (this.RAS != null)
+                {
+                    this.RAS.Dispose();
+                    this.RAS = null;
+                }
+            }
         }
 
         public enum ReadType
