@@ -290,9 +290,9 @@ namespace CoreLib
                                 }
                                 TopItems.Add(item);
                             }
-                            if (TopItems.Count == 0)
+                            if (TopItems.Count == 0 && MessageItem != null)
                             {
-                                // This can add a null entry when no MessageItem is set.
+                                // The notice is added only when a MessageItem is set.
                                 TopItems.Add(MessageItem);
                             }
                         }
@@ -631,7 +631,7 @@ namespace CoreLib
                         // After a reset the preview holds only the notice, whatever Items
                         // contains. Nothing is copied back from Items here.
                         TopItems.Clear();
-                        if (TopItems.Count == 0)
+                        if (TopItems.Count == 0 && MessageItem != null)
                         {
                             TopItems.Add((T)MessageItem);
                         }
@@ -697,7 +697,7 @@ namespace CoreLib
         {
             get
             {
-                if (TopItems.Contains((T)MessageItem) || Items.Count == 0)
+                if ((MessageItem != null && TopItems.Contains((T)MessageItem)) || Items.Count == 0)
                 {
                     return 358;
                 }
