@@ -218,15 +218,15 @@ namespace CoreLib
         }
 
         /// <summary>
-        /// async void, so callers can neither await it nor catch its failures. It writes the
-        /// backing field directly, so no "Image" notification is raised.
+        /// async void, so callers can neither await it nor catch its failures. It assigns through
+        /// the Image property, so an "Image" notification is raised.
         /// </summary>
         public async void SetThumbNail(StorageItemThumbnail thumbnail)
         {
             BitmapImage bitmapImage = new BitmapImage();
             await bitmapImage.SetSourceAsync(thumbnail);
 
-            this._Image = bitmapImage;
+            this.Image = bitmapImage;
         }
 
         /// <summary>
