@@ -87,7 +87,7 @@ namespace CoreLib
             {
                 item.ExtName = DlnaLibraryRT.MimeToExtension(mimeType);
             }
-            else
+            else if (!string.IsNullOrEmpty(item.Path) && item.Path.LastIndexOf(".") >= 0)
             {
                 item.ExtName = item.Path.Substring(item.Path.LastIndexOf("."));
             }
