@@ -131,6 +131,8 @@ namespace CoreLib
             else
             {
                 GroupDataIfAllLoded();
+                if (ViewType != MediaLibraryDef.eViewType.TYPE_MEDIAS_VIEW && DlnaAggregatesFactory.GetMediaService(TaskType, MediaLibraryDef.eViewType.TYPE_MEDIAS_VIEW).MediaDataContainer.DatahasLoaded())
+                    return true;
             }
             // Cleared only after any refresh cleanup, so a cancel raised during cleanup does not
             // carry into this load.
@@ -217,6 +219,7 @@ namespace CoreLib
             curTask.MediaDataContainer.IsRefresh = true;
             curTask.AggregatesContainer = DlnaAggregatesFactory.GetMediaService(TaskType, MediaLibraryDef.eViewType.TYPE_MEDIAS_VIEW).MediaDataContainer;
             await curTask.GetMediaFiles(mediaItem);
+            curTask.AggregatesContainer = null;
 
             // The view-specific local service is returned, and that is the one regrouped by the
             // caller.
@@ -474,26 +477,13 @@ namespace CoreLib
             #endregion create MediaCommonInformation
 
             #region add to container
-            // Only servers that support search add items here.
-            if (dlnaDev.IsSupportSearch() || (dlnaDev.IsSupportSearch() && currentaskType == TaskType))//folder item no need add it to aggregates.
+            // Servers that support search add every item here; other servers add only the items
+            // of this task, and AddItemtoList puts each in both the flat and the per-device
+            // container.
+            if (dlnaDev.IsSupportSearch() || (!dlnaDev.IsSupportSearch() && currentaskType == TaskType))//folder item no need add it to aggregates.
             {
                 if (!this.AddItemtoList(item, getEnterID))
                 {
-                    return false;
-                }
-
-                DataContainer allTaskContainer = DlnaAggregatesFactory.GetMediaService(currentaskType, MediaLibraryDef.eViewType.TYPE_MEDIAS_VIEW).MediaDataContainer;
-                if (!allTaskContainer.AddItemtoList<MediaCommonInformation>(-1, item))//need add the newest results not ignored
-                {
-                    return false;
-                }
-                MediaLibraryDef.eTaskType curTask = currentaskType;
-                DataContainer curPCTaskContainer = DlnaSingleFactory.GetMediaService(curTask, MediaLibraryDef.eViewType.TYPE_NO).MediaDataContainer;
-                if (!curPCTaskContainer.AddItemtoList<MediaCommonInformation>(-1, item))
-                {
-                    allTaskContainer.AddDataIsCancel = true;
-                    DlnaData.LoadCanceled = true;
-                    item = null;
                     return false;
                 }
             }

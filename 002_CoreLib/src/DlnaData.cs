@@ -75,8 +75,8 @@ namespace CoreLib
 				return true;
 			}
 
-			// Items are added only when the device reports search support; for other devices the
-			// item is dropped and loading continues.
+			// Devices that report search support add every item; other devices add the items of
+			// this task.
 			if (dlnaDev.IsSupportSearch())
 			{
 				if (!AddItemtoList(item, getEnterID))
@@ -84,7 +84,7 @@ namespace CoreLib
 					return false;
 				}
 			}
-			else if (dlnaDev.IsSupportSearch() && currentaskType == TaskType)
+			else if (!dlnaDev.IsSupportSearch() && currentaskType == TaskType)
 			{
 				if (!AddItemtoList(item, getEnterID))
 				{
