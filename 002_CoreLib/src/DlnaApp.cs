@@ -135,8 +135,8 @@ namespace CoreLib
             try
             {
                 int retCode = await DlnaEngine.SelectedDevice.AppService.Uninstall(appId);
-                // The local list is changed only when the device returns 0. Any other code still
-                // makes the method return true; only an exception yields false.
+                // The local list is changed only when the device returns 0. Any other code, or an
+                // exception, makes the method return false.
                 if (retCode == 0)
                 {
                     // Removing from All also removes the item from its group through
@@ -145,7 +145,7 @@ namespace CoreLib
                     if (null!=foundApp)
                         All.Remove(foundApp);
                 }
-                return true;
+                return retCode == 0;
             }
             catch (Exception)
             {
