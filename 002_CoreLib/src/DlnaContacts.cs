@@ -244,8 +244,14 @@ namespace CoreLib
 		{
             // Only one GetAllAsync runs at a time. The event is set again in finally, so every
             // exit path releases the next caller.
-            _gettingDataEvent.WaitOne();
-            _gettingDataEvent.Reset();
+            await Task.Run(() =>
+            {
+                lock (_gettingDataEvent)
+                {
+                    _gettingDataEvent.WaitOne();
+                    _gettingDataEvent.Reset();
+                }
+            });
 
 			bool? reVal = true;
 			bool isNeedSendDataSeperatGettingBeginEvent = false;

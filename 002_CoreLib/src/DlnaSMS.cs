@@ -128,8 +128,14 @@ namespace CoreLib
 
         public async Task<bool?> GetMessageGroupsAsync(int from = 0, int count = 0, ContactItem conItem = null, long UniqueId = 0)
         {
-            _gettingDataEvent.WaitOne();
-            _gettingDataEvent.Reset();
+            await Task.Run(() =>
+            {
+                lock (_gettingDataEvent)
+                {
+                    _gettingDataEvent.WaitOne();
+                    _gettingDataEvent.Reset();
+                }
+            });
 
             bool? geSuccessResult = true;
             bool bDefItemIsReady = false;
