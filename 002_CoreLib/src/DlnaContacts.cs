@@ -469,6 +469,7 @@ namespace CoreLib
 						}
 					}
 
+					reVal = true;
 					return true;
 				}
 				else
