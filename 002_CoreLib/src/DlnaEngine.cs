@@ -247,7 +247,8 @@ namespace CoreLib
         }
 
         /// <summary>
-        /// Only the first call does anything; the flag is set before the work is done, so a failed
+        /// Only the first call since start or since UninitDLNAComponent does anything; the flag is
+        /// set before the work is done, so a failed
         /// start is not tried again. A failure while loading container ID constants is logged and
         /// startup goes on.
         /// </summary>
@@ -309,8 +310,8 @@ namespace CoreLib
         }
 
         /// <summary>
-        /// Only the observer handler is detached; the init flag stays set, so calling InitDLNA
-        /// again does not rebuild the library.
+        /// Only the observer handler is detached; the init flag is cleared, so calling InitDLNA
+        /// again rebuilds the library.
         /// </summary>
         public static void UninitDLNAComponent()
         {
@@ -319,6 +320,7 @@ namespace CoreLib
                 _SelectedDevice.m_curDevbrowser = null;
                 m_DlnaLibrary.OnDlnaDeviceObserverEvent -= m_DlnaLibrary_OnDlnaDeviceObserverEvent;
                 m_DlnaLibrary = null;
+                init = false;
             }
         }
 
@@ -391,6 +393,15 @@ namespace CoreLib
         private async Task<bool> InitSessionService()
         {
             bool bIsSupported = false;
+            if (m_curSessionService != null)
+            {
+                m_curSessionService.OnSessionEvent -= OnSessionEventHandler;
+                m_curSessionService.OnSessionClosed -= OnSessionClosedHandler;
+                if (m_curSessionService.IsSessionOpened())
+                {
+                    m_curSessionService.CloseSession((ushort)4000, "Closed by pConnect Client");
+                }
+            }
             m_curSessionService = m_curDMSDev.CreateSessionService();
             m_curSessionService.OnSessionEvent += OnSessionEventHandler;
             m_curSessionService.OnSessionClosed += OnSessionClosedHandler;
@@ -429,8 +440,8 @@ namespace CoreLib
                 m_curSessionService.CloseSession((ushort)4000, "Closed by pConnect Client");
             }
 
-            // Search and sort capabilities are reset to empty, not null, so a later ChangeCurDMS
-            // to the same device does not read them again.
+            // Search and sort capabilities are reset to null, so a later ChangeCurDMS to the same
+            // device reads them again.
             m_curDevbrowser = null;
             m_curMediaDevice = null;
             m_curSMSService = null;
@@ -441,7 +452,7 @@ namespace CoreLib
             m_curRingtoneService = null;
             m_curMiracastService = null;
             _mobileInfor = null;
-            m_curDevSearchcap = m_curDevSortcap = string.Empty;
+            m_curDevSearchcap = m_curDevSortcap = null;
             CurDev = null;
         }
 
