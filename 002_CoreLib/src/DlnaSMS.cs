@@ -408,6 +408,11 @@ namespace CoreLib
                     }
                 }
 
+                if (!getSucceed)
+                {
+                    return qlResult;
+                }
+
                 if ((groups == null) || (groups.Count < 1))
                 {
                     qlResult = true;
