@@ -195,7 +195,8 @@ namespace CoreLib
         {
             if (PlayqueueMgr.NowPlayQueue.CurPlayQueueType == ePlayQueueType.Music_Queue)
             {
-                PlaybackMgr.GetPlaybackMgr().IPlayView.ResetMusicLyric();
+                if (PlaybackMgr.GetPlaybackMgr().IPlayView != null)
+                    PlaybackMgr.GetPlaybackMgr().IPlayView.ResetMusicLyric();
             }
 
             bool enableChangeStatus = true;

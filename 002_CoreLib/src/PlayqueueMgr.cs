@@ -1141,6 +1141,7 @@ namespace CoreLib
             // Open dialogs are dismissed, except when music is being stepped from under the image
             // playback view.
             if(!(CurPlayQueueType == MediaLibraryDef.ePlayQueueType.Music_Queue
+                && PlaybackMgr.GetPlaybackMgr().IPlayView != null
                 && PlaybackMgr.GetPlaybackMgr().IPlayView.GetType().FullName=="AirGet.ImagePlaybackView"))
             {
                 Utils.CancelDialog(false);
@@ -1205,7 +1206,8 @@ namespace CoreLib
                 {
                     DmcPlaybackMgr.TheOnly.Stop();
                     this.PlayingItemId = CurPlayQueue.Count-1;
-                    DmcPlaybackMgr.TheOnly.IPlayView.UpdateMediaStatus(PlaybackStatus.STOPPED, true);
+                    if (DmcPlaybackMgr.TheOnly.IPlayView != null)
+                        DmcPlaybackMgr.TheOnly.IPlayView.UpdateMediaStatus(PlaybackStatus.STOPPED, true);
                 }
                 else if (CurPlayQueueType == MediaLibraryDef.ePlayQueueType.Music_Queue
                     || CurPlayQueueType == MediaLibraryDef.ePlayQueueType.Video_Queue)
