@@ -158,7 +158,7 @@ namespace CoreLib
                 {
                     Utils.ShowMessage("Unknown error occured! Error message: " + err.Message, "", true);
                 }
-                PlayqueueMgr.CurDmrDev = DmrDeviceList[0] as DeviceInformation;
+                PlayqueueMgr.CurDmrDev = DmrDeviceList.Count > 0 ? DmrDeviceList[0] as DeviceInformation : null;
             }
         }
         private void MarkNetWork(IReadOnlyList<HostName> currentHostNames, DeviceInformation dlnaDev)
@@ -643,6 +643,7 @@ namespace CoreLib
             catch (Exception ex)
             {
                 EventLogger.Log(ex, ex.Message);
+                ret = false;
             }
             return ret;
         }
