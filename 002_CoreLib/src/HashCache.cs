@@ -48,9 +48,17 @@ namespace CoreLib
 
         public void Remove(object[] keys)
         {
-            for (int nIndex = 0; nIndex < keys.Length; ++nIndex)
+            try
             {
-                Cache.Remove(keys[nIndex]);
+                Lock.EnterWriteLock();
+                for (int nIndex = 0; nIndex < keys.Length; ++nIndex)
+                {
+                    Cache.Remove(keys[nIndex]);
+                }
+            }
+            finally
+            {
+                Lock.ExitWriteLock();
             }
         }
 
