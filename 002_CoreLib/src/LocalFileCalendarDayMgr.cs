@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using System.Globalization;
 using System.Threading.Tasks;
 using Windows.Storage;
 using Windows.Storage.Search;
@@ -125,7 +126,7 @@ namespace CoreLib
                     
                     // The date is formatted as yyyy/MM/dd and appended to the search filter, so
                     // the query matches files dated on that calendar day only.
-                    QueryOptions queryOption = this.CreateQueryOptions((dayItemInfo.SelectedDate).Date.ToString("yyyy/MM/dd"));
+                    QueryOptions queryOption = this.CreateQueryOptions((dayItemInfo.SelectedDate).Date.ToString("yyyy/MM/dd", CultureInfo.InvariantCulture));
                     AddMediaViewWatcher(storageFolder, queryOption, null);
 
                      IReadOnlyList<StorageFile> fileList = await storageFolder.CreateFileQueryWithOptions(queryOption).GetFilesAsync() as IReadOnlyList<StorageFile>;
