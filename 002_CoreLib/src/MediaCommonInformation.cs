@@ -144,7 +144,7 @@ namespace CoreLib
                     // derived from it, so both fields agree. Assigning DateModified here also
                     // refreshes DateModifiedStr through its setter.
                     DateModified = Utils.GetValidFileDate(basicProperties.DateModified.DateTime);
-                    DateYYMMDD = Utils.Date2strMMYY(DateModified);
+                    DateYYMMDD = Utils.Date2strMMYY(_DateModified);
                     basicProperties = null;
                 }
             }
