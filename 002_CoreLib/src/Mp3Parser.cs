@@ -168,46 +168,52 @@ namespace CoreLib
         private async Task ID3Decoder(StorageFile f)
         {
             RAS = await f.OpenAsync(FileAccessMode.Read);
-
-            byte[] headBuffer = new byte[10];
-
-            IBuffer IBReadHead = WindowsRuntimeBuffer.Create(10);
-            IBReadHead = await RAS.ReadAsync(IBReadHead, 10, InputStreamOptions.Partial);
-            if (IBReadHead.Length > 0)
-                IBReadHead.CopyTo(0, headBuffer, 0, (int)IBReadHead.Length);
-            else
-                return;
-            //“ID3/3.00-v2 = String[3] = 49 44 33”
-            if (headBuffer[0] == 'I' && headBuffer[1] == 'D' && headBuffer[2] == '3')
+            try
             {
-                bHasID3 = true;
+                byte[] headBuffer = new byte[10];
+
+                IBuffer IBReadHead = WindowsRuntimeBuffer.Create(10);
+                IBReadHead = await RAS.ReadAsync(IBReadHead, 10, InputStreamOptions.Partial);
+                if (IBReadHead.Length > 0)
+                    IBReadHead.CopyTo(0, headBuffer, 0, (int)IBReadHead.Length);
+                else
+                    return;
+                //“ID3/3.00-v2 = String[3] = 49 44 33”
+                if (headBuffer[0] == 'I' && headBuffer[1] == 'D' && headBuffer[2] == '3')
+                {
+                    bHasID3 = true;
+                }
+                else
+                    return;
+
+                //header size
+                //“ID3/3.04.2”
+                //headBuffer[6]headBuffer[7]headBuffer[8]headBuffer[9]
+                ID3_size = headBuffer[8] * 256 + headBuffer[9];   //it must less then 8k
+
+                // Only the low two size bytes are used, so any nonzero high byte or a value above the
+                // cap clamps to MAX_ID3_SIZE; for example bytes 0,0,0x10,0x00 give 4096.
+                if ((ID3_size > MAX_ID3_SIZE) || (headBuffer[7] != 0) || (headBuffer[6] != 0))
+                {
+                    ID3_size = MAX_ID3_SIZE;
+                }
+
+                mID3_buffer = new byte[ID3_size];
+
+                //记录ID总长度
+                //实际长度 = 10 +  int(headBuffer[8])  * 256 + int(headBuffer[8]) （取8192长度）
+
+                RAS.Seek(0);
+                IBuffer IBReadID3 = WindowsRuntimeBuffer.Create(ID3_size);
+                IBReadID3 = await RAS.ReadAsync(IBReadID3, (UInt32)ID3_size, InputStreamOptions.Partial);
+                // A short read leaves the rest of mID3_buffer zero.
+                if (IBReadID3.Length > 0)
+                    IBReadID3.CopyTo(0, mID3_buffer, 0, (int)IBReadID3.Length);
             }
-            else
-                return;
-
-            //header size
-            //“ID3/3.04.2”
-            //headBuffer[6]headBuffer[7]headBuffer[8]headBuffer[9]
-            ID3_size = headBuffer[8] * 256 + headBuffer[9];   //it must less then 8k
-
-            // Only the low two size bytes are used, so any nonzero high byte or a value above the
-            // cap clamps to MAX_ID3_SIZE; for example bytes 0,0,0x10,0x00 give 4096.
-            if ((ID3_size > MAX_ID3_SIZE) || (headBuffer[7] != 0) || (headBuffer[6] != 0))
+            finally
             {
-                ID3_size = MAX_ID3_SIZE;
+                RAS.Dispose();
             }
-
-            mID3_buffer = new byte[ID3_size];
-
-            //记录ID总长度
-            //实际长度 = 10 +  int(headBuffer[8])  * 256 + int(headBuffer[8]) （取8192长度）
-
-            RAS.Seek(0);
-            IBuffer IBReadID3 = WindowsRuntimeBuffer.Create(ID3_size);
-            IBReadID3 = await RAS.ReadAsync(IBReadID3, (UInt32)ID3_size, InputStreamOptions.Partial);
-            // A short read leaves the rest of mID3_buffer zero.
-            if (IBReadID3.Length > 0)
-                IBReadID3.CopyTo(0, mID3_buffer, 0, (int)IBReadID3.Length);
         }
 
         /// <summary>
