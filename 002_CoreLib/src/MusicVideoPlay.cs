@@ -127,19 +127,21 @@ namespace CoreLib
                 }
 
             }
-            catch (Exception)
+            catch (Exception ex)
             {
+                EventLogger.Log("PlayCurItem failed: " + ex.ToString());
+                return -1;
             }
             finally
             {
-                // The session is always removed, including after an early return or a swallowed
+                // The session is always removed, including after an early return or an
                 // exception, so the dictionary only holds requests still running.
                 sessions.Remove(currentSession);
             }
 
-            // Returns 1 when the item type matches no branch, after setting a DMR source, or after
-            // an exception is swallowed. Returns -1 only when there is no current item or when a
-            // play method reports -1.
+            // Returns 1 when the item type matches no branch or after setting a DMR source.
+            // Returns -1 when there is no current item, when a play method reports -1, or when
+            // an exception is thrown.
             return 1;
         }
 
