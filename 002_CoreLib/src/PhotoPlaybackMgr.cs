@@ -49,7 +49,7 @@ namespace CoreLib
                     // interval applies on the next Play.
                     if (PlayqueueMgr.NoMusicQueue.CurPlayQueueType == MediaLibraryDef.ePlayQueueType.Image_Queue)
                     {
-                        TimelineUpdateMgr.PhotoTimer.UpdatePeriodTimer(_slideshowTime);
+                        TimelineUpdateMgr.PhotoTimer.UpdatePeriodTimer(this.slideshowTime);
                     }
                 }
             }
