@@ -841,8 +841,12 @@ namespace CoreLib
                                 {
                                     // The album art URL points to the remote source, so it is
                                     // downloaded into local storage first and shown from there.
-                                    imageUri = new Uri(imageProperty.AlbumArtURL);
-                                    if (imageUri != null)
+                                    Uri albumArtUri;
+                                    if (Uri.TryCreate(imageProperty.AlbumArtURL, UriKind.Absolute, out albumArtUri))
+                                    {
+                                        imageUri = albumArtUri;
+                                    }
+                                    if (albumArtUri != null)
                                     {
 
                                         string tempImageName = "tempThumbnail.png";
