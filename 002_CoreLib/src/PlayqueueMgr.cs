@@ -1556,11 +1556,11 @@ namespace CoreLib
                         DmrSource = args,
                         SourceType = MediaLibraryDef.Source_Type.Dlna_Media,
                         IsFile = true,
-                        Title = !string.IsNullOrEmpty(mt.BasicProperties.Title) ? mt.BasicProperties.Title : string.Empty,
-                        Name = !string.IsNullOrEmpty(mt.BasicProperties.Title) ? mt.BasicProperties.Title : string.Empty,
-                        Album = !string.IsNullOrEmpty(mt.Properties.Album) ? mt.Properties.Album : string.Empty,
-                        Artist = !string.IsNullOrEmpty(mt.Properties.Artist) ? mt.Properties.Artist : string.Empty,
-                        Duration = new TimeSpan((long)mt.Resource.Duration * (long)10000)
+                        Title = mt != null && !string.IsNullOrEmpty(mt.BasicProperties.Title) ? mt.BasicProperties.Title : string.Empty,
+                        Name = mt != null && !string.IsNullOrEmpty(mt.BasicProperties.Title) ? mt.BasicProperties.Title : string.Empty,
+                        Album = mt != null && !string.IsNullOrEmpty(mt.Properties.Album) ? mt.Properties.Album : string.Empty,
+                        Artist = mt != null && !string.IsNullOrEmpty(mt.Properties.Artist) ? mt.Properties.Artist : string.Empty,
+                        Duration = mt != null ? new TimeSpan((long)mt.Resource.Duration * (long)10000) : TimeSpan.Zero
                     };
 
                     return audioInfo;
