@@ -281,7 +281,7 @@ namespace CoreLib
                     cn = count;
 
                 bool flag1 = true;
-                int nMsgIndex = 0;
+                int nMsgIndex = from;
                     
                 fullMessages = null;
                 bool bReturn = false;
@@ -314,7 +314,7 @@ namespace CoreLib
                         bReturn = true;
                     }
                     else
-                        fullMessages = await DlnaEngine.SelectedDevice.SMSService.GetMessage(UniqueId, nMsgIndex, RequestCn);
+                        fullMessages = await DlnaEngine.SelectedDevice.SMSService.GetMessage(UniqueId, nMsgIndex, cn);
 
                     // Each page is inserted at index 0, reversing the device order; the list then
                     // reads oldest first if the device returns newest first.
@@ -374,12 +374,11 @@ namespace CoreLib
         {
             try
             {
-                // The new message is shown at once with the local time. The send call is not
-                // awaited, so a failed send is not seen by this catch, and the method returns true
-                // anyway.
+                // The new message is shown with the local time once the send call completes. A
+                // failed send is caught below and the method returns false.
                 var message = new SMSMessage(DateTime.Now, content);
+                await DlnaEngine.SelectedDevice.SMSService.SendMessage(MessagerPhoneNumber, content);
                 Messages.Add(message);
-                DlnaEngine.SelectedDevice.SMSService.SendMessage(MessagerPhoneNumber, content);
                 MessageCount++;
                 LastDate = message.TimeStamp;
                 LastMessage = content;
