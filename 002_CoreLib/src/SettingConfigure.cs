@@ -155,9 +155,10 @@ namespace CoreLib
                 Save();
             }
 
-            // Throws KeyNotFoundException when the requested user has no entry and is not the user
-            // the default pair was built for.
-            return ds[userName == null ? _currentUserName : userName];
+            // Falls back to the default folder when the requested user has no entry and is not the
+            // user the default pair was built for.
+            string path;
+            return ds.TryGetValue(userName == null ? _currentUserName : userName, out path) ? path : ks.Value;
         }
 
         /// <summary>

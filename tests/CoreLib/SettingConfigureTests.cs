@@ -18,5 +18,17 @@ namespace InfoBoard.Tests.CoreLib
             Assert.Equal(@"d:\alice", SettingConfigure.SettingConf.GetPathValue("PhotoDownloadPath", "alice"));
             Assert.Equal(@"d:\bob", SettingConfigure.SettingConf.GetPathValue("PhotoDownloadPath"));
         }
+
+        [Fact]
+        public void DownloadPath_OfAUserWithNoEntryIsTheDefaultFolder()
+        {
+            // A batch received for a user who never stored a path goes to the default folder.
+            SettingConfigure.SettingConf["PhotoDownloadPath"] = null;
+            SettingConfigure._currentUserName = "alice";
+            SettingConfigure.SettingConf.PhotoDownloadPath = @"d:\alice";
+
+            Assert.Equal(DefaultSettingConfigure.defaultSettingcs.PhotoDownloadPath.Value,
+                SettingConfigure.SettingConf.GetPathValue("PhotoDownloadPath", "carol"));
+        }
     }
 }
