@@ -410,9 +410,9 @@ namespace CoreLib
                 }
                 else
                 {
-                    // Uses the current culture's decimal separator, so "12.5" can fail and fall
-                    // back to zero where the decimal separator is a comma.
-                    t = TimeSpan.FromSeconds(double.Parse(ts));
+                    // Uses the invariant culture, so "12.5" is read with a period as the decimal
+                    // separator.
+                    t = TimeSpan.FromSeconds(double.Parse(ts, System.Globalization.CultureInfo.InvariantCulture));
                 }
             }
             catch (Exception)
@@ -425,8 +425,8 @@ namespace CoreLib
         public static string TimeSpanToNpt(TimeSpan ts)
         {
             // Outputs seconds only, with three decimals: 1 min 2.5 s gives "62.500"; the separator
-            // follows the current culture.
-            var sts = string.Format("{0:0.000}", ts.TotalSeconds);
+            // is always a period.
+            var sts = string.Format(System.Globalization.CultureInfo.InvariantCulture, "{0:0.000}", ts.TotalSeconds);
             return sts;
         }
 

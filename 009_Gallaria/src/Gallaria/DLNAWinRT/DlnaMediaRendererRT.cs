@@ -660,7 +660,7 @@ namespace Gallaria.DLNAWinRT
                 // Target is split on ':' into hours, minutes and seconds, and fractional seconds
                 // are truncated. For example, "01:02:03.750" becomes 1h 2m 3s. A target that does
                 // not split into three numeric fields throws a parse exception, not a UPnP error.
-                TimeSpan newtime = new TimeSpan(int.Parse(parser[1]), int.Parse(parser[2]), (int)double.Parse(parser[3]));
+                TimeSpan newtime = new TimeSpan(int.Parse(parser[1]), int.Parse(parser[2]), (int)double.Parse(parser[3], System.Globalization.CultureInfo.InvariantCulture));
                 // A duration of zero means the host has not yet reported one through
                 // NotifyDurationChange, so the upper-bound check is skipped. Until then any target
                 // is passed on to the host.
