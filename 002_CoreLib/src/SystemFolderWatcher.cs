@@ -35,6 +35,7 @@ namespace CoreLib
 
         public StorageItemQueryResult queryResult;
         private IReadOnlyList<IStorageItem> files = null;
+        private bool albumSnapshot = false;
 
         public event TypedEventHandler<IStorageQueryResultBase, ContentsChangedEventArgs> ContentsChanged;
 
@@ -71,6 +72,7 @@ namespace CoreLib
                 if (FirstQueryOptions != null && result != null)
                 {
                     files = result;
+                    albumSnapshot = true;
                 }
 
                     // Handlers are attached only after the first snapshot exists, so no diff runs
@@ -113,6 +115,10 @@ namespace CoreLib
             {
 
                 var aa = await CheckFiles();
+                if (albumSnapshot && aa == null)
+                {
+                    return e;
+                }
 
                 IReadOnlyList<IStorageItem> collect2 = null;
 
