@@ -270,11 +270,12 @@ namespace CoreLib
                 if (TransferMgr.TheOnly.WaittingQueue.Count > 0 && 
                     TransferMgr.TheOnly.TransferringQueue.Count < 5)
                 {
-                    TransferMgr.TheOnly.TransferringQueue.Add(TransferMgr.TheOnly.WaittingQueue.ElementAt(0));
-                    (TransferMgr.TheOnly.WaittingQueue.ElementAt(0) as TransferItem).StartTransfer();
-                    // The head is removed only after it has been added and started, so the index
-                    // still refers to the same item.
+                    var next = TransferMgr.TheOnly.WaittingQueue.ElementAt(0);
+                    // The head is taken off the waiting queue before it is started, so a start
+                    // that fails at once cannot pick the same item again.
                     TransferMgr.TheOnly.WaittingQueue.RemoveAt(0);
+                    TransferMgr.TheOnly.TransferringQueue.Add(next);
+                    (next as TransferItem).StartTransfer();
                 }
             }
             
