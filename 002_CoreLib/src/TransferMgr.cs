@@ -88,7 +88,7 @@ namespace CoreLib
 
         public void RemoveNoneSupportItems()
         {
-            foreach (TransferItem item in TransferQueue)
+            foreach (TransferItem item in TransferQueue.Cast<TransferItem>().ToList())
             {
                 if (MediaCommonInformation.eItemType.Video_type == item.ItemType)
                 {
