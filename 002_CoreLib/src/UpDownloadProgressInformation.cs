@@ -219,6 +219,10 @@ namespace CoreLib
                     ReturnName = Name;
                     EventLogger.Log("UpDownloadDataSrc class FullName function got an exception = " + e.Message);
                 }
+                if (ReturnName == string.Empty)
+                {
+                    ReturnName = Name;
+                }
                 // Cleaning runs last so characters that arrive from the MIME extension or the URL
                 // tail are removed as well.
                 string invalidChars = new string(System.IO.Path.GetInvalidFileNameChars());
@@ -376,9 +380,9 @@ namespace CoreLib
                 if (_transferStatus != value)
                 {
                     _transferStatus = value;
-                    // The notice uses the name "downloadStatus", so a binding to transferStatus
-                    // does not refresh from this.
-                    OnPropertyChanged("downloadStatus");
+                    // The notice uses the name "transferStatus", so a binding to transferStatus
+                    // refreshes from this.
+                    OnPropertyChanged("transferStatus");
                 }
             }
         }
@@ -528,9 +532,8 @@ namespace CoreLib
                 {
                     _transferDetailVisibility = value;
 
-                    // The notice uses the name "downloadDetailVisibility", not this property's
-                    // name.
-                    OnPropertyChanged("downloadDetailVisibility");
+                    // The notice uses this property's name.
+                    OnPropertyChanged("transferDetailVisibility");
                 }
             }
         }
