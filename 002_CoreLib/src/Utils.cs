@@ -1530,12 +1530,14 @@ namespace CoreLib
                 testchar = testindexstr.ToUpperInvariant()[0];
             }
 
-            // If neither phonetic name gives a character, Name is read before GivenName is
-            // checked, so Name must be non-empty even when GivenName is set. A non-empty GivenName
-            // wins over Name.
+            // If neither phonetic name gives a character, a non-empty Name is read first. A
+            // non-empty GivenName wins over Name.
             if (testchar == 0)
             {
-                testchar = contact.Name.ToUpperInvariant()[0];
+                if (!String.IsNullOrEmpty(contact.Name))
+                {
+                    testchar = contact.Name.ToUpperInvariant()[0];
+                }
                 if (!String.IsNullOrEmpty(contact.GivenName))
                 {
                     testchar = contact.GivenName.ToUpperInvariant()[0];

@@ -43,6 +43,21 @@ namespace InfoBoard.Tests.CoreLib
         }
 
         [Fact]
+        public void AddContactToListWithIndex_TagsAContactWithNoNameByItsGivenName()
+        {
+            var list = new List<ContactItem>();
+            var given = new ContactItem { GivenName = "alice" };
+            var empty = new ContactItem();
+
+            Utils.AddContactToListWithIndex(list, given);
+            Utils.AddContactToListWithIndex(list, empty);
+
+            Assert.Equal(2, list.Count);
+            Assert.Equal(("A", 1), (given.IndexTag, given.IndexLevel));
+            Assert.Equal(("#", 2), (empty.IndexTag, empty.IndexLevel));
+        }
+
+        [Fact]
         public void GetSeekIndex_FindsTheSectionOfATag()
         {
             Assert.Equal("は", ContactItem.GetSeekIndex("ぱ"));

@@ -33,5 +33,13 @@ namespace InfoBoard.Tests.MelraNix
             Assert.Equal("a" + s + "b", Utils.CheckPath("a" + s + s + "b"));
             Assert.Equal("", Utils.CheckPath(null));
         }
+
+        [Fact]
+        public void GetUpnpErrorCode_OfAFailureWithNoResponseIsZero()
+        {
+            // A refused connection or a timeout while loading contacts carries no HTTP response.
+            var ex = new System.Exception("call failed", new System.Net.WebException("refused", System.Net.WebExceptionStatus.ConnectFailure));
+            Assert.Equal(0UL, Utils.GetUpnpErrorCode(ex));
+        }
     }
 }
