@@ -79,14 +79,15 @@ namespace CoreLib
         protected override void GetAdvancedInfo()
         {
             // Runs at most once: the flag is set at the end even when no file is found. Only
-            // SkyDrive_Media sources are read.
-            if (bAdvancedInfoRetried || SourceType != MediaLibraryDef.Source_Type.SkyDrive_Media)
+            // Local_Media sources are read; DLNA and SkyDrive items keep what their source gave.
+            if (bAdvancedInfoRetried || SourceType != MediaLibraryDef.Source_Type.Local_Media)
             {
                 return;
             }
 
-            // The cast throws if a SkyDrive item's storage is not a LocalStorageItem.
-            StorageFile file = ((LocalStorageItem)MediaStorageItem).LocalStorageFolder as StorageFile;
+            // An item with no local storage (Local_Media is also the default source type) has no
+            // file to read.
+            StorageFile file = (MediaStorageItem as LocalStorageItem)?.LocalStorageFolder as StorageFile;
             if (file != null)
             {
                 // Blocks the calling thread until the async property read completes.
