@@ -113,7 +113,7 @@ namespace CoreLib
 			openPicker.CommitButtonText = commitString;
 			openPicker.ViewMode = PickerViewMode.List;
 			openPicker.SuggestedStartLocation = PickerLocationId.ComputerFolder;
-			openPicker.FileTypeFilter.Add(".apk");
+			openPicker.FileTypeFilter.Add(ext);
 			try
 			{
 				cts = new CancellationTokenSource();
