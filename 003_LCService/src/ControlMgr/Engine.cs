@@ -172,7 +172,7 @@ namespace LCService.ControlMgr
                 CoreLib.Common.EventLogger.Log("OnDeviceConnection got an error = " + exception.Message);
                 if (Windows.Networking.Sockets.SocketError.GetStatus(exception.HResult) == Windows.Networking.Sockets.SocketErrorStatus.Unknown)
                 {
-                    throw;
+                    LCService.Wcf.Contract.SimpleLogger.LogError("OnDeviceConnection unknown error: " + exception.ToString());
                 }
             }
             finally
