@@ -121,12 +121,19 @@ namespace LCService.ControlMgr
 
         internal async void SendMagicText(ClipboardItem item)
         {
-            await DlnaEngine.SelectedDevice.SendMagicText(
-                new MagicTextTransferNotificationInfoRT
-                {
-                    Content = item.Content,
-                    Transfertype = (Int32)item.Type + TransferPhotoVideoResult.SendMagicString_Result + 1
-                });
+            try
+            {
+                await DlnaEngine.SelectedDevice.SendMagicText(
+                    new MagicTextTransferNotificationInfoRT
+                    {
+                        Content = item.Content,
+                        Transfertype = (Int32)item.Type + TransferPhotoVideoResult.SendMagicString_Result + 1
+                    });
+            }
+            catch (Exception e)
+            {
+                SimpleLogger.LogError("SendMagicText: " + e);
+            }
         }
 
         internal void SetUserSessionInfo(UserSessionInfo info)
@@ -268,19 +275,24 @@ namespace LCService.ControlMgr
             _resuming = true;
 
             var ret = new ConnectionStatus(false);
-            var status = GetPairStatus();
-            if (status.Paired && IsSameNetwork(new Uri(SettingConf.LastPairedDevice).Host))
+            try
             {
-                if (await GetCurrentDeviceInforFromUri(SettingConf.LastPairedDevice))
+                var status = GetPairStatus();
+                if (status.Paired && IsSameNetwork(new Uri(SettingConf.LastPairedDevice).Host))
                 {
-                    if (IsSessionOpened())
+                    if (await GetCurrentDeviceInforFromUri(SettingConf.LastPairedDevice))
                     {
-                        ret.Connected = true;
+                        if (IsSessionOpened())
+                        {
+                            ret.Connected = true;
+                        }
                     }
                 }
             }
-
-            _resuming = false;
+            finally
+            {
+                _resuming = false;
+            }
 
             return ret;
         }
