@@ -201,7 +201,10 @@ namespace LCService.ControlMgr
             {
                 // The queue is only appended here, outside the upload lock, and is drained by the
                 // single worker thread.
-                _uploadQueue.Enqueue(batchToken);
+                lock (_uploadQueue)
+                {
+                    _uploadQueue.Enqueue(batchToken);
+                }
                 SimpleLogger.LogInfo("New upload batch enqueued: " + bInfo.BatchToken);
             }
             else
@@ -254,13 +257,20 @@ namespace LCService.ControlMgr
             {
                 SimpleLogger.LogInfo("Upload worker thread start.");
 
-                // The queue and _uploadWorkerIsAlive are read outside the lock, so Transfer can
-                // add an item just as the worker decides to stop; the alive flag is what keeps a
-                // second worker from starting.
-                while (_uploadQueue.Count > 0)
+                // Each Enqueue and Dequeue takes the queue's lock, but _uploadWorkerIsAlive is read
+                // outside it, so Transfer can add an item just as the worker decides to stop; the
+                // alive flag is what keeps a second worker from starting.
+                while (true)
                 {
                     //dequeue and set property
-                    _currentUploadBatch = _batchDic[_uploadQueue.Dequeue()];
+                    string queuedToken;
+                    lock (_uploadQueue)
+                    {
+                        if (_uploadQueue.Count == 0)
+                            break;
+                        queuedToken = _uploadQueue.Dequeue();
+                    }
+                    _currentUploadBatch = _batchDic[queuedToken];
                     SimpleLogger.LogInfo("Dequeue to upload batch: " + _currentUploadBatch.BatchToken);
 
                     // Batches that were cancelled or failed while still queued are skipped.

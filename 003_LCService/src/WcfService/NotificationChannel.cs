@@ -85,11 +85,16 @@ namespace LCService.WcfService
                 SimpleLogger.LogInfo("callback worker thread start.");
                 while (true)
                 {
-                    // The queue is not locked. Producers enqueue from other threads while this
+                    // The queue is locked, because producers enqueue from other threads while this
                     // loop dequeues.
-                    if (messageQueue.Count > 0)
+                    CallbackMessage msg = null;
+                    lock (messageQueue)
                     {
-                        var msg = messageQueue.Dequeue();
+                        if (messageQueue.Count > 0)
+                            msg = messageQueue.Dequeue();
+                    }
+                    if (msg != null)
+                    {
                         await PushJsMessage(msg);
                         ApplyExMsg(msg);
                     }
@@ -106,7 +111,10 @@ namespace LCService.WcfService
 
         public void PushMessage(CallbackMessage msg)
         {
-            messageQueue.Enqueue(msg);
+            lock (messageQueue)
+            {
+                messageQueue.Enqueue(msg);
+            }
         }
 
         /// <summary>
@@ -274,14 +282,18 @@ namespace LCService.WcfService
             {
                 await Task.Delay(50);
             }
+            lastJsMsgTime = DateTime.Now;
 
-            if (this.dctJsClient.Count > 0)
+            KeyValuePair<String, LCWcf_Callback>[] clients;
+            lock (typeof(LCWcf_Callback))
             {
-                // Keys are copied to an array so that registration changes made under the lock do
-                // not invalidate this loop. Lookups by key still read the live dictionary without
-                // the lock.
-                var Keys = this.dctJsClient.Keys.ToArray();
-                SimpleLogger.LogInfo("callback client count: " + Keys.Count() + ", msg type: " + msg.MessageType);
+                clients = this.dctJsClient.ToArray();
+            }
+            if (clients.Length > 0)
+            {
+                // Clients are copied to an array under the lock so that registration changes do
+                // not invalidate this loop.
+                SimpleLogger.LogInfo("callback client count: " + clients.Length + ", msg type: " + msg.MessageType);
                 if (msg.MessageType == CallbackMessageType.DlnaMessage)
                 {
                     SimpleLogger.LogInfo("dlna msg type: " + msg.DlnaMessage.EventType);
@@ -289,14 +301,14 @@ namespace LCService.WcfService
                 // The counter goes up only when at least one client exists, so messages dropped
                 // for lack of clients use no number.
                 msg.MsgCount = ++NotificationChannel.SharedInstance.MsgCount;
-                foreach (var key in Keys)
+                foreach (var client in clients)
                 {
                     try
                     {
-                        SimpleLogger.LogInfo("callback msg send to client: " + key);
+                        SimpleLogger.LogInfo("callback msg send to client: " + client.Key);
                         // A failure for one client is logged and the others still receive the
                         // message.
-                        this.dctJsClient[key].SetMessage(msg);
+                        client.Value.SetMessage(msg);
                     }
                     catch (Exception ex)
                     {
