@@ -46,7 +46,7 @@ namespace LCService
             this.serviceInstaller1.Description = MainService.MainServiceDescription;
             this.serviceInstaller1.DisplayName = MainService.MainServiceDisplayName;
             this.serviceInstaller1.ServiceName = MainService.MainServiceServiceName;
-            this.serviceInstaller1.StartType = System.ServiceProcess.ServiceStartMode.Manual;
+            this.serviceInstaller1.StartType = System.ServiceProcess.ServiceStartMode.Automatic;
             this.serviceInstaller1.DelayedAutoStart = true;
             // 
             // ProjectInstaller
