@@ -94,24 +94,27 @@ namespace MelraNix
             
         }
         /// <summary>
-        /// Each call appends the built-in entries again to the same list, so calling it more than
-        /// once per load duplicates the drop-down choices.
+        /// The built-in entries are appended only while the list is empty, so calling it more than
+        /// once per load does not duplicate the drop-down choices.
         /// </summary>
         private void InitMember()
         {
             if (CellType == ContactCellType.PhoneNumber)
             {
-                this.GetPhoneTypeList();
+                if (this.PhoneTypeList.Count == 0)
+                    this.GetPhoneTypeList();
                 this.ItemsSource = PhoneTypeList;
             }
             else if (CellType == ContactCellType.Email)
             {
-                this.GetMailingTypeList();
+                if (this.MailingTypeList.Count == 0)
+                    this.GetMailingTypeList();
                 this.ItemsSource = MailingTypeList;
             }
             else if (CellType == ContactCellType.Skype)
             {
-                this.GetIMTypeList();
+                if (this.IMTypeList.Count == 0)
+                    this.GetIMTypeList();
                 this.ItemsSource = IMTypeList;
 
             }
