@@ -271,16 +271,17 @@ namespace CoreLib
                 // data is not appended.
                 int enterrequestid = base.ApplyforEnterID();
                 this.IsGettingMainDataList = true;
-                // A full reload clears the list and resets the resume index to -1; a paged load
-                // keeps existing items and resumes from LastSeperateGettingIndex.
+                // A full reload from index 0 clears the list and resets the resume index to -1; a
+                // paged load keeps existing items and resumes from LastSeperateGettingIndex.
                 if (!this.IsNeedSeperateGetting)
                 {
                     this.LastSeperateGettingIndex = -1;
-                    this.All.Clear();
+                    if (from == 0)
+                        this.All.Clear();
                 }
                 IList<DlnaCallLogRT> datalst = null;
                 bool BCanNotSaveClearBuffer = false;
-                int offset = 0;
+                int offset = from;
                 lock (this)
                 {
                     // Only an unbounded load (count 0) resumes a paused paged fetch; an index
@@ -297,7 +298,7 @@ namespace CoreLib
                         this.IsNeedSeperateGetting = false;
                     }
                 }
-                // Page size defaults to RequestCn, and a positive count overrides it.
+                // A positive count is the number of records to load; 0 loads them all.
                 int i = this.RequestCn;
                 if (count > 0)
                 {
@@ -310,7 +311,7 @@ namespace CoreLib
                     // one request for 5 records.
                     if (i > 0 && i < this.RequestCn)
                     {
-                        IList<DlnaCallLogRT> items = await DlnaEngine.SelectedDevice.PhoneCallService.GetPhoneCallLog(offset, count);
+                        IList<DlnaCallLogRT> items = await DlnaEngine.SelectedDevice.PhoneCallService.GetPhoneCallLog(offset, i);
                         datalst = items;
                         BCanNotSaveClearBuffer = true;
                     }
@@ -343,12 +344,18 @@ namespace CoreLib
                     }
                     // A short page means the phone has no more records; for example, with a page
                     // size of 50, receiving 30 ends the loop. Otherwise offset advances by one
-                    // page.
-                    if (seperateBreak || (datalst.Count < i) || BCanNotSaveClearBuffer)
+                    // page, and a positive count is lowered by it until nothing is left.
+                    if (seperateBreak || (datalst.Count < this.RequestCn) || BCanNotSaveClearBuffer)
                     {
                         break;
                     }
-                    offset += i;
+                    offset += this.RequestCn;
+                    if (count > 0)
+                    {
+                        i -= this.RequestCn;
+                        if (i <= 0)
+                            break;
+                    }
                 }
                 flag = true;
             }

@@ -381,18 +381,19 @@ namespace MelraNix
                     int sessionId = ApplyforEnterID();
                     IsGettingMainDataList = true;
 
-                    // Without a pending resume the list is rebuilt from index 0, and any saved
-                    // resume point is dropped.
+                    // Without a pending resume a load from index 0 rebuilds the list, and any
+                    // saved resume point is dropped.
                     if (IsNeedSeperateGetting == false)
                     {
                         LastSeperateGettingIndex = -1;
-                        All.Clear();
+                        if (from == 0)
+                            All.Clear();
                     }
 
                     IList<DlnaCallLogRT> list = null;
 
                     bool bOnlyOnce = false;
-                    int indexId = 0;
+                    int indexId = from;
                     lock(this)
                     {
                         // A resume only applies to full loads (count 0). A negative saved index
@@ -426,7 +427,7 @@ namespace MelraNix
                         if (inRequestCount>0 && inRequestCount < (RequestCn))
                         {
 
-                            list = await proxy.GetPhoneCallLog(indexId, count);
+                            list = await proxy.GetPhoneCallLog(indexId, inRequestCount);
                             bOnlyOnce = true;
                         }
                         else
@@ -461,11 +462,17 @@ namespace MelraNix
 
                         // The loop ends on a pause, on a single-request load, or on a short batch.
                         // With RequestCn 50, a batch of 37 means the server has no more.
-                        if (bSeperatGettingHappens || list.Count < inRequestCount || bOnlyOnce)
+                        if (bSeperatGettingHappens || list.Count < RequestCn || bOnlyOnce)
                         {
                             break;
                         }
-                        indexId += inRequestCount;
+                        indexId += RequestCn;
+                        if (count > 0)
+                        {
+                            inRequestCount -= RequestCn;
+                            if (inRequestCount <= 0)
+                                break;
+                        }
                     }
 
                     ret = true;
