@@ -60,6 +60,7 @@ namespace MelraNix
             {
                 this.tbNotice.Visibility = Visibility.Hidden;
                 this.gdLoading.Visibility = Visibility.Hidden;
+                this.LvCalllogs.Visibility = Visibility.Visible;
             }
         }
 

@@ -80,6 +80,9 @@ namespace MelraNix
             {
                 tbNotice.Visibility = Visibility.Collapsed;
                 gdLoading.Visibility = Visibility.Collapsed;
+                // The search results keep the list hidden while they are shown.
+                if (LvSearchResult.Visibility != Visibility.Visible)
+                    LvContacts.Visibility = Visibility.Visible;
             }
 
             ContactInfoWindow.CheckCurrentContact();

@@ -98,6 +98,7 @@ namespace MelraNix
             {
                 tbNotice.Visibility = Visibility.Hidden;
                 gdLoading.Visibility = Visibility.Hidden;
+                LvMessages.Visibility = Visibility.Visible;
             }
             // Runs on every change, even when the list is empty.
             MessageWindow.CheckCurrentMsgGroup();

@@ -76,6 +76,7 @@ namespace MelraNix
             {
                 tbNotice.Visibility = Visibility.Hidden;
                 gdLoading.Visibility = Visibility.Hidden;
+                LvContacts.Visibility = Visibility.Visible;
             }
         }
 
