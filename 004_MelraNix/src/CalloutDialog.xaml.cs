@@ -209,7 +209,7 @@ namespace MelraNix
                 // Only a WebException wrapped as the inner exception is examined; its HTTP status
                 // code is read as a DataServiceError. Whatever the status, polling stops and the
                 // dialog closes below.
-                if (ex.InnerException is WebException)
+                if ((ex.InnerException as WebException)?.Response is HttpWebResponse)
                 {
                     var resp = (ex.InnerException as WebException).Response as HttpWebResponse;
                     var status = (DataServiceError)resp.StatusCode;
@@ -409,8 +409,24 @@ namespace MelraNix
 
             if (DlnaPhoneState == null)
             {
-                var state = await this.proxy.GetPhoneState();
-                this.DlnaPhoneState = state;
+                try
+                {
+                    var state = await this.proxy.GetPhoneState();
+                    this.DlnaPhoneState = state;
+                }
+                catch
+                {
+                    try
+                    {
+                        this.proxy.StopPhoneCall();
+                    }
+                    catch
+                    {
+
+                    }
+                    this.Close();
+                    return;
+                }
             }
             if (IsPairedIOS.Value == true)
             {
@@ -497,9 +513,16 @@ namespace MelraNix
 
             if (DlnaPhoneState == null)
             {
-                // Only used when no state was ever polled; the result is stored, not shown.
-                var state = await this.proxy.GetPhoneState();
-                this.DlnaPhoneState = state;
+                // Only used when no state was ever polled; the result is stored, not shown, and a
+                // failed request leaves it unset.
+                try
+                {
+                    var state = await this.proxy.GetPhoneState();
+                    this.DlnaPhoneState = state;
+                }
+                catch
+                {
+                }
             }
            
 
