@@ -142,6 +142,32 @@ namespace MelraNix
                         group.RemoveContact(removeOne);
                     }
                     break;
+                case NotifyCollectionChangedAction.Replace:
+                    var oldOne = e.OldItems[0] as ContactItem;
+                    var replaceOne = e.NewItems[0] as ContactItem;
+                    // A shown search result follows the edit in place.
+                    int searchPos = SearchResult.IndexOf(oldOne);
+                    if (searchPos >= 0)
+                    {
+                        SearchResult[searchPos] = replaceOne;
+                    }
+                    if (!oldOne.IsIndexItem)
+                    {
+                        AllWithouIndex.Remove(oldOne);
+                        foreach (var group in oldOne.OwnerGroups)
+                        {
+                            group.RemoveContact(oldOne);
+                        }
+                    }
+                    if (!replaceOne.IsIndexItem)
+                    {
+                        AllWithouIndex.Add(replaceOne);
+                        foreach (var group in replaceOne.OwnerGroups)
+                        {
+                            group.AddContact(replaceOne);
+                        }
+                    }
+                    break;
                 case NotifyCollectionChangedAction.Reset:
                     // Start at 1 because Groups[0] is the "all" group, whose Items and
                     // ItemsWithoutIndex are _allItems and _allWithouIndex themselves. Those lists
@@ -282,7 +308,7 @@ namespace MelraNix
                         _contactlist = await proxy.RetrieveContactsByGroup(0, 0, 0, false);
                         var duration = DateTime.Now - curTime;
                         int index = indexId;
-                        foreach (var contactrt in _contactlist)
+                        foreach (var contactrt in _contactlist.Skip(indexId))
                         {
                             if (sessionId != EnterID)
                             {
@@ -392,6 +418,7 @@ namespace MelraNix
                             else
                                 _hubItems.Add(con);
                         }
+                        ret = true;
                         return true;
                     }
                 }
@@ -432,6 +459,7 @@ namespace MelraNix
                 // An empty or failed result keeps the previous All list and reports success.
                 if (_contactlist == null || _contactlist.Count < 1)
                 {
+                    ret = retOk;
                     return true;
                 }
 
