@@ -59,8 +59,11 @@ namespace MelraNix {
     /// </summary>
     private void LoadItems() {
       // Loading is skipped until the source is non-empty, a template is set and the template part
-      // PanelRoot has been found; an empty source leaves any earlier children in place.
+      // PanelRoot has been found; an empty or missing source clears any earlier children.
       if (ItemsSource == null || ItemsSource.Count() == 0 || ItemTemplate == null || PanelRoot == null) {
+        if (PanelRoot != null && (ItemsSource == null || !ItemsSource.Any())) {
+          PanelRoot.Children.Clear();
+        }
         return;
       }
       lock (this) {
