@@ -336,14 +336,15 @@ namespace MelraNix
                     this.UnreadMessageCount = 0;
                 }
 
-                // A positive count replaces the batch size for this load.
+                // A positive count is the number of messages to load; 0 loads the whole
+                // conversation in batches of RequestCn.
                 var inRequestCount = RequestCn;
                 if (count > 0)
                     inRequestCount = count;
 
                 IList<DlnaSMSMessageRT> _smsLst = null;
                 bool bOnlyOnce = false;
-                var indexId = 0;
+                var indexId = from;
 
                 if (this.Messages.Count > 0)
                     this.Messages.Clear();
@@ -358,7 +359,7 @@ namespace MelraNix
                         {
                             try
                             {
-                                _smsLst = await proxy.GetMessage(this.UniqueId, indexId, count);
+                                _smsLst = await proxy.GetMessage(this.UniqueId, indexId, inRequestCount);
                                 bFresh = true;
                             }
                             catch (Exception ex)
@@ -370,6 +371,10 @@ namespace MelraNix
                             if (bFresh)
                                 break;
                         }
+                        // Three failures end the load; _smsLst would still hold the previous
+                        // batch, which must not be added again.
+                        if (!bFresh)
+                            return false;
                         bOnlyOnce = true;
                     }
                     else
@@ -387,12 +392,21 @@ namespace MelraNix
                         Messages.Insert(0, existingMessage);
                     }
 
-                    //Need to get remaining data segment only if using unlimit for max mumber, otherwise here is done
-                    if (_smsLst.Count < inRequestCount || bOnlyOnce)
+                    // A short batch means the conversation has no more messages; the single fetch
+                    // of a remainder below RequestCn ends the load too.
+                    if (_smsLst.Count < RequestCn || bOnlyOnce)
                         return true;
 
-                    // The next fetch starts right after the messages already read.
-                    indexId = indexId + inRequestCount;
+                    // The next fetch starts right after the messages already read. Each full batch
+                    // is taken off a positive count, and a remainder below RequestCn is fetched by
+                    // the single request above.
+                    indexId = indexId + RequestCn;
+                    if (count > 0)
+                    {
+                        inRequestCount -= RequestCn;
+                        if (inRequestCount <= 0)
+                            return true;
+                    }
                 }
             }
             catch (Exception ex)
@@ -442,14 +456,14 @@ namespace MelraNix
                 if (this.proxy == null)
                     return false;
 
-                // The new message is shown locally at once, and the count, date and snippet are
-                // updated to it. The true result comes before any reply from the phone.
+                // The new message is shown once the send call completes, and the count, date and
+                // snippet are updated to it. A failed send is caught below and returns false.
                 SMSMessage newClientMessage = new SMSMessage(DateTime.Now, content);
-                this.Messages.Add(newClientMessage);
 
                 // The stored number is passed through ResolvePhoneNum before it is used as the
                 // send address.
-                proxy.SendMessage(StringHelper.ResolvePhoneNum(this.MessagerPhoneNumber), content);
+                await proxy.SendMessage(StringHelper.ResolvePhoneNum(this.MessagerPhoneNumber), content);
+                this.Messages.Add(newClientMessage);
                 this.MessageCount++;
 
                 this.LastDate = newClientMessage.TimeStamp;
