@@ -301,10 +301,10 @@ namespace MelraNix {
     public bool IsAlwaysRunning {
       get { return _IsAlwaysRunning; }
       set {
-        // Set before the flag so that turning it off can actually stop the scrolling; the reverse
+        // The flag is set first so that turning it off can actually stop the scrolling; the reverse
         // order would be blocked by the check in IsRunning.
-        IsRunning = value;
         _IsAlwaysRunning = value;
+        IsRunning = value;
       }
     }
 
@@ -316,7 +316,9 @@ namespace MelraNix {
       get { return _ClipOffset; }
       set {
         _ClipOffset = value;
-        UpdateRectangleGeometry();
+        if (ParentControl != null) {
+          UpdateRectangleGeometry();
+        }
       }
     }
 
