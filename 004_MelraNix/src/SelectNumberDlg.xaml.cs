@@ -101,9 +101,9 @@ namespace MelraNix
                         new SkypeActionInfo(SkypeActionType.CallOut,MainWindow.GetResourceString("SkypeOut")){IsEnabled=item.PhoneItems.Count>0},
                     };
                     lvSelection.ItemsSource = items;
-                    // Preselects the first enabled option. First needs at least one enabled
-                    // option: a contact with neither chat IDs nor phone numbers makes it throw.
-                    lvSelection.SelectedItem = items.First(it => it.IsEnabled);
+                    // Preselects the first enabled option. A contact with neither chat IDs nor
+                    // phone numbers has no enabled option, so nothing is preselected.
+                    lvSelection.SelectedItem = items.FirstOrDefault(it => it.IsEnabled);
                     lvSelection.ItemTemplate = this.Resources["SkypeOptionItemTemplate"] as DataTemplate;
                     break;
                 case SelNumberType.SelSkypeToCalling:
