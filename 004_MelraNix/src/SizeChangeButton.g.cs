@@ -81,13 +81,15 @@ namespace MelraNix {
             InitFontSize = this.FontSize;
             EffectFontSize = InitFontSize * 1.05;
             double ratio = 0.015;
-            EffectWidth = this.Width * (1 + 2 * ratio);
-            EffectHeight = this.Height * (1 + 2 * ratio);
+            double width = double.IsNaN(this.Width) ? this.ActualWidth : this.Width;
+            double height = double.IsNaN(this.Height) ? this.ActualHeight : this.Height;
+            EffectWidth = width * (1 + 2 * ratio);
+            EffectHeight = height * (1 + 2 * ratio);
             EffectMargin = new Thickness(
-                this.Margin.Left - this.Width * ratio,
-                this.Margin.Top - this.Height * ratio,
-                this.Margin.Right - this.Width * ratio,
-                this.Margin.Bottom - this.Height * ratio);
+                this.Margin.Left - width * ratio,
+                this.Margin.Top - height * ratio,
+                this.Margin.Right - width * ratio,
+                this.Margin.Bottom - height * ratio);
         }
         
         protected override void OnMouseEnter(MouseEventArgs e) {
