@@ -83,6 +83,8 @@ namespace MelraNix {
                     thumbTransform.X = ThumbMaxOffset;
                     prg.Value = prg.Maximum;
                 }
+                thumb.PreviewMouseLeftButtonUp -= Thumb_PreviewMouseLeftButtonUp;
+                thumb.DragDelta -= Thumb_DragDelta;
                 thumb.PreviewMouseLeftButtonUp += Thumb_PreviewMouseLeftButtonUp;
                 thumb.DragDelta += Thumb_DragDelta;
             }
