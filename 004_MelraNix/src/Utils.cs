@@ -214,12 +214,18 @@ namespace MelraNix
             }
             return ret;
         }
+        [System.Runtime.InteropServices.DllImport("gdi32.dll")]
+        private static extern bool DeleteObject(IntPtr hObject);
+
         //获取图片文件缩略图
         public static ImageSource GetPicThumbnail(string szPath)
         {
+            System.Drawing.Image img = null;
+            System.Drawing.Bitmap pic = null;
+            IntPtr hBitmap = IntPtr.Zero;
             try
             {
-                System.Drawing.Image img = System.Drawing.Image.FromFile(szPath);
+                img = System.Drawing.Image.FromFile(szPath);
                 // Height keeps the aspect ratio at 256 px wide; images narrower than that keep
                 // their own size instead of being scaled up.
                 int width = ThumbnailSize, height = width * img.Height / img.Width;
@@ -228,9 +234,10 @@ namespace MelraNix
                     width = img.Width;
                     height = img.Height;
                 }
-                System.Drawing.Bitmap pic = new System.Drawing.Bitmap(img, width, height);
-                // The HBITMAP from GetHbitmap is not released here.
-                BitmapSource bitmapSource = System.Windows.Interop.Imaging.CreateBitmapSourceFromHBitmap(pic.GetHbitmap(), IntPtr.Zero, Int32Rect.Empty, System.Windows.Media.Imaging.BitmapSizeOptions.FromEmptyOptions());
+                pic = new System.Drawing.Bitmap(img, width, height);
+                // The HBITMAP from GetHbitmap is released in the finally block.
+                hBitmap = pic.GetHbitmap();
+                BitmapSource bitmapSource = System.Windows.Interop.Imaging.CreateBitmapSourceFromHBitmap(hBitmap, IntPtr.Zero, Int32Rect.Empty, System.Windows.Media.Imaging.BitmapSizeOptions.FromEmptyOptions());
                 bitmapSource.Freeze();
                 WriteableBitmap thumb = new WriteableBitmap(bitmapSource);
                 img.Dispose();
@@ -239,6 +246,21 @@ namespace MelraNix
             }
             catch (Exception)
             {
+            }
+            finally
+            {
+                if (hBitmap != IntPtr.Zero)
+                {
+                    DeleteObject(hBitmap);
+                }
+                if (pic != null)
+                {
+                    pic.Dispose();
+                }
+                if (img != null)
+                {
+                    img.Dispose();
+                }
             }
             return null;
         }
@@ -523,7 +545,7 @@ namespace MelraNix
         public static ulong GetUpnpErrorCode(Exception ex)
         {
             ulong ret = 0;
-            if (ex.InnerException is System.Net.WebException)
+            if (ex.InnerException is System.Net.WebException && (ex.InnerException as System.Net.WebException).Response is HttpWebResponse)
             {
                 switch ((DataServiceError)((ex.InnerException as System.Net.WebException).Response as HttpWebResponse).StatusCode)
                 {
