@@ -105,6 +105,10 @@ namespace MelraNix
 								OnSvcInterfaceError.Invoke(null);
 						}
 					}
+					catch (Exception ex)
+					{
+						System.Diagnostics.Trace.WriteLine("WcfController watchdog error: " + ex.Message);
+					}
 					finally
 					{
 						Thread.Sleep(10000);
@@ -119,8 +123,9 @@ namespace MelraNix
 				isStatusNonAvailable ? "win service status not ok." : "communication error."));
 			// Abort, rather than Close, tears the factory down immediately even when the channel
 			// is faulted.
-			if (channelFactory_Callback != null)
-				channelFactory_Callback.Abort();
+			var factory = channelFactory_Callback;
+			if (factory != null)
+				factory.Abort();
 			channelFactory_Callback = null;
 			proxy_callback = null;
 		}
