@@ -66,13 +66,17 @@ namespace MelraNix
 
                 if (ilcWcf == null)
                 {
-                    return;
+                    // Let ShowDialog's loop start so the close below reaches a visible window.
+                    await System.Windows.Threading.Dispatcher.Yield();
                 }
                 else
                 {
                     var sentMessageList = await ((ISms)ilcWcf).SendMessage(StringHelper.ResolvePhoneNum(group.MessagerPhoneNumber), content);
                     if (sentMessageList == null || sentMessageList.Count < 1)
+                    {
+                        CloseModalDialog(false);
                         return;
+                    }
                     foreach (var item in sentMessageList)
                     {
                         // Only entries marked Sent are added to the group, each stamped with the
