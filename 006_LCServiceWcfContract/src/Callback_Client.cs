@@ -17,9 +17,9 @@ namespace LCService.Wcf.Contract
 		{
 			SimpleLogger.LogInfo(string.Format("GetMessage: {0}", id));
 			CallbackMessage message = _proxy.GetMessage(id);
-			// Reads message.MessageType without a null check, so a null reply from the proxy
-			// throws here after the first log line.
-			SimpleLogger.LogInfo(string.Format("GetMessage: {0}?type={1}", id, message.MessageType));
+			// Logs the returned message type only when the proxy returned a message.
+			if (message != null)
+				SimpleLogger.LogInfo(string.Format("GetMessage: {0}?type={1}", id, message.MessageType));
 			return message;
 		}
 

@@ -40,5 +40,20 @@ namespace InfoBoard.Tests.WcfContract
             Assert.Equal("a.jpg", status.Files[0].FileName);
             Assert.Equal(TransferStage.STAGE_COMPLETED, status.Files[0].Stage);
         }
+
+        private class NoMessageProxy : ILCWcf_Callback
+        {
+            public CallbackMessage GetMessage(string id) { return null; }
+            public void PostMessage(CallbackMessage message) { }
+        }
+
+        /// <summary>
+        /// A long poll that times out answers null, which the programs' pollers expect.
+        /// </summary>
+        [Fact]
+        public void ClientPassesOnAnEmptyPollReply()
+        {
+            Assert.Null(new Callback_Client(new NoMessageProxy()).GetMessage("x"));
+        }
     }
 }
