@@ -108,6 +108,10 @@ namespace LCService.Wcf.Contract.WcfConfig
             // Looks up the config entry by service type name first, then by matching its first
             // endpoint's contract with the contract type, so each config entry needs an endpoint.
             ServiceElement selectedService = null;
+            if (_serviceConfig == null)
+            {
+                return;
+            }
             //通过配置文件中的服务名进行查找，如果没找到服务则通过Endpoint中的contact名称进行查找
             foreach (ServiceElement se in _serviceConfig.Services.Services)
             {
