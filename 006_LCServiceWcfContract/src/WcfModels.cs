@@ -173,6 +173,7 @@ namespace LCService.Wcf.Contract
 		/// </summary>
 		public void StartBatchMonitor()
 		{
+			_transferFinished = false;
 			if (_ev == null)
 			{
 				_ev = new AutoResetEvent(false);
