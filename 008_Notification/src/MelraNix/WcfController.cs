@@ -89,6 +89,9 @@ namespace MelraNix
                             if (OnSvcInterfaceError != null) OnSvcInterfaceError(null);
                         }
                     }
+                    catch (Exception)
+                    {
+                    }
                     finally
                     {
                         // The sleep sits in finally so a failed status check still waits before
@@ -107,9 +110,10 @@ namespace MelraNix
         {
             Trace.WriteLine(string.Format("Abort callback channel factory invoked: {0}",
                 isStatusNonAvailable ? "win service status not ok." : "communication error."));
-            if (channelFactory_Callback != null)
+            var factory = channelFactory_Callback;
+            if (factory != null)
             {
-                channelFactory_Callback.Abort();                          
+                factory.Abort();                          
             }
             channelFactory_Callback = null;
             proxy_callback = null;
