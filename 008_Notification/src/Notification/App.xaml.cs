@@ -110,19 +110,25 @@ namespace Notification
                     openFileDialog.RestoreDirectory = true;
                     openFileDialog.FilterIndex = 1;
                     openFileDialog.AddExtension = false;
-                    if (openFileDialog.ShowDialog() ?? false)
+                    try
                     {
-                        var svc = WcfController.SharedInstance.GetServiceInterface();
-                        if (svc == null)
+                        if (openFileDialog.ShowDialog() ?? false)
                         {
-                            openFileDialog = null;
-                            return;
-                        }
+                            var svc = WcfController.SharedInstance.GetServiceInterface();
+                            if (svc == null)
+                            {
+                                openFileDialog = null;
+                                return;
+                            }
 
-                        // Selected paths are sent as one lower-cased string separated by ";".
-                        svc.OnFilesOpend(string.Join(";",openFileDialog.FileNames).ToLowerInvariant());
+                            // Selected paths are sent as one lower-cased string separated by ";".
+                            svc.OnFilesOpend(string.Join(";",openFileDialog.FileNames).ToLowerInvariant());
+                        }
                     }
-                    openFileDialog = null;
+                    finally
+                    {
+                        openFileDialog = null;
+                    }
                     return;
                 }
 
