@@ -123,9 +123,9 @@ namespace MelraNix
                                     ContactSrcMgr.TheOnly.SetContactDataDirtyFlags();
                                     break;
                                 case SessionEventArgs.EVENT_TYPE_SMS_RECEIVED:
-                                    // Text message events are ignored while paired with iOS;
-                                    // IsPairedWithIOS must have a value here or Value throws.
-                                    if (MainWindow.IsPairedWithIOS.Value)
+                                    // Text message events are ignored while paired with iOS; an
+                                    // unknown pairing (null) counts as not iOS.
+                                    if (MainWindow.IsPairedWithIOS == true)
                                         break;
                                     var smsMessage = (DlnaSMSMessageRT)msg.DlnaMessage.EventArgs;
                                     if (string.IsNullOrEmpty(smsMessage.Address)) break;
@@ -139,7 +139,7 @@ namespace MelraNix
                                         SMSMgr.TheOnly.SMSIncomingMessage(smsMessage, MsgConversationPage.CurDisPlayGrpUniqueId);
                                     break;
                                 case SessionEventArgs.EVENT_TYPE_SMS_SENT:
-                                    if (MainWindow.IsPairedWithIOS.Value)
+                                    if (MainWindow.IsPairedWithIOS == true)
                                         break;
                                     SMSMgr.TheOnly.GroupMessagesUpdateAfterSentAsync(msg.DlnaMessage.EventArgs);
                                     break;
@@ -148,7 +148,7 @@ namespace MelraNix
                                     // marked stale on both platforms and only the view refresh is
                                     // skipped.
                                     SMSMgr.TheOnly.SetConversationDataDirtyFlag();
-                                    if (MainWindow.IsPairedWithIOS.Value)
+                                    if (MainWindow.IsPairedWithIOS == true)
                                         break;
                                     MessageWindow.UpdateCurConversation();
                                     break;
@@ -159,7 +159,7 @@ namespace MelraNix
                                         // next display.
                                         item.IsMessagesDirty = true;
                                     }
-                                    if (MainWindow.IsPairedWithIOS.Value)
+                                    if (MainWindow.IsPairedWithIOS == true)
                                         break;
                                     MessageWindow.UpdateCurConversation();
                                     break;
@@ -167,12 +167,12 @@ namespace MelraNix
                                     // Call log is marked stale on both platforms; only the UI
                                     // update is limited to non-iOS.
                                     CallLogsSrcMgr.TheOnly.IsDataDirty = true;
-                                    if (MainWindow.IsPairedWithIOS.Value)
+                                    if (MainWindow.IsPairedWithIOS == true)
                                         break;
                                     MainWnd.UpdateRelatedInfoAfterPhoneCall(true);
                                     break;
                                 case SessionEventArgs.EVENT_TYPE_PHONE_STATE:
-                                    if (MainWindow.IsPairedWithIOS.Value)
+                                    if (MainWindow.IsPairedWithIOS == true)
                                         break;
                                     if (msg.DlnaMessage.EventArgs is DlnaPhoneStateRT)
                                     {

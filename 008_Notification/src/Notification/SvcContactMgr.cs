@@ -68,7 +68,7 @@ namespace Notification
                     {
                         // SMS popups are suppressed when the last paired device is iOS.
                         var isPairedWithIOS = IsPairedWithIOS();
-                        if (isPairedWithIOS.Value)
+                        if (isPairedWithIOS == true)
                             break;
                         var dlnaSMSMessage = (Gallaria.DLNAWinRT.DlnaSMSMessageRT)msg.DlnaMessage.EventArgs;
                         if (string.IsNullOrEmpty(dlnaSMSMessage.Address))
