@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using System.Runtime.InteropServices;
 using System.Threading.Tasks;
 using System.Windows.Interop;
 using System.Windows.Media;
@@ -12,6 +13,10 @@ namespace Notification
     public class Util
     {
         public const int ThumbnailSize = 256;
+
+        [DllImport("gdi32.dll")]
+        [return: MarshalAs(UnmanagedType.Bool)]
+        private static extern bool DeleteObject(IntPtr hObject);
         public static readonly string[] VideoExts = new string[] { ".3gp", ".mp4", ".mov" };
         public static readonly string[] PhotoExts = new string[] { ".jpg", ".jpeg", ".gif", ".png", ".bmp" };
         /// <summary>
@@ -59,9 +64,12 @@ namespace Notification
 
         public static ImageSource GetPicThumbnail(string szPath)
         {
+            System.Drawing.Image img = null;
+            System.Drawing.Bitmap m_btm = null;
+            IntPtr hBitmap = IntPtr.Zero;
             try
             {
-                System.Drawing.Image img = System.Drawing.Image.FromFile(szPath);
+                img = System.Drawing.Image.FromFile(szPath);
                 int iWidth = ThumbnailSize;
                 // Keeps the aspect ratio at a width of 256. For example, 1024x768 becomes 256x192.
                 // Images narrower than 256 keep their own size, so 200x800 stays 200x800. Any
@@ -73,9 +81,10 @@ namespace Notification
                     iWidth = img.Width;
                     iHeight = img.Height;
                 }
-                System.Drawing.Bitmap m_btm = new System.Drawing.Bitmap(img, iWidth, iHeight);
+                m_btm = new System.Drawing.Bitmap(img, iWidth, iHeight);
+                hBitmap = m_btm.GetHbitmap();
 
-                var bitmapSource = Imaging.CreateBitmapSourceFromHBitmap(m_btm.GetHbitmap(),
+                var bitmapSource = Imaging.CreateBitmapSourceFromHBitmap(hBitmap,
            IntPtr.Zero,
           System.Windows.Int32Rect.Empty,
           System.Windows.Media.Imaging.BitmapSizeOptions.FromEmptyOptions());
@@ -87,6 +96,21 @@ namespace Notification
             }
             catch (Exception)
             {
+            }
+            finally
+            {
+                if (hBitmap != IntPtr.Zero)
+                {
+                    DeleteObject(hBitmap);
+                }
+                if (m_btm != null)
+                {
+                    m_btm.Dispose();
+                }
+                if (img != null)
+                {
+                    img.Dispose();
+                }
             }
             return null;
         }
