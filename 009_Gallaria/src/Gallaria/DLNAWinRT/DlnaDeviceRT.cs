@@ -129,10 +129,9 @@ namespace Gallaria.DLNAWinRT
         /// <internal_api />
         public string GetProfileName()
         {
-            // With no internet connection profile this is null, and the next line throws
-            // NullReferenceException.
+            // With no internet connection profile this is null, and null is returned.
             var Profile = NetworkInformation.GetInternetConnectionProfile();
-            return Profile.ProfileName;
+            return (Profile != null) ? Profile.ProfileName : null;
         }
 
         /// <internal_api />
