@@ -66,10 +66,29 @@ namespace Gallaria.DLNAWinRT
             AVRD = new AVRendererDiscovery(AVRD_OnRendererAdded, AVRD_OnRendererRemoved);
         }
 
+        /// <summary>
+        /// The response, or the 403 response that GetResponseAsync throws as a WebException; any
+        /// other failure is thrown on.
+        /// </summary>
+        private static async Task<HttpWebResponse> GetResponseOrForbidden(HttpWebRequest request)
+        {
+            try
+            {
+                return (HttpWebResponse)await request.GetResponseAsync();
+            }
+            catch (WebException ex)
+            {
+                var response = ex.Response as HttpWebResponse;
+                if (response == null || response.StatusCode != HttpStatusCode.Forbidden)
+                    throw;
+                return response;
+            }
+        }
+
         public static async Task<string> GetDeviceURL(string ip)
         {
             HttpWebRequest request = (HttpWebRequest)WebRequest.Create("http://" + ip + ":4320/deviceurl");
-            HttpWebResponse response = (HttpWebResponse)await request.GetResponseAsync();
+            HttpWebResponse response = await GetResponseOrForbidden(request);
 
             if (response.StatusCode == HttpStatusCode.OK)
             {
@@ -98,7 +117,7 @@ namespace Gallaria.DLNAWinRT
             EventFlagRT eventFlag = new EventFlagRT();
 
             HttpWebRequest request = (HttpWebRequest)WebRequest.Create(url);
-            HttpWebResponse response = (HttpWebResponse)await request.GetResponseAsync();
+            HttpWebResponse response = await GetResponseOrForbidden(request);
 
             if (response.StatusCode == HttpStatusCode.OK)
             {
