@@ -95,7 +95,8 @@ namespace Gallaria.DLNAWinRT
 
         public void Dispose()
         {
-            MediaDeviceService.Dispose();
+            if (MediaDeviceService != null)
+                MediaDeviceService.Dispose();
         }
 
         public IAsyncOperation<string> RegisterDevice(string DeviceID)
@@ -230,26 +231,28 @@ namespace Gallaria.DLNAWinRT
                     throw;
                 response = ex.Response;
             }
-            HttpWebResponse http = (HttpWebResponse) response;
-            if (http.StatusCode == HttpStatusCode.OK)
+            using (HttpWebResponse http = (HttpWebResponse) response)
             {
-                using (StreamReader sr = new StreamReader(http.GetResponseStream()))
+                if (http.StatusCode == HttpStatusCode.OK)
                 {
-                    // A 200 body must be a bare integer. Anything else makes long.Parse throw,
-                    // which faults the returned task.
-                    return long.Parse(sr.ReadToEnd());
+                    using (StreamReader sr = new StreamReader(http.GetResponseStream()))
+                    {
+                        // A 200 body must be a bare integer. Anything else makes long.Parse throw,
+                        // which faults the returned task.
+                        return long.Parse(sr.ReadToEnd());
+                    }
                 }
-            }
-            // The device answers 403 when no space is available, so this is mapped to zero free
-            // bytes rather than treated as an error.
-            if (http.StatusCode == HttpStatusCode.Forbidden)
-            {
-                return 0; //full space
-            }
+                // The device answers 403 when no space is available, so this is mapped to zero free
+                // bytes rather than treated as an error.
+                if (http.StatusCode == HttpStatusCode.Forbidden)
+                {
+                    return 0; //full space
+                }
             
-            // Every other status code, including 404 and 500, is reported with the same message,
-            // whatever the actual cause.
-            throw new System.Exception("folder does not exist");
+                // Every other status code, including 404 and 500, is reported with the same message,
+                // whatever the actual cause.
+                throw new System.Exception("folder does not exist");
+            }
         }
         
 
