@@ -63,9 +63,9 @@ namespace Gallaria.DLNAWinRT
             uploader.Method = "POST";
 
             var upload = uploader.CreateUpload(url, file);
-            // The upload is started but not awaited, so 0 only means it was queued; a failed
-            // transfer or install never reaches the caller.
-            upload.StartAsync();
+            // The upload is awaited, so 0 means the transfer finished; a failed transfer reaches
+            // the caller as an exception.
+            await upload.StartAsync();
             return 0;
         }
 
