@@ -495,8 +495,9 @@ namespace Gallaria.DLNAWinRT
         }
 
         /// <summary>
-        /// async void: the caller gets no completion or exceptions, so faults after the first await
-        /// are not seen by ReceiveSink's catch.
+        /// async void: the caller gets no completion or exceptions, and no fault here reaches
+        /// ReceiveSink's catch; so a malformed Range is answered 400 and a failed origin request
+        /// 404 here.
         /// </summary>
         private async void ProxyReceiveSink(String ProxyUri, HTTPMessage request, HTTPSession WebSession)
         {
@@ -517,15 +518,40 @@ namespace Gallaria.DLNAWinRT
             {
                 // The client's byte range is forwarded unchanged so the origin server does the
                 // partial-content work.
-                req.Headers.Range = System.Net.Http.Headers.RangeHeaderValue.Parse(request.GetTag("Range"));
+                System.Net.Http.Headers.RangeHeaderValue range;
+
+                if (!System.Net.Http.Headers.RangeHeaderValue.TryParse(request.GetTag("Range"), out range))
+                {
+                    var badrsp = new HTTPMessage();
+                    badrsp.StatusCode = 400;
+                    badrsp.StatusData = "Bad Request";
+                    WebSession.Send(badrsp);
+                    return;
+                }
+
+                req.Headers.Range = range;
             }
 
             var rsp = new HTTPMessage();
             var httpclient = new HttpClient();
             // ResponseHeadersRead returns as soon as headers arrive, so the body can be streamed
             // to the renderer without being buffered in memory.
-            var _relatedTask = httpclient.SendAsync(req, System.Net.Http.HttpCompletionOption.ResponseHeadersRead);
-            var hrm = await _relatedTask; 
+            HttpResponseMessage hrm;
+
+            try
+            {
+                var _relatedTask = httpclient.SendAsync(req, System.Net.Http.HttpCompletionOption.ResponseHeadersRead);
+                hrm = await _relatedTask;
+            }
+            catch (Exception ex)
+            {
+                EventLogger.Log(ex);
+                httpclient.Dispose();
+                rsp.StatusCode = 404;
+                rsp.StatusData = "Not Found";
+                WebSession.Send(rsp);
+                return;
+            }
             string ct = hrm.Content.Headers.ContentType != null ? hrm.Content.Headers.ContentType.MediaType : null;
             long? cl = hrm.Content.Headers.ContentLength;
 
