@@ -536,7 +536,7 @@ namespace CoreLib
     /// Generic form of DataGroupInformation over ObservableCollection&lt;T&gt;. MessageItem must be
     /// castable to T.
     /// </summary>
-    public class DataGroupInformation1<T> : DataGroupInforBase
+    public class DataGroupInformation<T> : DataGroupInforBase
     {
         private ObservableCollection<T> _items = new ObservableCollection<T>();
         public ObservableCollection<T> Items
@@ -756,7 +756,7 @@ namespace CoreLib
             }
         }
 
-        public DataGroupInformation1(string title, ObservableCollection<T> items, int nMaxColumn = -1)
+        public DataGroupInformation(string title, ObservableCollection<T> items, int nMaxColumn = -1)
         {
             GroupTitle = title;
             Items = items;
@@ -766,7 +766,7 @@ namespace CoreLib
             DelayCheckItems();
         }
 
-        public DataGroupInformation1(string title, BindableBase.eDisplayUIType type, ObservableCollection<T> items, int nMaxColumn = -1)
+        public DataGroupInformation(string title, BindableBase.eDisplayUIType type, ObservableCollection<T> items, int nMaxColumn = -1)
         {
             GroupTitle = title;
             GroupDisplayUIType = type;
