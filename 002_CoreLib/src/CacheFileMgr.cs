@@ -72,13 +72,13 @@ namespace CoreLib
                 try
                 {
                     pConnectfolder = await ApplicationData.Current.LocalFolder.GetFolderAsync("pConnect");
-                    var kk = await GetFolderSizeAsync(pConnectfolder);
+                    var cacheSize = await GetFolderSizeAsync(pConnectfolder);
                     // The purge runs only for an existing folder, when it exceeds CacheMaxSize
                     // (500 * 1024 * 1024 = 524,288,000 bytes) or when forced.
-                    if (kk > CacheMaxSize || bForceDel)
+                    if (cacheSize > CacheMaxSize || bForceDel)
                     {
-                        var kkt = await pConnectfolder.GetFoldersAsync();
-                        foreach (var item in kkt)
+                        var subfolders = await pConnectfolder.GetFoldersAsync();
+                        foreach (var item in subfolders)
                         {
                             // Awaited, so the subfolders are gone before they are re-created or
                             // reopened below.

@@ -782,10 +782,9 @@ namespace CoreLib
 						//临时解决down5上面的upload和Unpload路径顺序不正确的问题，需改善  for V2.0.8.6 WIN10 2014-7-28 
 						if (TaskType == MediaLibraryDef.eTaskType.TYPE_ALL)
 						{
-							var dd = dlnaItem.GetMediaItemBasicProperties();
+							var basicProperties = dlnaItem.GetMediaItemBasicProperties();
 
-							var _d = dd.UploadUri;
-							dd.UploadUri = await dlnaDev.GetUploadUri(null, dlnaItem.GetMediaItemBasicProperties().ID);
+							basicProperties.UploadUri = await dlnaDev.GetUploadUri(null, dlnaItem.GetMediaItemBasicProperties().ID);
 
 						}
 					}

@@ -107,21 +107,21 @@ namespace CoreLib
                         // A deep query can also return folders; only files become photo items.
                         if (item.IsOfType(StorageItemTypes.File))
                         {
-                            var ii = await Photo2UI.SetPhotoItem(item, true, false, true);
-                            if (ii != null)
+                            var photo = await Photo2UI.SetPhotoItem(item, true, false, true);
+                            if (photo != null)
                             {
                                 // Every item takes the folder's date string rather than its own
                                 // file date.
-                                ii.DateYYMMDD = DateStorageFolder.DateYYMMDD;
+                                photo.DateYYMMDD = DateStorageFolder.DateYYMMDD;
                                 if (subDateImageList != null)
                                 {
-                                    subDateImageList.Add(ii);
+                                    subDateImageList.Add(photo);
                                 }
-                                else if (!(await AddOneItemToContainer(enterID, ii)))
+                                else if (!(await AddOneItemToContainer(enterID, photo)))
                                 {
                                     // Adding failed, which means this load was superseded, so
                                     // enumeration stops.
-                                    ii = null;
+                                    photo = null;
                                     return false;
                                 }
                             }

@@ -114,46 +114,46 @@ namespace CoreLib
             try
             {
 
-                var aa = await CheckFiles();
-                if (albumSnapshot && aa == null)
+                var albumItems = await CheckFiles();
+                if (albumSnapshot && albumItems == null)
                 {
                     return e;
                 }
 
-                IReadOnlyList<IStorageItem> collect2 = null;
+                IReadOnlyList<IStorageItem> currentItems = null;
 
                 IEqualityComparer<object> comparer = null;
                 // With album subfolders, the flattened subfolder contents are compared by album
                 // folder. Otherwise the root query is re-read and its items are compared as
                 // storage items.
-                if (FirstQueryOptions != null && aa != null)
+                if (FirstQueryOptions != null && albumItems != null)
                 {
-                    collect2 = aa;
+                    currentItems = albumItems;
                     comparer = new CommomInforEqualityComparer(ComparerType.AlbumFolderCompare);
                 }
                 else
                 {
-                    collect2 = await queryResult.GetItemsAsync();
+                    currentItems = await queryResult.GetItemsAsync();
                     comparer = new CommomInforEqualityComparer(ComparerType.IStorageItemCompare);
 
                 }
 
                 // Items in the new list but not the old are added, and the reverse are removed.
                 // Example: old {a,b}, new {b,c} gives added {c} and removed {a}.
-                var result3 = collect2.Except(files, comparer).ToList();
-                if (result3.Count > 0)
+                var addedItems = currentItems.Except(files, comparer).ToList();
+                if (addedItems.Count > 0)
                 {
-                    e.AddedItems.AddRange(result3.AsEnumerable());
+                    e.AddedItems.AddRange(addedItems.AsEnumerable());
                 }
                
-                var result4 = files.Except(collect2, comparer).ToList();
-                if (result4.Count > 0)
+                var removedItems = files.Except(currentItems, comparer).ToList();
+                if (removedItems.Count > 0)
                 {
-                    e.RemovedItems.AddRange(result4.AsEnumerable());
+                    e.RemovedItems.AddRange(removedItems.AsEnumerable());
                 }
                 // The new snapshot replaces the old one only after both diffs succeed; on an
                 // exception files is kept, so the next change is compared against the older state.
-                files = collect2;
+                files = currentItems;
             }
             catch (Exception ex)
             {
