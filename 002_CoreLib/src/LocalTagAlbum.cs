@@ -218,10 +218,9 @@ namespace CoreLib
                         AudioGroupInformation item = await Music2UI.SetMusicGroupItem(p, false);
                         if (item !=null)
                         {
-                            var tmp = await AddOneItemToContainer(enterId,item);
                             // If an item cannot be added for this enter id, loading stops and
                             // returns false; the finally block still marks the data as loaded.
-                            if (!tmp) return false;
+                            if (!await AddOneItemToContainer(enterId,item)) return false;
                             await LoadChildItems(item);
                         }
                     }

@@ -25,8 +25,7 @@ namespace CoreLib
 
                 if (bGetAsyncInfo)
                 {
-                    var Infotmp = await Local2UI.SetBasicProperties(fileFolderItem, Info);
-                    Info = Infotmp as ImageInformation;
+                    Info = await Local2UI.SetBasicProperties(fileFolderItem, Info) as ImageInformation;
                 }
                 else
                 {

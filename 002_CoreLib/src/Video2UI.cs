@@ -65,10 +65,9 @@ namespace CoreLib
 
                     if (bGetAsyncInfo)
                     {
-                        var Infotmp = await Local2UI.SetBasicProperties(fileItem, Info);
                         // The "as" cast yields null if SetBasicProperties returns another type,
                         // and the next line would then throw into the catch, which returns null.
-                        Info = Infotmp as VideoInformation;
+                        Info = await Local2UI.SetBasicProperties(fileItem, Info) as VideoInformation;
                         Info.Title = Utils.GetFileNameWithoutExtension(fileItem.Name);
                         // Rebuilding from hours, minutes and seconds drops fractions and days: 1
                         // day 2:03:04.900 becomes 02:03:04.
