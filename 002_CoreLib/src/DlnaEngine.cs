@@ -399,7 +399,7 @@ namespace CoreLib
                 m_curSessionService.OnSessionClosed -= OnSessionClosedHandler;
                 if (m_curSessionService.IsSessionOpened())
                 {
-                    m_curSessionService.CloseSession((ushort)4000, "Closed by pConnect Client");
+                    m_curSessionService.CloseSession(DlnaSessionCloseCodeRT.SESSION_MANUALLY_DISCONNECT, "Closed by pConnect Client");
                 }
             }
             m_curSessionService = m_curDMSDev.CreateSessionService();
@@ -437,7 +437,7 @@ namespace CoreLib
             if (m_curSessionService != null)
             {
                 m_curSessionService.OnSessionEvent -= OnSessionEventHandler;
-                m_curSessionService.CloseSession((ushort)4000, "Closed by pConnect Client");
+                m_curSessionService.CloseSession(DlnaSessionCloseCodeRT.SESSION_MANUALLY_DISCONNECT, "Closed by pConnect Client");
             }
 
             // Search and sort capabilities are reset to null, so a later ChangeCurDMS to the same

@@ -32,7 +32,7 @@ namespace LCService.DataService
         {
             if (!ControlMgr.ServiceEngine.Theonly.IsSessionOpened())
             {
-                throw new WebFaultException((HttpStatusCode)450);
+                throw new WebFaultException((HttpStatusCode)DataServiceError.ConnectionRequired);
             }
 
             try
@@ -45,13 +45,13 @@ namespace LCService.DataService
                 SimpleLogger.LogError(String.Format("Function: {0}, upnp exception: {1}.", f.Method.Name, upnp.UPnPErrorCode));
                 throw new WebFaultException<UpnpError>(
                     new UpnpError(upnp), 
-                    (HttpStatusCode)451,
+                    (HttpStatusCode)DataServiceError.UpnpError,
                     new[] { typeof(UpnpError) });
             }
             catch (Exception e)
             {
                 SimpleLogger.LogError("ConditionalRun occur error: " + e);
-                throw new WebFaultException<string>(e.Message, (HttpStatusCode)452, new Type[] { typeof(String) });
+                throw new WebFaultException<string>(e.Message, (HttpStatusCode)DataServiceError.Unknown, new Type[] { typeof(String) });
             }
             finally
             {
