@@ -243,17 +243,8 @@ namespace CoreLib
         public async Task<bool?> GetListAsync(int from = 0, int count = 0//this method is asynchronous
         )
         {
-            // Serializes list loads: a second caller waits, off its own thread, until the previous
-            // load's finally sets the event again. The wait and the Reset that re-arms it run
-            // together under a lock, so only one waiter gets through each Set.
-            await Task.Run(() =>
-            {
-                lock (this._gettingDataEvent)
-                {
-                    this._gettingDataEvent.WaitOne();
-                    this._gettingDataEvent.Reset();
-                }
-            });
+            // Only one list load runs at a time; the event is set again in finally.
+            await this.WaitForPreviousLoad();
             bool? flag = new bool?(true);
             bool SeperateGetCountAddEvent = false;
 

@@ -244,14 +244,7 @@ namespace CoreLib
 		{
             // Only one GetAllAsync runs at a time. The event is set again in finally, so every
             // exit path releases the next caller.
-            await Task.Run(() =>
-            {
-                lock (_gettingDataEvent)
-                {
-                    _gettingDataEvent.WaitOne();
-                    _gettingDataEvent.Reset();
-                }
-            });
+            await WaitForPreviousLoad();
 
 			bool? reVal = true;
 			bool isNeedSendDataSeperatGettingBeginEvent = false;

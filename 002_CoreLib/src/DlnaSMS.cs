@@ -128,14 +128,7 @@ namespace CoreLib
 
         public async Task<bool?> GetMessageGroupsAsync(int from = 0, int count = 0, ContactItem conItem = null, long UniqueId = 0)
         {
-            await Task.Run(() =>
-            {
-                lock (_gettingDataEvent)
-                {
-                    _gettingDataEvent.WaitOne();
-                    _gettingDataEvent.Reset();
-                }
-            });
+            await WaitForPreviousLoad();
 
             bool? geSuccessResult = true;
             bool bDefItemIsReady = false;

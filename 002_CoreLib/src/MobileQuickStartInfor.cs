@@ -3,6 +3,7 @@ using CoreLib.Common;
 using Windows.UI.Xaml.Media;
 using Windows.UI.Xaml.Media.Imaging;
 using System.Threading;
+using System.Threading.Tasks;
 
 
 namespace CoreLib
@@ -128,6 +129,23 @@ namespace CoreLib
         }
 
         protected ManualResetEvent _gettingDataEvent = new ManualResetEvent(true);
+
+        /// <summary>
+        /// Serializes list loads: waits, off the caller's thread, until the previous load's finally
+        /// sets _gettingDataEvent again. The wait and the Reset that re-arms it run together under
+        /// a lock, so only one waiter gets through each Set.
+        /// </summary>
+        protected Task WaitForPreviousLoad()
+        {
+            return Task.Run(() =>
+            {
+                lock (_gettingDataEvent)
+                {
+                    _gettingDataEvent.WaitOne();
+                    _gettingDataEvent.Reset();
+                }
+            });
+        }
 
         private Boolean _isDataDirty = false;
         public Boolean IsDataDirty
