@@ -480,7 +480,7 @@ namespace CoreLib
             // Servers that support search add every item here; other servers add only the items
             // of this task, and AddItemtoList puts each in both the flat and the per-device
             // container.
-            if (dlnaDev.IsSupportSearch() || (!dlnaDev.IsSupportSearch() && currentaskType == TaskType))//folder item no need add it to aggregates.
+            if (dlnaDev.IsSupportSearch() || currentaskType == TaskType)//folder item no need add it to aggregates.
             {
                 if (!this.AddItemtoList(item, getEnterID))
                 {

@@ -84,7 +84,7 @@ namespace CoreLib
 					return false;
 				}
 			}
-			else if (!dlnaDev.IsSupportSearch() && currentaskType == TaskType)
+			else if (currentaskType == TaskType)
 			{
 				if (!AddItemtoList(item, getEnterID))
 				{
@@ -784,7 +784,7 @@ namespace CoreLib
 						{
 							var basicProperties = dlnaItem.GetMediaItemBasicProperties();
 
-							basicProperties.UploadUri = await dlnaDev.GetUploadUri(null, dlnaItem.GetMediaItemBasicProperties().ID);
+							basicProperties.UploadUri = await dlnaDev.GetUploadUri(null, basicProperties.ID);
 
 						}
 					}
