@@ -845,9 +845,6 @@ namespace CoreLib
                                     if (Uri.TryCreate(imageProperty.AlbumArtURL, UriKind.Absolute, out albumArtUri))
                                     {
                                         imageUri = albumArtUri;
-                                    }
-                                    if (albumArtUri != null)
-                                    {
 
                                         string tempImageName = "tempThumbnail.png";
                                         try
