@@ -109,12 +109,7 @@ namespace MelraNix
                     {
                         return;
                     }
-                    AllWithouIndex.Add(newOne);
-
-                    foreach (var group in newOne.OwnerGroups)
-                    {
-                        group.AddContact(newOne);
-                    }
+                    AddToDerivedLists(newOne);
                     break;
                 case NotifyCollectionChangedAction.Remove:
                     // Search results are pruned for every removed item, but the group and
@@ -135,12 +130,7 @@ namespace MelraNix
                     {
                         return;
                     }
-                    AllWithouIndex.Remove(removeOne);
-
-                    foreach (var group in removeOne.OwnerGroups)
-                    {
-                        group.RemoveContact(removeOne);
-                    }
+                    RemoveFromDerivedLists(removeOne);
                     break;
                 case NotifyCollectionChangedAction.Replace:
                     var oldOne = e.OldItems[0] as ContactItem;
@@ -153,19 +143,11 @@ namespace MelraNix
                     }
                     if (!oldOne.IsIndexItem)
                     {
-                        AllWithouIndex.Remove(oldOne);
-                        foreach (var group in oldOne.OwnerGroups)
-                        {
-                            group.RemoveContact(oldOne);
-                        }
+                        RemoveFromDerivedLists(oldOne);
                     }
                     if (!replaceOne.IsIndexItem)
                     {
-                        AllWithouIndex.Add(replaceOne);
-                        foreach (var group in replaceOne.OwnerGroups)
-                        {
-                            group.AddContact(replaceOne);
-                        }
+                        AddToDerivedLists(replaceOne);
                     }
                     break;
                 case NotifyCollectionChangedAction.Reset:
@@ -183,6 +165,26 @@ namespace MelraNix
                     break;
             }
             _=UpdateUsedGroupsAsync();
+        }
+
+        private void AddToDerivedLists(ContactItem contact)
+        {
+            AllWithouIndex.Add(contact);
+
+            foreach (var group in contact.OwnerGroups)
+            {
+                group.AddContact(contact);
+            }
+        }
+
+        private void RemoveFromDerivedLists(ContactItem contact)
+        {
+            AllWithouIndex.Remove(contact);
+
+            foreach (var group in contact.OwnerGroups)
+            {
+                group.RemoveContact(contact);
+            }
         }
 
         private async Task UpdateUsedGroupsAsync()
