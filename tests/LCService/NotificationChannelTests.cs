@@ -20,10 +20,21 @@ namespace InfoBoard.Tests.LCService
             }
         }
 
-        static NotificationChannelTests()
+        private static readonly Lazy<bool> Worker = new Lazy<bool>(() =>
         {
             // One consumer for the process, as CreateJsMessageChannel starts it.
             NotificationChannel.SharedInstance.StartMessageWorker();
+            return true;
+        });
+
+        internal static void StartWorker()
+        {
+            _ = Worker.Value;
+        }
+
+        static NotificationChannelTests()
+        {
+            StartWorker();
         }
 
         /// <summary>

@@ -425,9 +425,9 @@ namespace LCService.ControlMgr
 
                 while ((read = input.Read(buffer, 0, UPLOAD_BUFFER_LEN)) > 0)
                 {
-                    // A cancel from another thread shows up as an aborted item stage, checked once
-                    // per 1 MB chunk.
-                    if (file.Stage == TransferStage.STAGE_ABORTED)
+                    // A cancel from another thread shows up as an aborted or failed item stage,
+                    // checked once per 1 MB chunk.
+                    if (file.Stage == TransferStage.STAGE_ABORTED || file.Stage == TransferStage.STAGE_FAILED)
                     {
                         request.Abort();
                         throw new OperationCanceledException();
@@ -453,6 +453,7 @@ namespace LCService.ControlMgr
 
                 var response = request.EndGetResponse(ar);
                 SimpleLogger.LogInfo("Upload batch item response: " + ((HttpWebResponse)response).StatusCode);
+                response.Close();
             }
             catch (IOException e)
             {
@@ -687,7 +688,9 @@ namespace LCService.ControlMgr
                     item.FileSize = info.Length;
                 }
             }
-            catch (FileNotFoundException)
+            // Only the upload pass rethrows a missing file, for its IOException handling; in the
+            // batch-info pass, which runs on the worker thread, it falls to the catch below.
+            catch (FileNotFoundException) when (!String.IsNullOrWhiteSpace(token))
             {
                 throw;
             }
@@ -727,6 +730,7 @@ namespace LCService.ControlMgr
 
                 //get response
                 HttpWebResponse res = (HttpWebResponse)req.GetResponse();
+                res.Close();
             }
             catch (Exception)
             {
