@@ -34,8 +34,8 @@ namespace InfoBoardSvcHelper
             {
                 // The first argument overrides the default service name.
                 ServiceName = para[1].Trim();
-                ChangeService(StartupType.DelayedAutostart);
             }
+            ChangeService(StartupType.DelayedAutostart);
             Application.Current.Shutdown();
         }
         private static string GetStartupTypeCommand(StartupType type)
