@@ -295,9 +295,8 @@ namespace Gallaria.DLNAWinRT
            var tcs = new TaskCompletionSource<int>();
            try
            {
-               // When the device lacks the action, nothing in this method completes the task, so
-               // the returned operation never finishes. Callers are expected to check
-               // HasDeleteContacts first.
+               // When the device lacks the action, the task faults with the invalid-action code.
+               // Callers are expected to check HasDeleteContacts first.
                if (ContactService.HasAction_DeleteContacts)
                {
                    // The ids are joined with commas and no escaping. For example, {"a","b","c"}
@@ -334,6 +333,10 @@ namespace Gallaria.DLNAWinRT
                        });
                
                
+               }
+               else
+               {
+                   tcs.SetException(new DlnaUPnPInvokeException(DlnaUPnPInvokeException.DLNA_UPNP_INVOKE_ACTION_NOT_SUPPORT, "Invalid Action"));
                }
            }
            catch (Exception e)

@@ -214,9 +214,6 @@ namespace Gallaria.DLNAWinRT
         {
             TaskCompletionSource<int> tcs = new TaskCompletionSource<int>();
 
-            // The task is completed as successful before the request is sent, so callers never see
-            // the device's reply or a fault.
-            tcs.SetResult((int)ProfileErrors.Success);
             try
             {
                 PhoneService.DeleteCallLog(id, null, (sender, _Address, Result, e, _Tag) =>
@@ -225,8 +222,6 @@ namespace Gallaria.DLNAWinRT
                     {
                         if (e.UPNP != null)
                         {
-                            // TrySet is needed because the task is already complete; these calls
-                            // have no effect.
                             tcs.TrySetException(new DlnaUPnPInvokeException(e.UPNP.ErrorCode, e.UPNP.ErrorDescription));
                         }
                         else
@@ -264,14 +259,11 @@ namespace Gallaria.DLNAWinRT
         {
             TaskCompletionSource<int> tcs = new TaskCompletionSource<int>();
 
-            // As with the single delete, the task is already successful before the request goes
-            // out, so device errors never reach callers.
-            tcs.SetResult((int)ProfileErrors.Success);
             try
             {
                 // Joins the ids with commas, e.g. {"3","7","9"} becomes "3,7,9"; an empty array
-                // sends an empty string, and a null array throws NullReferenceException, which is
-                // swallowed by the catch below because the task is already complete.
+                // sends an empty string, and a null array throws NullReferenceException, which
+                // faults the task through the catch below.
                 string idList = "";
                 for (int i = 0; i < IDs.Length; i++)
                 {
