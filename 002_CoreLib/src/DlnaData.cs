@@ -438,12 +438,13 @@ namespace CoreLib
 				{
 					try
 					{
-						itemList = await dlnaDev.GetMediaAllItemsAsync(null, strId, startIndex, RequestCn, "+dc:title", searchConstants);
+						itemList = await dlnaDev.GetMediaAllItemsAsync(null, strId, startIndex, requestCn, "+dc:title", searchConstants);
 
 					}
 					catch (Exception exception)
 					{
 						Common.EventLogger.Log((object)("DlnaData photo need to retry and exception...  =" + exception.Message));
+						itemList = null;
 
 					}
 				}
