@@ -168,22 +168,26 @@ namespace MelraNix
 
                 if (DataItem != null)
                 {
+                    var contact = DataItem;
                     if (DataItem.PhoneItems.Count > 1)
                     {
-                        var o = SelectNumberDlg.ShowDialogEx(ContactWnd, DataItem, SelNumberType.selNumberToMsg) as PhoneItem;
+                        // The number is picked from a copy, so the contact shown in the lists
+                        // keeps all of its numbers.
+                        contact = DataItem.Clone();
+                        var o = SelectNumberDlg.ShowDialogEx(ContactWnd, contact, SelNumberType.selNumberToMsg) as PhoneItem;
                         if (o == null)
                         {
                             return;
                         }
 
                         // ToList takes a snapshot because removing from PhoneItems while
-                        // enumerating it directly would throw. Afterwards this contact keeps only
+                        // enumerating it directly would throw. Afterwards the copy keeps only
                         // the chosen number.
-                        foreach (var i in DataItem.PhoneItems.ToList())
+                        foreach (var i in contact.PhoneItems.ToList())
                         {
                             if (o != i)
                             {
-                                DataItem.PhoneItems.Remove(i);
+                                contact.PhoneItems.Remove(i);
                             }
                         }
                     }
@@ -194,7 +198,7 @@ namespace MelraNix
                         MainWindow.MainWnd.NavigateTo(typeof(MessagesPage));
                     }
 
-                    MessageWindow.ShowMessageWnd(DataItem, true);
+                    MessageWindow.ShowMessageWnd(contact, true);
                 }
             }
             catch (Exception ex)
