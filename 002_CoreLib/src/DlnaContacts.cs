@@ -926,11 +926,13 @@ namespace CoreLib
 			try
 			{
 				int position = await DlnaEngine.SelectedDevice.ContactService.AddGroup(groupTitle);
-				var group = new ContactGroup();
+				// The device's reply carries no ID, so the group is taken from the device's list:
+				// the one with this title that is not held here yet.
+				var groupRT = (await DlnaEngine.SelectedDevice.ContactService.GetContactGroup(0, 0)).LastOrDefault(g => g.Title == groupTitle && GetGroup(g.GroupId) == null);
+				var group = groupRT != null ? new ContactGroup(groupRT) : new ContactGroup();
 				group.Title = groupTitle;
 
-				// The new group is added only to Groups, not UsedGroups. Its title is set but its
-				// ID is not.
+				// The new group is added only to Groups, not UsedGroups.
 				Groups.Add(group);
 			}
 			catch (Exception)

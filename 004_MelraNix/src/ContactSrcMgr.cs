@@ -915,9 +915,10 @@ namespace MelraNix
                     return false;
                 }
                 int i = await proxy.CreateContactGroup(groupTitle);
-                // The local group is added with only a title. It has no ID until groups are
-                // reloaded from the device.
-                _groups.Add(new ContactGroup() { Title = groupTitle });
+                // The reply carries no ID, so the group is taken from the device's list: the one
+                // with this title that is not held here yet.
+                var groupRT = (await proxy.RetrieveContactGroups(0, 0)).LastOrDefault(g => g.Title == groupTitle && GetGroup(g.GroupId) == null);
+                _groups.Add(groupRT != null ? new ContactGroup(groupRT) : new ContactGroup() { Title = groupTitle });
                 return true;
             }
             catch (Exception)
