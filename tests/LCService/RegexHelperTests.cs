@@ -33,6 +33,13 @@ namespace InfoBoard.Tests.LCService
         }
 
         [Fact]
+        public void ContainsPhoneNo_FindsTheNumberInsideText()
+        {
+            Assert.Equal(5, "call 03-1234-5678 now".ContainsPhoneNo());
+            Assert.Equal(None, "room 12".ContainsPhoneNo());
+        }
+
+        [Fact]
         public void GetMagicTextIndex_RefusesEmailWithOverlongUserName()
         {
             Assert.Equal(0, (new string('a', 64) + "@example.com").GetMagicTextIndex(ClipboardItemType.Email));

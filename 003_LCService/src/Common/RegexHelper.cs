@@ -1256,8 +1256,9 @@ namespace LCService.Common
 
 
         /// <summary>
-        /// Only Email and InternetURL have patterns here; any other type throws
-        /// ArgumentOutOfRangeException.
+        /// Only Email, InternetURL and Phone have patterns here; any other type throws
+        /// ArgumentOutOfRangeException. A phone number is 3 to 12 digits, with the separators that
+        /// FilterPhoneNumber allows between them.
         /// </summary>
         static Regex GetRegex(ClipboardItemType type)
         {
@@ -1267,6 +1268,8 @@ namespace LCService.Common
                     return new Regex(@"\w+([-+.]\w+)*@\w+([-.]\w+)*\.\w+([-.]\w+)*");
                 case ClipboardItemType.InternetURL:
                     return new Regex(@"http://([\w-]+\.)+[\w-]+(/[\w- ./?%&=]*)?");
+                case ClipboardItemType.Phone:
+                    return new Regex(@"\d([\s\-(#)+]*\d){2,11}");
                 default:
                     throw new ArgumentOutOfRangeException(@"Type can not be recognized: " + type.ToString());
             }
@@ -1294,7 +1297,6 @@ namespace LCService.Common
 
         public static int ContainsPhoneNo(this string content)
         {
-            // GetRegex has no case for Phone and throws ArgumentOutOfRangeException here.
             var regex = RegexHelper.GetRegex(ClipboardItemType.Phone);
             var match = regex.Match(content);
             return String.IsNullOrWhiteSpace(content) ? Int32.MaxValue : (match.Success ? match.Index : Int32.MaxValue);
