@@ -243,13 +243,11 @@ namespace CoreLib
             }
         }
         /// <summary>
-        /// Resets the file extension and clears it when it is not supported.
+        /// Resets an unset file extension to empty, and clears it when it is not supported.
         /// </summary>
         public void SetStrExt()
         {
-            // StrExt is cleared first, so every check below tests an empty string against the
-            // lists.
-            StrExt = "";
+            StrExt = StrExt ?? "";
             switch (ItemType)
             {
                 case CoreLib.MediaCommonInformation.eItemType.Image_type:
