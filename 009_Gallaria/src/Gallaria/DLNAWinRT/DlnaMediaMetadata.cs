@@ -33,6 +33,7 @@ namespace Gallaria.DLNAWinRT
         public int Duration = 0;
         public int BitRate = 0;
         public int BitsPerSample = 0;
+        public int SampleFrequency = 0;
 
         // Thumbnail
         public byte[] TNData = null;

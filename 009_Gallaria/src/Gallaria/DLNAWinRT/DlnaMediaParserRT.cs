@@ -98,7 +98,7 @@ namespace Gallaria.DLNAWinRT
                         {
                             //...Audio stream parameters
                             metadata.BitRate         = (int)mMediaParser.GetAudioBitrate(0);
-                            metadata.BitsPerSample   = (int)mMediaParser.GetAudioSampleRate(0);
+                            metadata.SampleFrequency = (int)mMediaParser.GetAudioSampleRate(0);
                         }
                     }
 
