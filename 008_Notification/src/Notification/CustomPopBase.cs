@@ -134,6 +134,8 @@ namespace Notification
             DependencyObject BaseBtn = null;
             FindDescendantByName(Child, typeof(Button), "BaseButton", ref BaseBtn);
             FindDescendantByName(Child, typeof(Grid), "gd", ref gd);
+            // Loaded comes on each open, so the handler is taken off before it is added again.
+            (Child as Button).Click -= new RoutedEventHandler(Content_Click);
             (Child as Button).Click += new RoutedEventHandler(Content_Click);
 
             InitAutoClose();
